@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace ELBEREN.CustomRenderers
+{
+    /// <summary>
+    /// Marker type that lets a platform renderer restyle the time picker.
+    /// </summary>
+    public class ExtendedTimePicker : TimePicker
+    {
+    }
+}

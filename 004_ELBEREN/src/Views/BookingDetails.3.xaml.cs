@@ -1,0 +1,29 @@
+using ELBEREN.Common;
+using ELBEREN.DataModels;
+using ELBEREN.Interfaces;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace ELBEREN.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class BookingDetails : ContentPage
+    {
+        private async void BlinkingTime()
+        {
+            // The loop has no exit condition, so the icons keep toggling for as long as this
+            // method runs.
+            while (true)
+            {
+                await Task.Delay(500);
+                // Any color other than red turns red on the first tick, then alternates with
+                // transparent every 500 ms.
+                scheduleMtrlIcon.TextColor = scheduleMtrlIcon.TextColor == Color.Red ? Color.Transparent : Color.Red;
+                PropertyscheduleMtrlIcon.TextColor = PropertyscheduleMtrlIcon.TextColor == Color.Red ? Color.Transparent : Color.Red;
+            }
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Threading.Tasks;
+using ELBEREN.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using ELBEREN.CustomRenderers;
+using System.Diagnostics;
+using _Debug = System.Diagnostics.Debug;
+using ELBEREN.Store;
+using ELBEREN.Helpers;
+using System.Runtime.CompilerServices;
+using ELBEREN.CustomRenderers.Effects;
+using Microsoft.AppCenter.Crashes;
+using Microsoft.AppCenter.Analytics;
+
+namespace ELBEREN.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ScanDetail : ContentPage
+    {
+        /// <summary>
+        /// Fire-and-forget toggle: async void, so exceptions escape to the synchronization context
+        /// rather than to the caller, and the loop never ends on its own.
+        /// </summary>
+        async void start_alarm()
+        { //swap colors every 500ms
+            while (true)
+            {
+                await Task.Delay(500);
+                // Each icon toggles against its own current color, so two icons starting in
+                // different colors blink out of phase.
+                scheduleMtrlIcon.TextColor = scheduleMtrlIcon.TextColor == Color.Red ? Color.Transparent : Color.Red;
+                PropertyscheduleMtrlIcon.TextColor = PropertyscheduleMtrlIcon.TextColor == Color.Red ? Color.Transparent : Color.Red;
+            }
+        }
+    }
+
+}

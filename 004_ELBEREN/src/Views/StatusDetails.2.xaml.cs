@@ -1,0 +1,20 @@
+using Newtonsoft.Json;
+using ELBEREN.Common;
+using ELBEREN.Constants;
+using ELBEREN.DataModels.Holidays;
+using ELBEREN.DataModels.StatusDetails;
+using ELBEREN.Resources;
+using ELBEREN.Utilities;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using static ELBEREN.Utilities.Enums;
+
+namespace ELBEREN.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class StatusDetails : ContentPage
+    {
+    }
+}
