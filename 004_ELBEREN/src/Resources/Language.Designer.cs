@@ -1481,6 +1481,12 @@ namespace ELBEREN.Resources {
             }
         }
         
+        internal static string Resource_Label {
+            get {
+                return ResourceManager.GetString("Resource_Label", resourceCulture);
+            }
+        }
+        
         internal static string ResourceFoundButRoleResourceGroupSecurityNotAllowed {
             get {
                 return ResourceManager.GetString("ResourceFoundButRoleResourceGroupSecurityNotAllowed", resourceCulture);
@@ -1745,6 +1751,12 @@ namespace ELBEREN.Resources {
             }
         }
         
+        internal static string SelectKey {
+            get {
+                return ResourceManager.GetString("SelectKey", resourceCulture);
+            }
+        }
+        
         internal static string SelectNeighborhood {
             get {
                 return ResourceManager.GetString("SelectNeighborhood", resourceCulture);
@@ -1850,6 +1862,18 @@ namespace ELBEREN.Resources {
         internal static string SetupBreakdownTime {
             get {
                 return ResourceManager.GetString("SetupBreakdownTime", resourceCulture);
+            }
+        }
+        
+        internal static string Show_resources_available_at_my_preferred_time {
+            get {
+                return ResourceManager.GetString("Show_resources_available_at_my_preferred_time", resourceCulture);
+            }
+        }
+        
+        internal static string Show_resources_available_for_full_dayText1 {
+            get {
+                return ResourceManager.GetString("Show_resources_available_for_full_dayText1", resourceCulture);
             }
         }
         
