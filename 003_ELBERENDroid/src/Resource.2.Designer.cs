@@ -2,7 +2,6 @@
 
 namespace ELBEREN.Droid
 {
-	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
 	public partial class Resource
 	{
 		public class Drawable

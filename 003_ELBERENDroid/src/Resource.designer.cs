@@ -18,5 +18,22 @@ namespace ELBEREN.Droid
 		{
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
+
+		public partial class Layout
+		{
+			
+			public const int Tabbar = 2131427328;
+			
+			public const int Toolbar = 2131427329;
+			
+			static Layout()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout()
+			{
+			}
+		}
 	}
 }
