@@ -1,4 +1,3 @@
-using Rg.Plugins.Popup.Events;
 using System;
 using System.Globalization;
 using Xamarin.Forms;

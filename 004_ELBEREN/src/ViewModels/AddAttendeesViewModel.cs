@@ -1,10 +1,5 @@
 using ELBEREN.Contracts;
 using ELBEREN.Models;
-using ELBEREN.Models.CaterServices;
-using ELBEREN.Models.CleanerService;
-using ELBEREN.Models.ITService;
-using ELBEREN.Models.Shipping;
-using ELBEREN.Models.Switch;
 using ELBEREN.Services;
 using ELBEREN.Utilities;
 using ELBEREN.Views;

@@ -1,6 +1,5 @@
 using System;
 using ELBEREN;
-using ELBEREN.Popup;
 using ELBEREN.Services;
 using ELBEREN.Utilities;
 using ELBEREN.Views;

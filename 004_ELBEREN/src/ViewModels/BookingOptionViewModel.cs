@@ -1,7 +1,6 @@
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using ELBEREN.Models;
-using ELBEREN.Popup;
 using ELBEREN.Services;
 using ELBEREN.Utilities;
 using ELBEREN.Views;

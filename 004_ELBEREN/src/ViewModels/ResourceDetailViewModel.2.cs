@@ -1,4 +1,3 @@
-using ELBEREN.Common.Classes;
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
@@ -8,11 +7,8 @@ using ELBEREN.Common.Mobile;
 using ELBEREN.Models;
 using Microsoft.AppCenter.Crashes;
 using System.Linq;
-using ELBEREN.Common.Services;
 using ELBEREN.Contracts;
 using ELBEREN.Services;
-using ELBEREN.Helpers;
-using ELBEREN.RestServices;
 using ELBEREN.Views;
 using ELBEREN.Models.Booking;
 

@@ -2,7 +2,6 @@ using ELBEREN.Contracts;
 using ELBEREN.Models;
 using ELBEREN.Models.AutoAddons;
 using ELBEREN.Models.Booking;
-using ELBEREN.Repository;
 using ELBEREN.Utilities;
 using System;
 using System.Collections.Generic;

@@ -1,10 +1,5 @@
 using Microsoft.AppCenter.Crashes;
-using ELBEREN.Common.Models;
-using ELBEREN.Common.Utilities;
 using ELBEREN.Contracts;
-using ELBEREN.Messages.Booking;
-using ELBEREN.Messages.Chargeback;
-using ELBEREN.Messages.Resources;
 using ELBEREN.Models;
 using ELBEREN.Models.AutoAddons;
 using ELBEREN.Models.Booking;

@@ -1,6 +1,4 @@
 using Microsoft.AppCenter.Crashes;
-using ELBEREN.Common.Mobile.Services;
-using ELBEREN.Common.Mobile.Services.API;
 using ELBEREN.Models;
 using ELBEREN.Services;
 using Newtonsoft.Json;
@@ -11,7 +9,6 @@ using System.Linq;
 using System.Reflection;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static ELBEREN.Common.Enums.EnumCommon;
 
 namespace ELBEREN.ViewModels
 {

@@ -1,6 +1,5 @@
 using ELBEREN.Contracts;
 using ELBEREN.Models;
-using ELBEREN.ResourceFiles;
 using ELBEREN.Services;
 using ELBEREN.Utilities;
 using Microsoft.AppCenter.Crashes;

@@ -1,8 +1,6 @@
 using ELBEREN.Models;
 using ELBEREN.ViewModels;
 using ELBEREN.Controls;
-using ELBEREN.Helpers;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

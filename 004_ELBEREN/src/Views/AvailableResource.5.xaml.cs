@@ -5,9 +5,7 @@ using ELBEREN.ViewModels;
 using Unity;
 using ELBEREN.Services;
 using ELBEREN.Models;
-using ELBEREN.Common.Models;
 using Xamarin.Essentials;
-using ELBEREN.Common.Utils;
 using CommonServiceLocator;
 using FFImageLoading.Svg.Forms;
 

@@ -3,9 +3,7 @@ namespace ELBEREN.Views {
     using System.Runtime.CompilerServices;
     using FFImageLoading.Forms;
     using FFImageLoading.Svg.Forms;
-    using ELBEREN.Business;
     using ELBEREN.CustomRenderers;
-    using ELBEREN.Helpers;
     using ELBEREN.Models;
     using ELBEREN.Services;
     using Plugin.Clipboard;

@@ -1,6 +1,5 @@
 using ELBEREN.Common;
 using ELBEREN.DataModels;
-using ELBEREN.Interfaces;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

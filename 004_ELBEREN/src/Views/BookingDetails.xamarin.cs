@@ -1,11 +1,7 @@
 using ELBEREN.Contracts;
-using ELBEREN.Helpers.ElberenBookingItems;
 using ELBEREN.Models;
 using ELBEREN.Models.Booking;
-using ELBEREN.Models.Catering;
-using ELBEREN.Models.Filter;
 using ELBEREN.Models.Scan;
-using ELBEREN.Models.Services;
 using ELBEREN.Utilities;
 using Microsoft.AppCenter.Crashes;
 using System;

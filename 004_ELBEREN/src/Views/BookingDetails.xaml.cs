@@ -1,15 +1,11 @@
 using CommonServiceLocator;
 using FFImageLoading.Svg.Forms;
 using ELBEREN.Contracts;
-using ELBEREN.Loggers;
 using ELBEREN.Models;
 using ELBEREN.Models.Booking;
-using ELBEREN.Models.Enum;
-using ELBEREN.Models.FloorPlan;
 using ELBEREN.Utilities;
 using ELBEREN.ViewModels;
 using Rg.Plugins.Popup.Contracts;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
 using ELBEREN.CustomRenderers;
 using ELBEREN.Contracts;
-using ELBEREN.HelperClass;
 using ELBEREN.Models;
 using ELBEREN.Utilities;
 using ELBEREN.ViewModels;

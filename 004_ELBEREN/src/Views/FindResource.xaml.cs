@@ -1,7 +1,6 @@
 using CommonServiceLocator;
 using Microsoft.AppCenter.Crashes;
 using ELBEREN.Models.Admin;
-using ELBEREN.Models.User;
 using ELBEREN.Utilities;
 using ELBEREN.ViewModels;
 using Xamarin.Forms;

@@ -1,9 +1,6 @@
 using ELBEREN.CustomRenderers;
-using ELBEREN.Models.BaseModels;
-using ELBEREN.Storage;
 using ELBEREN.Utilities;
 using ELBEREN.ViewModels;
-using ELBEREN.Views.Popup;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,8 +1,6 @@
 using FFImageLoading.Svg.Forms;
 using ELBEREN.Common;
 using ELBEREN.CustomRenderers;
-using ELBEREN.Resx;
-using ELBEREN.Shared;
 using ELBEREN.Utilities;
 using Unity;
 using Xamarin.Essentials;

@@ -1,7 +1,6 @@
 using ELBEREN.Utilities;
 using ELBEREN.ViewModels;
 using Plugin.Clipboard;
-using Rg.Plugins.Popup.Extensions;
 using System;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;

@@ -3,11 +3,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using ELBEREN.Common.Logging;
 using ELBEREN.CustomRenderers;
 using ELBEREN.Behaviors;
 using ELBEREN.Utilities;
-using ELBEREN.Localization;
 using System.Linq;
 using FFImageLoading.Svg.Forms;
 

@@ -6,10 +6,7 @@ using Xamarin.Forms.Xaml;
 using ELBEREN.CustomRenderers;
 using System.Diagnostics;
 using _Debug = System.Diagnostics.Debug;
-using ELBEREN.Store;
-using ELBEREN.Helpers;
 using System.Runtime.CompilerServices;
-using ELBEREN.CustomRenderers.Effects;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
 

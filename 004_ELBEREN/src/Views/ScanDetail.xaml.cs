@@ -4,7 +4,7 @@ using Microsoft.AppCenter.Crashes;
 using ELBEREN.Contracts;
 using ELBEREN.Models.Booking;
 using ELBEREN.Models.Scan;
-using ELBEREN.Models.Shared;
+using Shared = ELBEREN.Models.Shared;
 using ELBEREN.ViewModels;
 using ELBEREN.Utilities;
 using TimeZoneConverter;

@@ -1,5 +1,4 @@
 using ELBEREN.CustomRenderers;
-using ELBEREN.DataAccess;
 using ELBEREN.Models;
 using ELBEREN.Utilities;
 using System;
@@ -11,7 +10,6 @@ using Microsoft.AppCenter.Analytics;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ELBEREN.Views.Mob;
 using System.ComponentModel;
 
 namespace ELBEREN.Views

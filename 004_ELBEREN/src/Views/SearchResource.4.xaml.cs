@@ -1,7 +1,5 @@
 using ELBEREN.Contracts;
 using ELBEREN.Models;
-using ELBEREN.Models.FilterDisplay;
-using ELBEREN.Resources.Strings;
 using ELBEREN.Utilities;
 using ELBEREN.ViewModels;
 using Rg.Plugins.Popup.Pages;

@@ -1,15 +1,11 @@
 using Newtonsoft.Json;
 using ELBEREN.Common;
-using ELBEREN.Constants;
-using ELBEREN.DataModels.Holidays;
-using ELBEREN.DataModels.StatusDetails;
 using ELBEREN.Resources;
 using ELBEREN.Utilities;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static ELBEREN.Utilities.Enums;
 
 namespace ELBEREN.Views
 {

@@ -10,7 +10,6 @@ using ELBEREN.ViewModels;
 using ELBEREN.Utilities;
 using ELBEREN.Models;
 using Microsoft.AppCenter.Crashes;
-using Rg.Plugins.Popup.Extensions;
 using ZXing.Net.Mobile.Forms;
 using CommonServiceLocator;
 using Unity.Lifetime;
