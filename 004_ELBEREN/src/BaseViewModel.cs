@@ -12,6 +12,7 @@ using Xamarin.Forms;
 using Xamarin.Essentials;
 using System.Linq;
 using System.Net.Http;
+using Version = System.Version;
 
 namespace ELBEREN
 {

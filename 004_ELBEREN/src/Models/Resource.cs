@@ -215,8 +215,8 @@ namespace ELBEREN.Models
                         // reverse of the rule for older servers.
                         if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
                         {
-                            var serverversion = new Version(Shared.Instance.WebAppVersion);
-                            var version = new Version(GeneralConstants.AppVersion_V9100);
+                            var serverversion = new System.Version(Shared.Instance.WebAppVersion);
+                            var version = new System.Version(GeneralConstants.AppVersion_V9100);
                             if (serverversion >= version)
                             {
                                 SelectedPropertyLocalTimeEndText = Shared.Instance.UserSpecificTimeZone == Shared.Instance.TimeZone ? Shared.Instance.Is24HourFormat ? localTime.ToString("HH:mm") : localTime.ToString("hh:mm tt") : "";
@@ -248,8 +248,8 @@ namespace ELBEREN.Models
                         SelectedPropertyLocalTimeEndText = Shared.Instance.UserSpecificTimeZone != Shared.Instance.TimeZone ? Shared.Instance.Is24HourFormat ? localTime.ToString("HH:mm") : localTime.ToString("hh:mm tt") : "";
                         if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
                         {
-                            var serverversion = new Version(Shared.Instance.WebAppVersion);
-                            var version = new Version(GeneralConstants.AppVersion_V9100);
+                            var serverversion = new System.Version(Shared.Instance.WebAppVersion);
+                            var version = new System.Version(GeneralConstants.AppVersion_V9100);
                             if (serverversion >= version)
                             {
                                 SelectedPropertyLocalTimeEndText = Shared.Instance.UserSpecificTimeZone == Shared.Instance.TimeZone ? Shared.Instance.Is24HourFormat ? localTime.ToString("HH:mm") : localTime.ToString("hh:mm tt") : "";

@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using ELBEREN.Models.AutoAddons;
 using static Xamarin.Essentials.Permissions;
 using ELBEREN.Models.HybridWebViewModels;
+using ELBEREN.Utilities;
 
 namespace ELBEREN.Models
 {

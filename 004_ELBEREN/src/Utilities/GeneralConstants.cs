@@ -113,6 +113,11 @@ namespace ELBEREN.Utilities
         /// </summary>
         public static string WebAppVersion_V8 = "8.0.0.0";
 
+        /// <summary>
+        /// Names this app to the server's floor plan and availability services.
+        /// </summary>
+        public static string FP_MOBILE_APP_ID = "MobileApp";
+
         public static string BOOK_A_ROOM => Resources.Language.BookARoom;
         public static string CAP_BOOK_A_ROOM => BOOK_A_ROOM.ToUpper();
         public static string BOOK_A_DESK => Resources.Language.BookADesk;

@@ -38,10 +38,11 @@ namespace ELBEREN.Utilities
             // A new ResourceManager is built on every call.
             ResourceManager resManager = new ResourceManager(ResourceId,
                 typeof(Translate).GetTypeInfo().Assembly);
-            // Reads the culture name from the "currentLanguage" property; if that key is missing
-            // the lookup throws, and an unknown culture name also throws.
+            // Reads the culture name from the "LoggedInUserLanguage" property that
+            // Translator.SetUserCulture writes; if that key is missing the lookup throws, and an
+            // unknown culture name also throws.
             var translation = resManager.GetString(Text,
-                new CultureInfo((Application.Current.Properties["currentLanguage"] as string)));
+                new CultureInfo((Application.Current.Properties["LoggedInUserLanguage"] as string)));
             return translation;
         }
     }

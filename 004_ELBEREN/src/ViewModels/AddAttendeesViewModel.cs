@@ -177,7 +177,7 @@ namespace ELBEREN.ViewModels
         {
             var deviceSpecificConvertedTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone);
             Shared.Instance.UserSpecificDateTime = deviceSpecificConvertedTime.Item1;
-            this.zi = apiHelper;
+            this._client = apiHelper;
             ResourceTypeLabel = Shared.Instance.ResourceLabel;
             // The shared list is copied rather than used directly, so removing entries here leaves
             // Shared.Instance.SelectedAttendeesList unchanged.
@@ -251,7 +251,7 @@ namespace ELBEREN.ViewModels
                     AddedBy = Shared.Instance.User.DisplayName,
                     IsNew = true
                 };
-                users = await zi.PostJsonAsync<dynamic, AddExternalUserResponse>("/api/Visitor/SaveVisitor", postJsonObject).ConfigureAwait(false);
+                users = await _client.PostJsonAsync<dynamic, AddExternalUserResponse>("/api/Visitor/SaveVisitor", postJsonObject).ConfigureAwait(false);
                 if (users != null)
                     return users;
             }
@@ -275,7 +275,7 @@ namespace ELBEREN.ViewModels
                     includeAllActiveUsers = false,
                     searchPhrase = searchText
                 };
-                users = await zi.PostJsonAsync<dynamic, List<SearchUser>>("/api/AppUser/SearchAppUsers", postJsonObject).ConfigureAwait(false);
+                users = await _client.PostJsonAsync<dynamic, List<SearchUser>>("/api/AppUser/SearchAppUsers", postJsonObject).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -306,7 +306,7 @@ namespace ELBEREN.ViewModels
                     searchPhrase = searchText,
                     UserTimeZoneId = "UTC"
                 };
-                users = await zi.PostJsonAsync<dynamic, ExternalUsers>("/api/Visitor/GetVisitorNameList", postJsonObject).ConfigureAwait(false);
+                users = await _client.PostJsonAsync<dynamic, ExternalUsers>("/api/Visitor/GetVisitorNameList", postJsonObject).ConfigureAwait(false);
             }
             catch (Exception ex)
             {

@@ -70,7 +70,7 @@ namespace ELBEREN.ViewModels
 
         public AdminResourceViewModel(IApiHelper apiHelper)
         {
-            zi = apiHelper;
+            _client = apiHelper;
             _appVersion = DependencyService.Get<IAppVersion>(DependencyFetchTarget.GlobalInstance);
         }
 
@@ -188,7 +188,7 @@ namespace ELBEREN.ViewModels
                     isAdmin = true
                 };
 
-                result = await zi.PostJsonAsync<dynamic, List<SearchResource>>("/api/Resource/SearchResourceNameList", postJsonObject).ConfigureAwait(false);
+                result = await _client.PostJsonAsync<dynamic, List<SearchResource>>("/api/Resource/SearchResourceNameList", postJsonObject).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -208,7 +208,7 @@ namespace ELBEREN.ViewModels
             IsBusy = true;
             try
             {
-                List<ResourceType> ResourceTypes = await zi.PostJsonAsync<dynamic, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId", new
+                List<ResourceType> ResourceTypes = await _client.PostJsonAsync<dynamic, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId", new
                 {
                     propertyId = PropertyID,
                     roleId = Shared.Instance.User.RoleId,
@@ -245,7 +245,7 @@ namespace ELBEREN.ViewModels
                     newScanCode = scanCode
                 };
 
-                result = await zi.PostJsonAsync<dynamic, SaveResourceResponse>("/api/Resource/SaveResourceScanCodeAndImage", postJsonObject).ConfigureAwait(false);
+                result = await _client.PostJsonAsync<dynamic, SaveResourceResponse>("/api/Resource/SaveResourceScanCodeAndImage", postJsonObject).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -274,7 +274,7 @@ namespace ELBEREN.ViewModels
                 streamContent.Headers.ContentDisposition.Name = $"\"file\"";
                 streamContent.Headers.ContentDisposition.FileName = fileName;
                 streamContent.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
-                var fileResponse = await zi.PostHttpAsync<string>(url, streamContent, false).ConfigureAwait(false);
+                var fileResponse = await _client.PostHttpAsync<string>(url, streamContent, false).ConfigureAwait(false);
                 if (!string.IsNullOrWhiteSpace(fileResponse) && fileResponse.ToLower().Trim() == "image upload successfully")
                 {
                     result = true;
@@ -299,7 +299,7 @@ namespace ELBEREN.ViewModels
             ELBEREN.Models.Version version = new ELBEREN.Models.Version();
             try
             {
-                version = await zi.ValidateApiBaseUrlAndCompatibility(baseURL, "RendezvousMobile", AppVersionName).ConfigureAwait(false);
+                version = await _client.ValidateApiBaseUrlAndCompatibility(baseURL, "RendezvousMobile", AppVersionName).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -318,7 +318,7 @@ namespace ELBEREN.ViewModels
             bool isAvailable = false;
             try
             {
-                isAvailable = await zi.CheckServerStatus(BaseURL).ConfigureAwait(false);
+                isAvailable = await _client.CheckServerStatus(BaseURL).ConfigureAwait(false);
             }
             catch (Exception ex)
             {

@@ -16,6 +16,7 @@ using Microsoft.AppCenter.Crashes;
 using ELBEREN.Views;
 using Xamarin.Forms;
 using DependencyService = Xamarin.Forms.DependencyService;
+using Version = System.Version;
 
 namespace ELBEREN.ViewModels
 {
@@ -299,7 +300,7 @@ namespace ELBEREN.ViewModels
 
         public AvailableViewModel(IApiHelper apiHelper)
         {
-            _apiHelper = apiHelper;
+            _client = apiHelper;
 
             SearchStartDateTime = Models.Shared.Instance.SearchCriteria.BookingDate.Add(Models.Shared.Instance.SearchCriteria.StartTime);
             SearchEndDateTime = Models.Shared.Instance.SearchCriteria.BookingDate.Add(Models.Shared.Instance.SearchCriteria.EndTime);
@@ -395,7 +396,7 @@ namespace ELBEREN.ViewModels
                     SearchResultSettingData = Models.Shared.Instance.SearchCriteria.DynamicFilters ?? new DynamicFilterCriteria[0]
                 };
 
-                var data = await _apiHelper.PostJsonAsync<Object, ResourceList>("/api/Resource/AvailableResourcesWithFilter", param).ConfigureAwait(false);
+                var data = await _client.PostJsonAsync<Object, ResourceList>("/api/Resource/AvailableResourcesWithFilter", param).ConfigureAwait(false);
                 if (data != null)
                 {
                     var availablResources = data.AllResources;
@@ -540,7 +541,7 @@ namespace ELBEREN.ViewModels
                     IsDynamicFilter = true
                 };
 
-                var data = await _apiHelper.PostJsonAsync<Object, List<DynamicFilter>>("/api/ResourceTypeAttribute/GetResourceTypeAttributeListbyCriteria", param).ConfigureAwait(false);
+                var data = await _client.PostJsonAsync<Object, List<DynamicFilter>>("/api/ResourceTypeAttribute/GetResourceTypeAttributeListbyCriteria", param).ConfigureAwait(false);
                 if (data != null)
                 {
                     // The three excluded attribute types, named in the comments, are never offered
@@ -616,7 +617,7 @@ namespace ELBEREN.ViewModels
                     RequestedUserId = Models.Shared.Instance.User.AppUserId, //requested user
                     userLocationTimezone = "UTC"
                 };
-                parameter = await _apiHelper.PostJsonAsync<Object, DCFunctionalityCheck>("/api/DigitalCouponManagement/GetDigitalCouponValidationResultForNewBooking", param).ConfigureAwait(false);
+                parameter = await _client.PostJsonAsync<Object, DCFunctionalityCheck>("/api/DigitalCouponManagement/GetDigitalCouponValidationResultForNewBooking", param).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -655,7 +656,7 @@ namespace ELBEREN.ViewModels
                     UserIds = userIds
                 };
 
-                var response = await _apiHelper.PostJsonAsync<Object, ValidateTimeFrameRestrictionModel>("/api/Resource/ValidateTimeFrameRestriction", param).ConfigureAwait(false);
+                var response = await _client.PostJsonAsync<Object, ValidateTimeFrameRestrictionModel>("/api/Resource/ValidateTimeFrameRestriction", param).ConfigureAwait(false);
 
                 if (response != null)
                 {
@@ -705,7 +706,7 @@ namespace ELBEREN.ViewModels
                     exchangeConfigName = exchangeConfigurationName,
                 };
 
-                var response = await _apiHelper.PostJsonAsync<Object, List<FreeBusyInformationResponse>>("/api/FreeBusy", param).ConfigureAwait(false);
+                var response = await _client.PostJsonAsync<Object, List<FreeBusyInformationResponse>>("/api/FreeBusy", param).ConfigureAwait(false);
 
                 freeBusyInfo = response;
 
@@ -769,7 +770,7 @@ namespace ELBEREN.ViewModels
 
                 };
 
-                var response = await _apiHelper.PostJsonAsync<Object, Service>("/api/Resource/AddonsForResource", param).ConfigureAwait(false);
+                var response = await _client.PostJsonAsync<Object, Service>("/api/Resource/AddonsForResource", param).ConfigureAwait(false);
 
                 if (response != null && response.AddOnCategories != null && response.AddOnCategories.Count() > 0)
                 {
@@ -796,7 +797,7 @@ namespace ELBEREN.ViewModels
             {
                 IsBusy = true;
                 var request = new RoleResourceGroupRequest() { RoleId = Models.Shared.Instance.User.RoleId };
-                var response = await _apiHelper.PostJsonAsync<Object, List<RoleResourceGroupResponse>>("/api/RoleResourceGroup", request).ConfigureAwait(false);
+                var response = await _client.PostJsonAsync<Object, List<RoleResourceGroupResponse>>("/api/RoleResourceGroup", request).ConfigureAwait(false);
 
                 if (response != null)
                 {
@@ -824,8 +825,8 @@ namespace ELBEREN.ViewModels
             try
             {
                 IsBusy = true;
-                ClientMatterConfiguration clientMatterConfigurationData = await _apiHelper.GetJsonAsync<ClientMatterConfiguration>("/api/Chargeback/GetClientMatterConfiguration").ConfigureAwait(false);
-                CodeLookupConfiguration codeLookupConfiguration = await _apiHelper.GetJsonAsync<CodeLookupConfiguration>("/api/Chargeback/GetCodeLookupConfiguration").ConfigureAwait(false);
+                ClientMatterConfiguration clientMatterConfigurationData = await _client.GetJsonAsync<ClientMatterConfiguration>("/api/Chargeback/GetClientMatterConfiguration").ConfigureAwait(false);
+                CodeLookupConfiguration codeLookupConfiguration = await _client.GetJsonAsync<CodeLookupConfiguration>("/api/Chargeback/GetCodeLookupConfiguration").ConfigureAwait(false);
                 if ((clientMatterConfigurationData != null && clientMatterConfigurationData.FeatureEnabled) || (codeLookupConfiguration != null && codeLookupConfiguration.FeatureEnabled == true))
                 {
                     return true;

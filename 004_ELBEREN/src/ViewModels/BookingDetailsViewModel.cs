@@ -11,7 +11,7 @@ namespace ELBEREN.ViewModels
     {
         public BookingDetailsViewModel(IApiHelper apiHelper)
         {
-            this._apiHelper = apiHelper;
+            this._client = apiHelper;
         }
 
         private ResourceItem _resourceDetails;

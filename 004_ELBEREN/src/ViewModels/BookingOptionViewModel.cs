@@ -14,6 +14,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Version = System.Version;
 
 namespace ELBEREN.ViewModels
 {
@@ -218,7 +219,7 @@ namespace ELBEREN.ViewModels
 
         public BookingOptionViewModel(IApiHelper apiHelper)
         {
-            this._apiHelper = apiHelper;
+            this._client = apiHelper;
             // Clears any space type chosen earlier so that arriving at the home screen starts
             // without a selection.
             Shared.Instance.SpaceTypeId = string.Empty;
@@ -293,7 +294,7 @@ namespace ELBEREN.ViewModels
                 var request = new GetFavouriteResourcesRequest() { FavouriteType = (int)FavouriteType.Resource, ForeignSystemContactId = Shared.Instance.User.AppUserId, SelectedProperty = Shared.Instance.User.PrimaryPropertyId };
 
 
-                var result = await this._apiHelper.PostJsonAsync<object, List<GetFavouriteResourcesResponse>>("/api/UserFavourites", request).ConfigureAwait(false);
+                var result = await this._client.PostJsonAsync<object, List<GetFavouriteResourcesResponse>>("/api/UserFavourites", request).ConfigureAwait(false);
                 if (result != null && result.Any())
                 {
                     Shared.Instance.FavouriteResourcesIds = new List<string>();
@@ -337,7 +338,7 @@ namespace ELBEREN.ViewModels
             try
             {
                 var criteria = new ClientMatterCriteria(string.Empty, string.Empty, string.Empty, string.Empty, string.Empty);
-                var result = await this._apiHelper.PostJsonAsync<object, List<ClientMatter>>("/api/Chargeback/GetClientMatterMasterRecords", criteria).ConfigureAwait(false);
+                var result = await this._client.PostJsonAsync<object, List<ClientMatter>>("/api/Chargeback/GetClientMatterMasterRecords", criteria).ConfigureAwait(false);
                 // An empty or null result keeps the previously loaded list rather than clearing
                 // it.
                 if (result != null && result.Any())
@@ -356,7 +357,7 @@ namespace ELBEREN.ViewModels
             try
             {
                 var criteria = new CodeLookupCriteria(string.Empty, string.Empty, string.Empty, string.Empty);
-                var result = await this._apiHelper.PostJsonAsync<object, List<CodeLookup>>("/api/Chargeback/GetCodeLookupMasterRecords", criteria).ConfigureAwait(false);
+                var result = await this._client.PostJsonAsync<object, List<CodeLookup>>("/api/Chargeback/GetCodeLookupMasterRecords", criteria).ConfigureAwait(false);
                 // As with client matters, an empty result leaves the earlier list in place.
                 if (result != null && result.Any())
                 {
@@ -382,7 +383,7 @@ namespace ELBEREN.ViewModels
             try
             {
                 var model = new AppSettingsGetRequest<List<string>>(new List<string> { "MobileGlobal_DefaultCompanyLogo" });
-                var appSettingsList = await this._apiHelper.PostJsonAsync<object, List<AppSettings>>("/api/Setting", model).ConfigureAwait(false);
+                var appSettingsList = await this._client.PostJsonAsync<object, List<AppSettings>>("/api/Setting", model).ConfigureAwait(false);
                 if (appSettingsList != null)
                 {
                     var clientLogoUrlValue = appSettingsList.FirstOrDefault(w => w.ControlId == "MobileGlobal_DefaultCompanyLogo");

@@ -354,7 +354,7 @@ namespace ELBEREN.ViewModels
 
         public FavouritesViewModel(IApiHelper apiHelper)
         {
-            _apiHelper = apiHelper;
+            _client = apiHelper;
             // The property name is read once here and is not refreshed if it changes later.
             MyPrimaryProperty = Shared.Instance.PrimaryPropertyName;
 
@@ -436,7 +436,7 @@ namespace ELBEREN.ViewModels
             List<ResourcelistbasedonPropertyId> allowedFavouriteResources = new List<ResourcelistbasedonPropertyId>();
             try
             {
-                var resourcesResponse = await _apiHelper.PostJsonAsync<object, List<ResourcelistbasedonPropertyId>>("/api/Resource/GetResourcesAndArea", new
+                var resourcesResponse = await _client.PostJsonAsync<object, List<ResourcelistbasedonPropertyId>>("/api/Resource/GetResourcesAndArea", new
                 {
                     PropertyId = Shared.Instance.User.PrimaryPropertyId,
                     RoleId = Shared.Instance.User.RoleId
@@ -469,7 +469,7 @@ namespace ELBEREN.ViewModels
                     // cannot be tapped twice while the details are loading.
                     IsResourceListVisible = false;
 
-                    var isFavouriteResourceAvailable = await _apiHelper.GetJsonAsync<ResourceInfobasedonId>(string.Format("/api/ResourceOnlyInfo/{0}", arg.ResourceId)).ConfigureAwait(false);
+                    var isFavouriteResourceAvailable = await _client.GetJsonAsync<ResourceInfobasedonId>(string.Format("/api/ResourceOnlyInfo/{0}", arg.ResourceId)).ConfigureAwait(false);
 
                     if (isFavouriteResourceAvailable is ResourceInfobasedonId response)
                     {
@@ -626,7 +626,7 @@ namespace ELBEREN.ViewModels
             {
                 List<Area> areaList = new List<Area>();
 
-                var areaListResponse = await _apiHelper.PostJsonAsync<object, List<Area>>("/api/Area", new { PropertyId = Shared.Instance.User.PrimaryPropertyId, AllAreaInOrg = true, FindAreaBasedOnProperty = false }).ConfigureAwait(false);
+                var areaListResponse = await _client.PostJsonAsync<object, List<Area>>("/api/Area", new { PropertyId = Shared.Instance.User.PrimaryPropertyId, AllAreaInOrg = true, FindAreaBasedOnProperty = false }).ConfigureAwait(false);
 
                 // A null response is treated as empty, which leaves only the placeholder entry.
                 if (areaListResponse == null) { areaListResponse = new List<Area>(); }
@@ -701,7 +701,7 @@ namespace ELBEREN.ViewModels
             {
                 List<Neighborhood> neighborhoodList = new List<Neighborhood>();
 
-                var neighbourResponse = await _apiHelper.GetJsonAsync<List<Neighborhood>>("/api/Neighbourhood/GetNeighbourhoodInfoList").ConfigureAwait(false);
+                var neighbourResponse = await _client.GetJsonAsync<List<Neighborhood>>("/api/Neighbourhood/GetNeighbourhoodInfoList").ConfigureAwait(false);
 
                 // Only active neighbourhoods are kept; a null or empty response leaves the list
                 // empty apart from the placeholder.
@@ -817,7 +817,7 @@ namespace ELBEREN.ViewModels
             {
                 List<ResourceType> resourceTypeList = new List<ResourceType>();
 
-                var resourceTypeListResponse = await _apiHelper.PostJsonAsync<object, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId", new
+                var resourceTypeListResponse = await _client.PostJsonAsync<object, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId", new
                 {
                     PropertyId = Shared.Instance.User.PrimaryPropertyId,
                     RoleId = Shared.Instance.User.RoleId,
@@ -958,7 +958,7 @@ namespace ELBEREN.ViewModels
                     DefaultRoomResourceTypeId = SelectedRoomResourceTypeListItem != null && !string.IsNullOrWhiteSpace(SelectedRoomResourceTypeListItem.ResourceTypeId) && SelectedRoomResourceTypeListItem.ResourceTypeId != "0" ? SelectedRoomResourceTypeListItem.ResourceTypeId : null,
                     DefaultDeskResourceTypeId = SelectedDeskResourceTypeListItem != null && !string.IsNullOrWhiteSpace(SelectedDeskResourceTypeListItem.ResourceTypeId) && SelectedDeskResourceTypeListItem.ResourceTypeId != "0" ? SelectedDeskResourceTypeListItem.ResourceTypeId : null,
                 };
-                var defaultSearchResponse = await _apiHelper.PostJsonAsync<object, SaveFavouriteDefaultCriteriaResponse>("/api/AppUserDetail/SaveAppUserFaviourateDetail", defaultSearchRequest).ConfigureAwait(false);
+                var defaultSearchResponse = await _client.PostJsonAsync<object, SaveFavouriteDefaultCriteriaResponse>("/api/AppUserDetail/SaveAppUserFaviourateDetail", defaultSearchRequest).ConfigureAwait(false);
 
 
                 // Starts empty so the join below yields an empty string when there are no
@@ -985,7 +985,7 @@ namespace ELBEREN.ViewModels
                 };
                 favouriteResourcesRequestList.Add(favouriteResourcesRequest);
 
-                var favouriteResourcesResponse = await _apiHelper.PostJsonAsync<object, List<SaveFavouriteResourcesResponse>>("/api/UserFavourites/SaveUserFavourites", favouriteResourcesRequestList).ConfigureAwait(false);
+                var favouriteResourcesResponse = await _client.PostJsonAsync<object, List<SaveFavouriteResourcesResponse>>("/api/UserFavourites/SaveUserFavourites", favouriteResourcesRequestList).ConfigureAwait(false);
 
 
                 // The cached user defaults change only when both saves report success. The second
@@ -1034,7 +1034,7 @@ namespace ELBEREN.ViewModels
                     {
                         if (!string.IsNullOrWhiteSpace(resourceId))
                         {
-                            var isFavouriteResourceAvailable = await _apiHelper.GetJsonAsync<ResourceInfobasedonId>(string.Format("/api/ResourceOnlyInfo/{0}", resourceId)).ConfigureAwait(false);
+                            var isFavouriteResourceAvailable = await _client.GetJsonAsync<ResourceInfobasedonId>(string.Format("/api/ResourceOnlyInfo/{0}", resourceId)).ConfigureAwait(false);
 
                             if (isFavouriteResourceAvailable is ResourceInfobasedonId response)
                             {

@@ -53,7 +53,7 @@ namespace ELBEREN.ViewModels
 
         public HomeViewModel(IApiHelper apiHelper)
         {
-            _apiHelper = apiHelper;
+            _client = apiHelper;
         }
         /// <summary>
         /// Logs the out asyc.
@@ -69,7 +69,7 @@ namespace ELBEREN.ViewModels
             try
             {
 
-                List<AppSettings> apsettings = await _apiHelper.PostJsonAsync<object, List<AppSettings>>("/api/Setting", new
+                List<AppSettings> apsettings = await _client.PostJsonAsync<object, List<AppSettings>>("/api/Setting", new
                 {
                     ControlIds = new List<string> { "MobileGlobal_DefaultCompanyLogo" }
                 }).ConfigureAwait(false);

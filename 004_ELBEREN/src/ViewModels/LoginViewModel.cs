@@ -300,7 +300,7 @@ namespace ELBEREN.ViewModels
         /// <param name="apiHelper">API helper.</param>
         public LoginViewModel(IApiHelper apiHelper)
         {
-            _apiHelper = apiHelper;
+            _client = apiHelper;
             _appVersion = Xamarin.Forms.DependencyService.Get<IAppVersion>();
 
             if (Debugger.IsAttached)
@@ -361,7 +361,7 @@ namespace ELBEREN.ViewModels
             bool IsValidUser = false;
             try
             {
-                User user = await _apiHelper.PostJsonAsync<UserLogin, User>("/api/Account/Login", new UserLogin
+                User user = await _client.PostJsonAsync<UserLogin, User>("/api/Account/Login", new UserLogin
                 {
                     Username = UserName,
                     Password = Cryptography.Encrypt(Password),
@@ -398,7 +398,7 @@ namespace ELBEREN.ViewModels
             ForgotPassword response = new ForgotPassword();
             try
             {
-                response = await _apiHelper.PostJsonAsync<object, ForgotPassword>("/api/Account/ForgotPassword", new
+                response = await _client.PostJsonAsync<object, ForgotPassword>("/api/Account/ForgotPassword", new
                 {
                     EmailAddress = emailId,
                     Username = username,
@@ -424,7 +424,7 @@ namespace ELBEREN.ViewModels
             ResetPassword response = new ResetPassword();
             try
             {
-                response = await _apiHelper.PostJsonAsync<object, ResetPassword>("/api/Account/ResetPassword", new
+                response = await _client.PostJsonAsync<object, ResetPassword>("/api/Account/ResetPassword", new
                 {
                     Password = Cryptography.Encrypt(Password),
                     VerificationKey = VerificationKey,
@@ -447,7 +447,7 @@ namespace ELBEREN.ViewModels
             bool isAvailable = false;
             try
             {
-                isAvailable = await _apiHelper.CheckServerStatus(BaseURL).ConfigureAwait(false);
+                isAvailable = await _client.CheckServerStatus(BaseURL).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -465,7 +465,7 @@ namespace ELBEREN.ViewModels
         {
             try
             {
-                List<RoleUserGroup> roleUserGroup = await _apiHelper.PostJsonAsync<RoleUserGroupInput, List<RoleUserGroup>>("/api/RoleUserGroup", new RoleUserGroupInput
+                List<RoleUserGroup> roleUserGroup = await _client.PostJsonAsync<RoleUserGroupInput, List<RoleUserGroup>>("/api/RoleUserGroup", new RoleUserGroupInput
                 {
                     RoleId = Shared.Instance.User.RoleId,
                     PropertyId = Shared.Instance.User.PrimaryPropertyId,
@@ -515,7 +515,7 @@ namespace ELBEREN.ViewModels
         {
             try
             {
-                List<PrimaryPropertyDetails> propertyTimeZone = await _apiHelper.GetJsonAsync<List<PrimaryPropertyDetails>>(string.Format("/api/PropertyInfo/" + Shared.Instance.User.PrimaryPropertyId)).ConfigureAwait(false);
+                List<PrimaryPropertyDetails> propertyTimeZone = await _client.GetJsonAsync<List<PrimaryPropertyDetails>>(string.Format("/api/PropertyInfo/" + Shared.Instance.User.PrimaryPropertyId)).ConfigureAwait(false);
                 if (propertyTimeZone != null)
                 {
                     if (propertyTimeZone != null && propertyTimeZone.Count > 0)
@@ -554,7 +554,7 @@ namespace ELBEREN.ViewModels
             RegisterPassword response = new RegisterPassword();
             try
             {
-                response = await _apiHelper.PostJsonAsync<object, RegisterPassword>("/api/Account/RegisterPassword", new
+                response = await _client.PostJsonAsync<object, RegisterPassword>("/api/Account/RegisterPassword", new
                 {
                     emailAddress = emailId,
                     password = Cryptography.Encrypt(passWord)
@@ -579,7 +579,7 @@ namespace ELBEREN.ViewModels
             EmailVerify response = new EmailVerify();
             try
             {
-                response = await _apiHelper.PostJsonAsync<object, EmailVerify>("/api/Account/VerifyEmail/", new
+                response = await _client.PostJsonAsync<object, EmailVerify>("/api/Account/VerifyEmail/", new
                 {
                     VerificationKey = verificationKey
                 }).ConfigureAwait(false);
@@ -600,7 +600,7 @@ namespace ELBEREN.ViewModels
             Version versionResponse = new Version();
             try
             {
-                versionResponse = await _apiHelper.ValidateApiBaseUrlAndCompatibility(baseURL, "RendezvousMobile", AppVersionName).ConfigureAwait(false);
+                versionResponse = await _client.ValidateApiBaseUrlAndCompatibility(baseURL, "RendezvousMobile", AppVersionName).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -626,7 +626,7 @@ namespace ELBEREN.ViewModels
 
             try
             {
-                response = await _apiHelper.PostJsonAsync<object, List<HomePageTiles>>("/api/lookupitem", homePageTilesRequest).ConfigureAwait(false);
+                response = await _client.PostJsonAsync<object, List<HomePageTiles>>("/api/lookupitem", homePageTilesRequest).ConfigureAwait(false);
                 ELBEREN.Models.Shared.Instance.PageTiles = response;
 
 

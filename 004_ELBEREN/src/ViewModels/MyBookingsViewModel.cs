@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Version = System.Version;
 
 namespace ELBEREN.ViewModels
 {
@@ -430,7 +431,7 @@ namespace ELBEREN.ViewModels
         /// </summary>
         public MyBookingsViewModel(IApiHelper apiHelper)
         {
-            _apiHelper = apiHelper;
+            _client = apiHelper;
             // Display Time Zone Changes
             var AppVersion = new Version(Models.Shared.Instance.WebAppVersion);
             var AppVersion_V8410 = new Version(Utilities.GeneralConstants.AppVersion_V8410);
@@ -528,7 +529,7 @@ namespace ELBEREN.ViewModels
                 // ConfigureAwait(false) means the code after this may run off the UI thread. That
                 // is why the grouped collections are assigned inside BeginInvokeOnMainThread
                 // below.
-                MyBookings bookingItems = await _apiHelper.PostJsonAsync<object, MyBookings>("/api/Booking/MyBooking",
+                MyBookings bookingItems = await _client.PostJsonAsync<object, MyBookings>("/api/Booking/MyBooking",
                     new
                     {
                         ShowActive = 1000,
@@ -748,7 +749,7 @@ namespace ELBEREN.ViewModels
             {
                 var deviceInfoService = DependencyService.Get<IDeviceInfoService>();
                 deviceInfoService.ConvertUTCToUserSpecificDate(Models.Shared.Instance.UserSpecificDateTime.Date, Models.Shared.Instance.UserSpecificTimeZoneInfo);
-                BookingDetailResponse bookingDetailResponse = await _apiHelper.PostJsonAsync<object, BookingDetailResponse>("/api/Booking/MyBooking",
+                BookingDetailResponse bookingDetailResponse = await _client.PostJsonAsync<object, BookingDetailResponse>("/api/Booking/MyBooking",
                     new
                     {
                         AuthUserId = "UTC",

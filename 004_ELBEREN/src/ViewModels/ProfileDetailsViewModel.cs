@@ -71,7 +71,7 @@ namespace ELBEREN.ViewModels
         /// <param name="apiHelper">The API helper.</param>
         public ProfileDetailsViewModel(IApiHelper apiHelper)
         {
-            _apiHelper = apiHelper;
+            _client = apiHelper;
             // Reads the name from the shared user at construction, so later changes to the shared
             // user are not reflected until DisplayName is set again.
             DisplayName = Shared.Instance.User.DisplayName;
@@ -91,7 +91,7 @@ namespace ELBEREN.ViewModels
             {
                 // Asks for properties allowed for the current user's role; IsPago is always sent
                 // as true.
-                propertyResult = await _apiHelper.PostJsonAsync<object, List<Property>>("/api/PropertyInfo/GetPropertyInfoListByRole", new
+                propertyResult = await _client.PostJsonAsync<object, List<Property>>("/api/PropertyInfo/GetPropertyInfoListByRole", new
                 {
                     RoleId = Shared.Instance.User.RoleId,
                     IsPago = true
@@ -117,7 +117,7 @@ namespace ELBEREN.ViewModels
             List<LanguageModel> languageResult = new List<LanguageModel>();
             try
             {
-                languageResult = await _apiHelper.GetJsonAsync<List<LanguageModel>>("/api/Language").ConfigureAwait(false);
+                languageResult = await _client.GetJsonAsync<List<LanguageModel>>("/api/Language").ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -152,7 +152,7 @@ namespace ELBEREN.ViewModels
                                 settingIds.Add(appSetting.SettingId);
                             }
                         }
-                        var propertySettingResult = await _apiHelper.PostJsonAsync<object, List<PropertySettings>>("/api/PropertySetting", new
+                        var propertySettingResult = await _client.PostJsonAsync<object, List<PropertySettings>>("/api/PropertySetting", new
                         {
                             PropertyId = propertyId,
                             SettingIds = settingIds
@@ -203,7 +203,7 @@ namespace ELBEREN.ViewModels
                     SelectedProperty = Shared.Instance.User.PrimaryPropertyId
                 };
                 // ConfigureAwait(false) means the code after this await may run off the UI thread.
-                var favouritesResourceResponse = await _apiHelper.PostJsonAsync<object, List<GetFavouriteResourcesResponse>>("/api/UserFavourites", favouritesResourceRequest)
+                var favouritesResourceResponse = await _client.PostJsonAsync<object, List<GetFavouriteResourcesResponse>>("/api/UserFavourites", favouritesResourceRequest)
                     .ConfigureAwait(false);
 
                 if (favouritesResourceResponse != null && favouritesResourceResponse.Any())

@@ -29,7 +29,7 @@ namespace ELBEREN.ViewModels
             IsBusy = true;
             try
             {
-                var apiData = await apiHelper.PostJsonAsync<dynamic, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId",
+                var apiData = await _client.PostJsonAsync<dynamic, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId",
                     new
                     {
                         PropertyId = propertyID,
@@ -84,7 +84,7 @@ namespace ELBEREN.ViewModels
             bool IsBlockResource = false;
             try
             {
-                var apiData = await apiHelper.PostJsonAsync<List<BlockedResource>, List<BlockedResource>>("/api/BlockResource/SaveBlockResourceList",
+                var apiData = await _client.PostJsonAsync<List<BlockedResource>, List<BlockedResource>>("/api/BlockResource/SaveBlockResourceList",
                     new List<BlockedResource>()
                     {
                         new BlockedResource()

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Version = System.Version;
 
 namespace ELBEREN.ViewModels
 {
@@ -392,7 +393,7 @@ namespace ELBEREN.ViewModels
                 }
 
                 // Make API Call
-                var result = await Api.PostJsonAsync<object, Booking>("/api/booking", bookingRequest).ConfigureAwait(false);
+                var result = await _client.PostJsonAsync<object, Booking>("/api/booking", bookingRequest).ConfigureAwait(false);
 
                 // The busy flag is cleared before the result is inspected, so a slow error report
                 // below does not keep the screen blocked.
@@ -413,7 +414,7 @@ namespace ELBEREN.ViewModels
                     // not processed just returns false.
                     if (result == null)
                     {
-                        await Api.PostExceptionAsync<bool>("Booking returned null response", "Booking API Error", "").ConfigureAwait(false);
+                        await _client.PostExceptionAsync<bool>("Booking returned null response", "Booking API Error", "").ConfigureAwait(false);
                     }
                     resourcebooked = false;
                 }
@@ -442,7 +443,7 @@ namespace ELBEREN.ViewModels
             try
             {
                 // The body identifies the item by the current ResourceItem's BookingItemId.
-                Booking result = await Api.PostJsonAsync<object, Booking>("/api/Booking/CancelSingleResource", new { APPUSERID = Models.Shared.Instance.User.AppUserId, BookingId = Booking.BookingId, UITYPEID = "48075600-d350-4587-8652-a4b13e30b4d8", BOOKINGITEMID = ResourceItem.BookingItemId }).ConfigureAwait(false);
+                Booking result = await _client.PostJsonAsync<object, Booking>("/api/Booking/CancelSingleResource", new { APPUSERID = Models.Shared.Instance.User.AppUserId, BookingId = Booking.BookingId, UITYPEID = "48075600-d350-4587-8652-a4b13e30b4d8", BOOKINGITEMID = ResourceItem.BookingItemId }).ConfigureAwait(false);
 
                 IsBusy = false;
 
@@ -499,7 +500,7 @@ namespace ELBEREN.ViewModels
             var IsbookingCancelled = 0;
             try
             {
-                 Booking result = await Api.PostJsonAsync<object, Booking>("/api/booking/cancelbooking", new { APPUSERID = Models.Shared.Instance.User.AppUserId, BookingId = Booking.BookingId, UITYPEID = "48075600-d350-4587-8652-a4b13e30b4d8", SKIPCUTOFFTIMEVALIDATIONFORDC = IsSkipCutOffTimeValidationForDC }).ConfigureAwait(false);
+                 Booking result = await _client.PostJsonAsync<object, Booking>("/api/booking/cancelbooking", new { APPUSERID = Models.Shared.Instance.User.AppUserId, BookingId = Booking.BookingId, UITYPEID = "48075600-d350-4587-8652-a4b13e30b4d8", SKIPCUTOFFTIMEVALIDATIONFORDC = IsSkipCutOffTimeValidationForDC }).ConfigureAwait(false);
                
                 IsBusy = false;
 

@@ -33,7 +33,7 @@ namespace ELBEREN.ViewModels
                 // list for later use. Only the past-booking flag is returned. If that control is
                 // missing from the response, FirstOrDefault yields null; the resulting exception
                 // is caught and false is returned.
-                List<Setting> response = await Constants.App.PostJsonAsync<object, List<Setting>>("/api/BreSettings",
+                List<Setting> response = await _client.PostJsonAsync<object, List<Setting>>("/api/BreSettings",
                     new { PropertyId = propertyId, ControlIds = new List<string>() { "rbtnGrpAllowBookingCancellation", "rbtnGrpAllowPastBooking", "txtAllowBookingCancellationBefore" } }).ConfigureAwait(false);
 
                 if (response != null)
@@ -222,7 +222,7 @@ namespace ELBEREN.ViewModels
                     ServiceItems = _serviceItems
                 };
 
-                Booking _booking = await Constants.App.PostJsonAsync<object, Booking>(
+                Booking _booking = await _client.PostJsonAsync<object, Booking>(
                     "/api/Booking/UpdateServiceItem",
                     _updateServiceItem).ConfigureAwait(false);
 
@@ -241,7 +241,7 @@ namespace ELBEREN.ViewModels
                 }
                 if (_booking == null)
                 {
-                    await Constants.App.PostExceptionAsync<bool>("Booking returned null response", "Booking API Error", "").ConfigureAwait(false);
+                    await _client.PostExceptionAsync<bool>("Booking returned null response", "Booking API Error", "").ConfigureAwait(false);
                 }
                 _resourcebooked = false;
             }
@@ -350,7 +350,7 @@ namespace ELBEREN.ViewModels
                     Chargebacks = IsClientMatterEditable || IsCodeLookupEditable? _chargebacks : null
                 };
 
-                Booking _booking = await Constants.App.PostJsonAsync<object, Booking>(
+                Booking _booking = await _client.PostJsonAsync<object, Booking>(
                     "/api/Booking/UpdateServiceItem",
                     _updateServiceItem).ConfigureAwait(false);
 
@@ -364,7 +364,7 @@ namespace ELBEREN.ViewModels
                 }
                 if (_booking == null)
                 {
-                    await Constants.App.PostExceptionAsync<bool>("Booking returned null response", "Booking API Error", "").ConfigureAwait(false);
+                    await _client.PostExceptionAsync<bool>("Booking returned null response", "Booking API Error", "").ConfigureAwait(false);
                 }
                 _resourcebooked = false;
             }
@@ -389,7 +389,7 @@ namespace ELBEREN.ViewModels
 
             try
             {
-                IsResourceAutoAddons IsResourceAutoAddons = await Constants.App.GetJsonAsync<IsResourceAutoAddons>(String.Format(
+                IsResourceAutoAddons IsResourceAutoAddons = await _client.GetJsonAsync<IsResourceAutoAddons>(String.Format(
                     "/api/Resource/CheckResourceHasAutomaticAddons/" + ResourceId)).ConfigureAwait(false);
 
                 
@@ -412,11 +412,11 @@ namespace ELBEREN.ViewModels
         }
         public async Task ConfigurationEnableCheck()
         {
-            ClientMatterConfiguration clientMatterConfiguration= await Constants.App.GetJsonAsync<ClientMatterConfiguration>(
+            ClientMatterConfiguration clientMatterConfiguration= await _client.GetJsonAsync<ClientMatterConfiguration>(
                    "/api/Chargeback/GetClientMatterConfiguration").ConfigureAwait(false);
             ClientMatterConfigurationData = clientMatterConfiguration;
 
-            CodeLookupConfiguration codeLookupConfiguration = await Constants.App.GetJsonAsync<CodeLookupConfiguration>(
+            CodeLookupConfiguration codeLookupConfiguration = await _client.GetJsonAsync<CodeLookupConfiguration>(
                   "/api/Chargeback/GetCodeLookupConfiguration").ConfigureAwait(false);
             CodeLookupConfigurationData= codeLookupConfiguration;
 
@@ -525,7 +525,7 @@ namespace ELBEREN.ViewModels
             // IsChargebackCountCheck keeps its current value.
             if(Shared.Instance.IsEditBooking)
             {
-                List<BookingChargeback> bookingChargebacks = await Constants.App.GetJsonAsync<List<BookingChargeback>>(String.Format(
+                List<BookingChargeback> bookingChargebacks = await _client.GetJsonAsync<List<BookingChargeback>>(String.Format(
                     "/api/Chargeback/GetChargebacksForBooking/{0}", Shared.Instance.SelectedResourceBookingId)).ConfigureAwait(false);
 
                 if(bookingChargebacks !=null && bookingChargebacks.Any())
@@ -635,7 +635,7 @@ namespace ELBEREN.ViewModels
                 string bookingType = ELBEREN.Utilities.AppSettingHelper.GetGlobalSettingValueByKey("Mobile_DefaultBookingType");
                 var getAvailableResource = new { ResourceId = ResourceId, UITypeId = "48075600-d350-4587-8652-a4b13e30b4d8", LanguagePreference = Models.Shared.Instance.User.LanguagePreference };
 
-                var responseTask = Constants.App.PostJsonAsync<object, AutomaticAddonsList>("/api/Resource/AutomaticAddonsbyResource", getAvailableResource).ConfigureAwait(false);
+                var responseTask = _client.PostJsonAsync<object, AutomaticAddonsList>("/api/Resource/AutomaticAddonsbyResource", getAvailableResource).ConfigureAwait(false);
                 AutomaticAddonsList searchResourceResponse = await responseTask;
               
                 

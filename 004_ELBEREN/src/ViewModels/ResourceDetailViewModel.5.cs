@@ -29,7 +29,7 @@ namespace ELBEREN.ViewModels
                 // belongs to a different resource. Switching resources therefore always refetches,
                 // while returning to the same resource reuses the cached list.
                 if (Shared.Instance.AvailableServices == null || Shared.Instance.AvailableServices.AddOnCategories == null || Shared.Instance.AvailableServices.AddOnCategories.Count() == 0 || Shared.Instance.AvailableServices.ResourceId != resourceId)
-                    result = await zi.PostJsonAsync<object, ELBEREN.Models.Booking.Service>("/api/Resource/AddonsForResource", new
+                    result = await _client.PostJsonAsync<object, ELBEREN.Models.Booking.Service>("/api/Resource/AddonsForResource", new
                     {
                         resourceId = resourceId,
                         resourceTypeId = "48075600-d350-4587-8652-a4b13e30b4d8",
@@ -103,7 +103,7 @@ namespace ELBEREN.ViewModels
                     };
                     // Active resource type info is fetched only when there is at least one add-on
                     // or auto add-on, so a booking without add-ons skips this request.
-                    var chargebackResourceTypeInfo = await zi.PostJsonAsync<object, List<ResourceTypeInfo>>("/api/ResourceTypeInfo", resourceInfoCriteria).ConfigureAwait(false);
+                    var chargebackResourceTypeInfo = await _client.PostJsonAsync<object, List<ResourceTypeInfo>>("/api/ResourceTypeInfo", resourceInfoCriteria).ConfigureAwait(false);
 
                     // Keeps only add-on resource types that enable at least one of the two
                     // lookups. These are the chargeback types that count toward the criteria.
@@ -159,7 +159,7 @@ namespace ELBEREN.ViewModels
                 // The server decides, from the booking type, the qualifying add-on types and the
                 // total cost, whether client/matter and/or code lookup apply. For a new booking
                 // this result alone drives which sections appear below.
-                var resultBookingTypeLookupConfiguration = await zi.PostJsonAsync<object, ChargebackLookupConfiguration>("/api/Chargeback/CheckIfChargebackLookupsConfiguredForBookingType", chargebackCriteria).ConfigureAwait(false);
+                var resultBookingTypeLookupConfiguration = await _client.PostJsonAsync<object, ChargebackLookupConfiguration>("/api/Chargeback/CheckIfChargebackLookupsConfiguredForBookingType", chargebackCriteria).ConfigureAwait(false);
 
                 // Both master record lists are loaded before any visibility decision, whatever the
                 // outcome of the check.
@@ -172,8 +172,8 @@ namespace ELBEREN.ViewModels
                 // per-section setup further down then restores the saved texts.
                 if (Shared.Instance.IsClientMatterorGLcodeEnabledinEditBooking)
                 {
-                    ClientMatterConfigurationData = await zi.GetJsonAsync<ClientMatterConfiguration>("/api/Chargeback/GetClientMatterConfiguration").ConfigureAwait(false);
-                    CodeLookupConfigurationData = await zi.GetJsonAsync<CodeLookupConfiguration>("/api/Chargeback/GetCodeLookupConfiguration").ConfigureAwait(false);
+                    ClientMatterConfigurationData = await _client.GetJsonAsync<ClientMatterConfiguration>("/api/Chargeback/GetClientMatterConfiguration").ConfigureAwait(false);
+                    CodeLookupConfigurationData = await _client.GetJsonAsync<CodeLookupConfiguration>("/api/Chargeback/GetCodeLookupConfiguration").ConfigureAwait(false);
                     await GetChargebackDetail();
                 }
                 else if (Shared.Instance.IsEditBooking)
@@ -213,7 +213,7 @@ namespace ELBEREN.ViewModels
                     if (Shared.Instance.IsClientMatterorGLcodeEnabledinEditBooking)
                     {
                         // Get Client/Matter Configuration
-                        ClientMatterConfigurationData = await zi.GetJsonAsync<ClientMatterConfiguration>("/api/Chargeback/GetClientMatterConfiguration").ConfigureAwait(false);
+                        ClientMatterConfigurationData = await _client.GetJsonAsync<ClientMatterConfiguration>("/api/Chargeback/GetClientMatterConfiguration").ConfigureAwait(false);
 
                         if (ClientMatterConfigurationData != null && ClientMatterConfigurationData.FeatureEnabled)
                         {
@@ -250,7 +250,7 @@ namespace ELBEREN.ViewModels
                         }
 
                         // Get Code Lookup Configuration
-                        CodeLookupConfigurationData = await zi.GetJsonAsync<CodeLookupConfiguration>("/api/Chargeback/GetCodeLookupConfiguration").ConfigureAwait(false);
+                        CodeLookupConfigurationData = await _client.GetJsonAsync<CodeLookupConfiguration>("/api/Chargeback/GetCodeLookupConfiguration").ConfigureAwait(false);
 
                         if (CodeLookupConfigurationData != null && CodeLookupConfigurationData.FeatureEnabled)
                         {
@@ -292,7 +292,7 @@ namespace ELBEREN.ViewModels
                     if (resultBookingTypeLookupConfiguration != null && resultBookingTypeLookupConfiguration.IsBookingTypeConfiguredForClientMatter)
                     {
                         // Get Client/Matter Configuration
-                        ClientMatterConfigurationData = await zi.GetJsonAsync<ClientMatterConfiguration>("/api/Chargeback/GetClientMatterConfiguration").ConfigureAwait(false);
+                        ClientMatterConfigurationData = await _client.GetJsonAsync<ClientMatterConfiguration>("/api/Chargeback/GetClientMatterConfiguration").ConfigureAwait(false);
 
                         if (ClientMatterConfigurationData != null && ClientMatterConfigurationData.FeatureEnabled)
                         {
@@ -329,7 +329,7 @@ namespace ELBEREN.ViewModels
                     if (resultBookingTypeLookupConfiguration != null && resultBookingTypeLookupConfiguration.IsBookingTypeConfiguredForCodeLookup)
                     {
                         // Get Code Lookup Configuration
-                        CodeLookupConfigurationData = await zi.GetJsonAsync<CodeLookupConfiguration>("/api/Chargeback/GetCodeLookupConfiguration").ConfigureAwait(false);
+                        CodeLookupConfigurationData = await _client.GetJsonAsync<CodeLookupConfiguration>("/api/Chargeback/GetCodeLookupConfiguration").ConfigureAwait(false);
 
                         if (CodeLookupConfigurationData != null && CodeLookupConfigurationData.FeatureEnabled)
                         {

@@ -255,7 +255,7 @@ namespace ELBEREN.ViewModels
 
                 // After ConfigureAwait(false), the following assignments are not necessarily made
                 // on the captured synchronization context.
-                var lst = await HttpClientHelper.PostJsonAsync<object, List<ClientMatter>>("/api/Chargeback/GetClientMatterMasterRecords", clientMatterCriteria).ConfigureAwait(false);
+                var lst = await _client.PostJsonAsync<object, List<ClientMatter>>("/api/Chargeback/GetClientMatterMasterRecords", clientMatterCriteria).ConfigureAwait(false);
 
 
                 if (lst != null && lst.Any())
@@ -286,7 +286,7 @@ namespace ELBEREN.ViewModels
 
                 CodeLookupCriteria codeLookupCriteria = new CodeLookupCriteria(Field1: string.Empty, Field2: string.Empty, Field3: string.Empty, Field4: string.Empty);
 
-                var lst = await HttpClientHelper.PostJsonAsync<object, List<CodeLookup>>("/api/Chargeback/GetCodeLookupMasterRecords", codeLookupCriteria).ConfigureAwait(false);
+                var lst = await _client.PostJsonAsync<object, List<CodeLookup>>("/api/Chargeback/GetCodeLookupMasterRecords", codeLookupCriteria).ConfigureAwait(false);
 
                 if (lst != null && lst.Any())
                 {

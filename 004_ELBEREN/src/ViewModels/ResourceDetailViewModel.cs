@@ -1065,7 +1065,7 @@ namespace ELBEREN.ViewModels
         /// </summary>
         public ResourceDetailViewModel(IApiHelper apiHelper)
         {
-            _apiHelper = apiHelper;
+            _client = apiHelper;
             // Shared.Instance.User must already be set when the view model is built, or these
             // reads throw.
             DisplayName = Shared.Instance.User.DisplayName;

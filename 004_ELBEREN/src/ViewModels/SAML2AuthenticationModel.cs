@@ -11,7 +11,7 @@ namespace ELBEREN.ViewModels
 	{
 		public SAML2AuthenticationModel(IApiHelper apiHelper)
 		{
-			this._apiHelper = apiHelper;
+			this._client = apiHelper;
 		}
 		public async Task GetUserDetails()
 		{
@@ -19,7 +19,7 @@ namespace ELBEREN.ViewModels
 			try
 			{
 				// ConfigureAwait(false) means the rest may run off the UI thread.
-				UserDetailsModel data = await _apiHelper.GetJsonAsync<UserDetailsModel>($"/api/ADAppUser/" + Shared.Instance.AppUserId).ConfigureAwait(false);
+				UserDetailsModel data = await _client.GetJsonAsync<UserDetailsModel>($"/api/ADAppUser/" + Shared.Instance.AppUserId).ConfigureAwait(false);
 
 				if (data != null)
 				{

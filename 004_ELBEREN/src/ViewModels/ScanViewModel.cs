@@ -14,6 +14,7 @@ using ELBEREN.Models.ResourceDetail;
 using ELBEREN.Models.Scan;
 using ELBEREN.Services;
 using ELBEREN.Utilities;
+using Version = System.Version;
 
 namespace ELBEREN.ViewModels
 {
@@ -79,7 +80,7 @@ namespace ELBEREN.ViewModels
 
         public ScanViewModel(IApiHelper apiHelper)
         {
-            ApiHelper = apiHelper;
+            _client = apiHelper;
         }
 
         #endregion
@@ -128,7 +129,7 @@ namespace ELBEREN.ViewModels
             {
                 // A failed request leaves propertyResult empty, so indexing [0] after the catch
                 // throws out of this method rather than being logged.
-                propertyResult = await ApiHelper.GetJsonAsync<List<PrimaryPropertyDetails>>(String.Format((string.Concat("/api/PropertyInfo/" + PropertyID)))).ConfigureAwait(false);
+                propertyResult = await _client.GetJsonAsync<List<PrimaryPropertyDetails>>(String.Format((string.Concat("/api/PropertyInfo/" + PropertyID)))).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -146,7 +147,7 @@ namespace ELBEREN.ViewModels
             try
             {
              
-              ResourceDetailResponse response = (await ApiHelper.PostJsonAsync<object, List<ResourceDetailResponse>>("/api/Resource", new
+              ResourceDetailResponse response = (await _client.PostJsonAsync<object, List<ResourceDetailResponse>>("/api/Resource", new
               {
               ResourceId = resourceID
               }).ConfigureAwait(false))
@@ -229,7 +230,7 @@ namespace ELBEREN.ViewModels
             {
                 try
                 {
-                    scanResponse = await ApiHelper.PostJsonAsync<object, ScanResponse>("/api/Booking/ScanResourceForCheckInCheckout", new
+                    scanResponse = await _client.PostJsonAsync<object, ScanResponse>("/api/Booking/ScanResourceForCheckInCheckout", new
                     {
                         ScanCode = barcodeValue,
                         AppUserId = Shared.Instance.User.AppUserId,
@@ -265,7 +266,7 @@ namespace ELBEREN.ViewModels
 
             try
             {
-                resourceTypeResponse = await ApiHelper.PostJsonAsync<object, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId", new
+                resourceTypeResponse = await _client.PostJsonAsync<object, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId", new
                 {
                     PropertyId = propertyID,
                     RoleId = Shared.Instance.User.RoleId,
@@ -295,7 +296,7 @@ namespace ELBEREN.ViewModels
             CheckInCheckOutResponse resourceResult = new CheckInCheckOutResponse();
             try
             {
-                resourceResult = await ApiHelper.PostJsonAsync<object, CheckInCheckOutResponse>("/api/Booking/CheckIn", new
+                resourceResult = await _client.PostJsonAsync<object, CheckInCheckOutResponse>("/api/Booking/CheckIn", new
                 {
                     BookingItemId = bookingItemId,
                     AppUserId = Shared.Instance.User.AppUserId,
@@ -321,7 +322,7 @@ namespace ELBEREN.ViewModels
             CheckInCheckOutResponse resourceResult = new CheckInCheckOutResponse();
             try
             {
-                resourceResult = await ApiHelper.PostJsonAsync<object, CheckInCheckOutResponse>("/api/Booking/CheckOut", new
+                resourceResult = await _client.PostJsonAsync<object, CheckInCheckOutResponse>("/api/Booking/CheckOut", new
                 {
                     BookingItemId = bookingItemId,
                     AppUserId = Shared.Instance.User.AppUserId,
@@ -360,7 +361,7 @@ namespace ELBEREN.ViewModels
                     // user's own time zone. Both paths call the same endpoint.
                     if (appversion >= fixVersion)
                     {
-                        bookingResponse = await ApiHelper.PostJsonAsync<object, BookingResponse>("/api/Booking/ExtendBooking", new
+                        bookingResponse = await _client.PostJsonAsync<object, BookingResponse>("/api/Booking/ExtendBooking", new
                         {
                             BookingId = bookingId,
                             ResourceId = resourceId,
@@ -373,7 +374,7 @@ namespace ELBEREN.ViewModels
                     }
                     else
                     {
-                        bookingResponse = await ApiHelper.PostJsonAsync<object, BookingResponse>("/api/Booking/ExtendBooking", new
+                        bookingResponse = await _client.PostJsonAsync<object, BookingResponse>("/api/Booking/ExtendBooking", new
                         {
                             BookingId = bookingId,
                             ResourceId = resourceId,
@@ -411,7 +412,7 @@ namespace ELBEREN.ViewModels
             DateTime endDateWithTime = DependencyService.Get<IDeviceInfoService>().ConvertUserSpecificDateToUTC(DateTime.SpecifyKind(date.Add(endTime), DateTimeKind.Unspecified), Shared.Instance.UserSpecificTimeZoneInfo);
             try
             {
-                BookingResponse bookingResponse = await ApiHelper.PostJsonAsync<object, BookingResponse>("/api/Booking/CreateBooking", new
+                BookingResponse bookingResponse = await _client.PostJsonAsync<object, BookingResponse>("/api/Booking/CreateBooking", new
                 {
                     ResourceId = resourceId,
                     Subject = "Smart Booking",
@@ -429,7 +430,7 @@ namespace ELBEREN.ViewModels
                 if (bookingResponse != null && !string.IsNullOrWhiteSpace(bookingResponse.ReferenceNumber) && bookingResponse.WasBookingProcessed)
                     return bookingResponse;
                 else if (bookingResponse == null)
-                    await ApiHelper.PostExceptionAsync<bool>("Scan Booking returned null response", "Scan Booking API Error", "").ConfigureAwait(false);
+                    await _client.PostExceptionAsync<bool>("Scan Booking returned null response", "Scan Booking API Error", "").ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -492,7 +493,7 @@ namespace ELBEREN.ViewModels
                         Shared.Instance.User.AppUserId
                     }
                 };
-                var scanResponse = await ApiHelper.PostJsonAsync<object, ValidateTimeFrameRestrictionModel>("/api/Resource/ValidateTimeFrameRestriction",
+                var scanResponse = await _client.PostJsonAsync<object, ValidateTimeFrameRestrictionModel>("/api/Resource/ValidateTimeFrameRestriction",
                      scanRequest).ConfigureAwait(false);
                 // The restriction counts as passed only when the server echoes at least one
                 // resource id back; a null ResourceIds list throws and yields false.
@@ -521,7 +522,7 @@ namespace ELBEREN.ViewModels
                 if (Shared.Instance.ResourceTypeId == Guid.Empty.ToString())
                     return true;
                 var apiUrl = String.Format((string.Concat("/api/ResourceType/" + Shared.Instance.ResourceTypeId)));
-                List<ResourceType> result = await ApiHelper.GetJsonAsync<List<ResourceType>>(apiUrl).ConfigureAwait(false);
+                List<ResourceType> result = await _client.GetJsonAsync<List<ResourceType>>(apiUrl).ConfigureAwait(false);
                 // Only the first returned resource type is read; an empty list throws, is logged,
                 // and the method answers false.
                 IsTimeframeRestrictionActive = result[0].IsTimeframeRestrictionActive;
@@ -572,7 +573,7 @@ namespace ELBEREN.ViewModels
                     SmtpAddress = exchangeConfigurationName
                 };
 
-                var freeBusyResponse = await ApiHelper.PostJsonAsync<object, List<FreeBusyInformationResponse>>("/api/FreeBusy", freeBusyCheckRequest).ConfigureAwait(false);
+                var freeBusyResponse = await _client.PostJsonAsync<object, List<FreeBusyInformationResponse>>("/api/FreeBusy", freeBusyCheckRequest).ConfigureAwait(false);
 
                 freeBusyInfo = freeBusyResponse;
 

@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using TimeZoneConverter;
 using Xamarin.Forms;
 using Layout = ELBEREN.Models.Layout;
+using Version = System.Version;
 
 namespace ELBEREN.ViewModels
 {
@@ -94,7 +95,7 @@ namespace ELBEREN.ViewModels
                         // read as time in the user's own zone, not as device-local or UTC, before
                         // it is moved to UTC.
                         var utcStartDateTime = DependencyService.Get<IDeviceInfoService>().ConvertUserSpecificDateToUTC(DateTime.SpecifyKind(selectedStartDateTime, DateTimeKind.Unspecified), Shared.Instance.UserSpecificTimeZoneInfo);
-                        (DateTime SelectedPropertyLocalDateTime, _, _, _) = DependencyService.Get<IDeviceInfoService>().GetLocalTime(utcStartDateTime, SelectedPropertyTimeZone);
+                        (DateTime SelectedPropertyLocalDateTime, _) = DependencyService.Get<IDeviceInfoService>().GetLocalTime(utcStartDateTime, SelectedPropertyTimeZone);
                         SelectedPropertyLocalTimeText = Shared.Instance.UserSpecificTimeZone != Shared.Instance.TimeZone ? Shared.Instance.Is24HourFormat ?
                                                         SelectedPropertyLocalDateTime.ToString("HH:mm") + GeneralConstants.LocalTimeAtProperty1 :
                                                         SelectedPropertyLocalDateTime.ToString("hh:mm tt") + GeneralConstants.LocalTimeAtProperty1 : "";
@@ -136,11 +137,11 @@ namespace ELBEREN.ViewModels
         {
             // Shared's user-specific time is refreshed from UTC on every construction, so defaults
             // follow the user's configured zone rather than the device clock.
-            Shared.Instance.UserSpecificDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).LocalDateTime;
+            Shared.Instance.UserSpecificDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
             // The property zone starts as the user's zone until a property is chosen, so the
             // conversion above has a valid id from the outset.
             SelectedPropertyTimeZone = Shared.Instance.UserSpecificTimeZone;
-            zi = apiHelper;
+            _client = apiHelper;
             localdatetime = Shared.Instance.UserSpecificDateTime;
             if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
             {
@@ -282,7 +283,7 @@ namespace ELBEREN.ViewModels
             IsBusy = true;
             try
             {
-                resourceTypeResult = await zi.PostJsonAsync<object, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId",
+                resourceTypeResult = await _client.PostJsonAsync<object, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId",
                     new
                     {
                         PropertyId = propertyID,
@@ -333,7 +334,7 @@ namespace ELBEREN.ViewModels
                             settingIdList.Add(item.SettingId);
                         }
                     }
-                    List<PropertySettings> propertySettingsResult = await zi.PostJsonAsync<object, List<PropertySettings>>("/api/PropertySetting",
+                    List<PropertySettings> propertySettingsResult = await _client.PostJsonAsync<object, List<PropertySettings>>("/api/PropertySetting",
                         new
                         {
                             PropertyId = propertyId,
@@ -365,7 +366,7 @@ namespace ELBEREN.ViewModels
             IsBusy = true;
             try
             {
-                propertyResult = await zi.PostJsonAsync<object, List<Property>>("/api/PropertyInfo/GetPropertyInfoListByRole"
+                propertyResult = await _client.PostJsonAsync<object, List<Property>>("/api/PropertyInfo/GetPropertyInfoListByRole"
                                        , new
                                        {
                                            RoleId = Shared.Instance.User.RoleId,
@@ -389,7 +390,7 @@ namespace ELBEREN.ViewModels
             IsBusy = true;
             try
             {
-                var areaResult = await zi.PostJsonAsync<object, List<Area>>("/api/Area",
+                var areaResult = await _client.PostJsonAsync<object, List<Area>>("/api/Area",
                                        new
                                        {
                                            PropertyId = SelectedPropertyId,
@@ -452,7 +453,7 @@ namespace ELBEREN.ViewModels
             IsBusy = true;
             try
             {
-                var neighborhoodResult = await zi.GetJsonAsync<List<Neighborhood>>("/api/Neighbourhood/GetNeighbourhoodInfoList").ConfigureAwait(false);
+                var neighborhoodResult = await _client.GetJsonAsync<List<Neighborhood>>("/api/Neighbourhood/GetNeighbourhoodInfoList").ConfigureAwait(false);
                 if (neighborhoodResult != null && neighborhoodResult.Any())
                 {
                     // Only active neighbourhoods are returned. A null or empty response yields an
@@ -478,7 +479,7 @@ namespace ELBEREN.ViewModels
             IsBusy = true;
             try
             {
-                layoutList = await zi.PostJsonAsync<object, List<Layout>>("/api/ResourceTypeAttribute/GetResourceTypeAttributeListByPropertyIdResourceTypeId",
+                layoutList = await _client.PostJsonAsync<object, List<Layout>>("/api/ResourceTypeAttribute/GetResourceTypeAttributeListByPropertyIdResourceTypeId",
                                        new
                                        {
                                            PropertyId = SelectedPropertyId,
@@ -504,7 +505,7 @@ namespace ELBEREN.ViewModels
             List<SearchUser> users = new List<SearchUser>();
             try
             {
-                users = await zi.PostJsonAsync<object, List<SearchUser>>("/api/AppUser/SearchAppUsers",
+                users = await _client.PostJsonAsync<object, List<SearchUser>>("/api/AppUser/SearchAppUsers",
                                        new
                                        {
                                            IsActive = false,                                           
@@ -531,7 +532,7 @@ namespace ELBEREN.ViewModels
             List<ColleagueSearch> users = new List<ColleagueSearch>();
             try
             {
-                users = await zi.PostJsonAsync<object, List<ColleagueSearch>>("/api/Booking/ColleagueBookingItemSearch",
+                users = await _client.PostJsonAsync<object, List<ColleagueSearch>>("/api/Booking/ColleagueBookingItemSearch",
                                        new
                                        {
                                            StartDate = DependencyService.Get<IDeviceInfoService>().ConvertUserSpecificDateToUTC(DateTime.SpecifyKind(StartDate.Add(StartTime), DateTimeKind.Unspecified), Shared.Instance.UserSpecificTimeZoneInfo),
@@ -568,7 +569,7 @@ namespace ELBEREN.ViewModels
             IsBusy = true;
             try
             {
-                List<Setting> breSettingResult = await zi.PostJsonAsync<object, List<Setting>>("/api/BreSettings",
+                List<Setting> breSettingResult = await _client.PostJsonAsync<object, List<Setting>>("/api/BreSettings",
                                        new
                                        {
                                            PropertyId = SelectedPropertyId,
@@ -662,7 +663,7 @@ namespace ELBEREN.ViewModels
             Shared.Instance.HolidayList = null;
             try
             {
-                List<Holiday> result = await zi.PostJsonAsync<object, List<Holiday>>("/api/WorkingNonWorking",
+                List<Holiday> result = await _client.PostJsonAsync<object, List<Holiday>>("/api/WorkingNonWorking",
                                     new
                                     {
                                         PropertyId = SelectedPropertyId,
@@ -693,7 +694,7 @@ namespace ELBEREN.ViewModels
                 // Only the first returned duration is used. When nothing is returned, or the
                 // request fails, min and max are reset to 0. False is returned only on an
                 // exception, and in that case BookingTypeName is left unchanged.
-                var result = await zi.PostJsonAsync<object, List<BookingTypeDuration>>("/api/BookingTypeDuartion/GetBookingTypeDuration", postObj).ConfigureAwait(false);
+                var result = await _client.PostJsonAsync<object, List<BookingTypeDuration>>("/api/BookingTypeDuartion/GetBookingTypeDuration", postObj).ConfigureAwait(false);
                 if (result != null && result.Count > 0)
                 {
                     Shared.Instance.BookingTypeName = result[0].BookingTypeName;

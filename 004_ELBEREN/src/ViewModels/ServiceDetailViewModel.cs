@@ -100,7 +100,7 @@ namespace ELBEREN.ViewModels
         /// </summary>
         public ServiceDetailViewModel(IApiHelper apiHelper)
         {
-            zi = apiHelper;
+            _client = apiHelper;
         }
     }
 }

@@ -134,7 +134,7 @@ namespace ELBEREN.ViewModels
 
         public ServicesViewModel(IApiHelper apiHelper)
         {
-            zi = apiHelper;
+            _client = apiHelper;
             ResourceTypeLabel = Shared.Instance.ResourceLabel;
         }
 
@@ -152,7 +152,7 @@ namespace ELBEREN.ViewModels
             this.IsBusy = true;
             try
             {
-                var retVal = await zi.PostJsonAsync<dynamic, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId",
+                var retVal = await _client.PostJsonAsync<dynamic, List<ResourceType>>("/api/ResourceType/GetResourceTypeListByPropertyIdRoleId",
                 new { propertyID, roleId = Shared.Instance.User.RoleId, languagePreference = Shared.Instance.User.LanguagePreference }).ConfigureAwait(false);
                 if (retVal != null)
                 {
@@ -205,7 +205,7 @@ namespace ELBEREN.ViewModels
             bool IsBlockResource = false;
             try
             {
-                var retVal = await zi.PostJsonAsync<List<BlockedResource>, List<BlockedResource>>("/api/BlockResource/SaveBlockResourceList",
+                var retVal = await _client.PostJsonAsync<List<BlockedResource>, List<BlockedResource>>("/api/BlockResource/SaveBlockResourceList",
                      new List<BlockedResource>()
                        {
                            new BlockedResource()
@@ -263,7 +263,7 @@ namespace ELBEREN.ViewModels
             {
                 // To chech if Resource has Auto Addons
                 var isResourceHasAutoAddons =
-                    await zi.GetJsonAsync<IsResourceAutoAddons>(string.Format("/api/Resource/CheckResourceHasAutomaticAddons/" + ResourceId)).ConfigureAwait(false);
+                    await _client.GetJsonAsync<IsResourceAutoAddons>(string.Format("/api/Resource/CheckResourceHasAutomaticAddons/" + ResourceId)).ConfigureAwait(false);
                 // A null response throws here and is caught below, leaving the cleared state in
                 // place.
                 if (isResourceHasAutoAddons.Result)
@@ -301,7 +301,7 @@ namespace ELBEREN.ViewModels
                 };
 
                 var automaticAddonsList =
-                    await zi.PostJsonAsync<dynamic, AutomaticAddonsList>("/api/Resource/AutomaticAddonsbyResource", autoAddonsRequest).ConfigureAwait(false);
+                    await _client.PostJsonAsync<dynamic, AutomaticAddonsList>("/api/Resource/AutomaticAddonsbyResource", autoAddonsRequest).ConfigureAwait(false);
 
                 if (automaticAddonsList != null)
                 {
@@ -377,7 +377,7 @@ namespace ELBEREN.ViewModels
                 Service retVal = new Service();
                 if (Shared.Instance.AvailableServices == null || Shared.Instance.AvailableServices.AddOnCategories == null || Shared.Instance.AvailableServices.AddOnCategories.Count() == 0)
                 {
-                    retVal = await zi.PostJsonAsync<dynamic, Service>("/api/Resource/AddonsForResource",
+                    retVal = await _client.PostJsonAsync<dynamic, Service>("/api/Resource/AddonsForResource",
                         new { ResourceId = Resource.ResourceId, callingModule = "48075600-d350-4587-8652-a4b13e30b4d8", languagePreference = Shared.Instance.User.LanguagePreference }).ConfigureAwait(false);
                 }
                 else
@@ -440,7 +440,7 @@ namespace ELBEREN.ViewModels
                 Service retVal = new Service();
                 if (Shared.Instance.AvailableServices == null || Shared.Instance.AvailableServices.AddOnCategories == null || Shared.Instance.AvailableServices.AddOnCategories.Count() == 0)
                 {
-                    retVal = await zi.PostJsonAsync<dynamic, Service>("/api/Resource/AddonsForResource",
+                    retVal = await _client.PostJsonAsync<dynamic, Service>("/api/Resource/AddonsForResource",
                         new { ResourceId = Resource.ResourceId, callingModule = "48075600-d350-4587-8652-a4b13e30b4d8", languagePreference = Shared.Instance.User.LanguagePreference }).ConfigureAwait(false);
                 }
                 else
@@ -518,7 +518,7 @@ namespace ELBEREN.ViewModels
                 {
                     try
                     {
-                        var retVal = await zi.PostJsonAsync<dynamic, InventoryResponse>("/api/ResourceAvailability/ResourceAvailabilityByDatetime",
+                        var retVal = await _client.PostJsonAsync<dynamic, InventoryResponse>("/api/ResourceAvailability/ResourceAvailabilityByDatetime",
                         addons.Select
                         (a =>
                             new

@@ -31,7 +31,7 @@ namespace ELBEREN.ViewModels
         }
         public SetLandingPageModel(IApiHelper apiHelper) : base()
         {
-            zi = apiHelper;
+            _client = apiHelper;
         }
     }
 }

@@ -525,7 +525,7 @@ namespace ELBEREN.ViewModels
 
         public StatusDetailsViewModel(IApiHelper apiHelper)
         {
-            _apiHelper = apiHelper;
+            _client = apiHelper;
 
             // The first "Load" message triggers the load and then unsubscribes, so later "Load"
             // messages do nothing. Statuses are loaded before the week because the day colours are
@@ -611,7 +611,7 @@ namespace ELBEREN.ViewModels
 
                 // ConfigureAwait(false) means the code after this await can run on a thread-pool
                 // thread rather than the UI thread.
-                WeeklyAvailabilityResponse weeklyAvailabilityObject = await _apiHelper.PostJsonAsync<object, WeeklyAvailabilityResponse>("/api/EmployeeBooking/UserAvailability", weeklyAvailability).ConfigureAwait(false);
+                WeeklyAvailabilityResponse weeklyAvailabilityObject = await _client.PostJsonAsync<object, WeeklyAvailabilityResponse>("/api/EmployeeBooking/UserAvailability", weeklyAvailability).ConfigureAwait(false);
                    
                 if (weeklyAvailabilityObject != null)
                 {
@@ -1009,7 +1009,7 @@ namespace ELBEREN.ViewModels
 
                 var url = string.Format("/api/LookUpItem/WeeklyAvailabilityStatus/{0}", languagePreference);
 
-                List<StatusModel> status = await _apiHelper.GetJsonAsync<List<StatusModel>>(url).ConfigureAwait(false);
+                List<StatusModel> status = await _client.GetJsonAsync<List<StatusModel>>(url).ConfigureAwait(false);
 
                 if (status != null && status.Any())
                 {
@@ -1173,7 +1173,7 @@ namespace ELBEREN.ViewModels
                             };
                         }
 
-                        SaveDailyAvailabilityStatusResponse daResponse = await _apiHelper.PostJsonAsync<object, SaveDailyAvailabilityStatusResponse>("/api/EmployeeBooking/SaveDailyAvailabilityStatus", request).ConfigureAwait(false);
+                        SaveDailyAvailabilityStatusResponse daResponse = await _client.PostJsonAsync<object, SaveDailyAvailabilityStatusResponse>("/api/EmployeeBooking/SaveDailyAvailabilityStatus", request).ConfigureAwait(false);
 
                         if (daResponse != null && daResponse.Result)
                         {

@@ -8,6 +8,7 @@ using ELBEREN.Utilities;
 using ELBEREN.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Version = System.Version;
 namespace ELBEREN.Views
 {
     public partial class AddAttendees : ContentPage

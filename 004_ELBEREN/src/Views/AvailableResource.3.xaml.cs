@@ -12,6 +12,7 @@ using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {

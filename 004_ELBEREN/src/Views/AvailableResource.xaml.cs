@@ -16,6 +16,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
 using ELBEREN.Utilities;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {
@@ -176,9 +177,9 @@ namespace ELBEREN.Views
                         Version ver2 = new Version(GeneralConstants.AppVersion_V9100);
 
                         if (ver1 >= ver2)
-                            datetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTimeZone?.DisplayName).localTime;
+                            datetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTimeZone?.DisplayName).Item1;
                         else
-                            datetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).localTime;
+                            datetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                     }
 
                     var startDateTime = Shared.Instance.SearchCriteria.BookingDate.Add(Shared.Instance.SearchCriteria.StartTime);

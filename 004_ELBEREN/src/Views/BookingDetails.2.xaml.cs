@@ -15,6 +15,7 @@ using TimeZoneConverter;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {

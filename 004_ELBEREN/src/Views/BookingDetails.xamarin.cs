@@ -9,6 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using static ELBEREN.Utilities.MessageConstants;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {
@@ -33,18 +34,18 @@ namespace ELBEREN.Views
                         if (Shared.Instance.IsTimeZoneCheck)
                         {
                             //Get current time as per propety time zone
-                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).LocalTime;
+                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                         }
                         else
                         {
                             //Get current time as per propety time zone
-                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, resourceDetails.TimeZoneGMT).LocalTime;
+                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, resourceDetails.TimeZoneGMT).Item1;
                         }
                     }
                     else
                     {
                         //Get current time as per propety time zone
-                        _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).LocalTime;
+                        _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                     }
                 }
 
@@ -138,18 +139,18 @@ namespace ELBEREN.Views
                         if (Shared.Instance.IsTimeZoneCheck)
                         {
                             //Get current time as per propety time zone
-                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).LocalTime;
+                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                         }
                         else
                         {
                             //Get current time as per propety time zone
-                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).LocalTime;
+                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
                         }
                     }
                     else
                     {
                         //Get current time as per propety time zone
-                        _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).LocalTime;
+                        _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                     }
                 }
 
@@ -226,18 +227,18 @@ namespace ELBEREN.Views
                             if (Shared.Instance.IsTimeZoneCheck)
                             {
                                 //Get current time as per propety time zone
-                                _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).LocalTime;
+                                _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                             }
                             else
                             {
                                 //Get current time as per propety time zone
-                                _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).LocalTime;
+                                _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
                             }
                         }
                         else
                         {
                             //Get current time as per propety time zone
-                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).LocalTime;
+                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                         }
                     }
 
@@ -476,13 +477,13 @@ namespace ELBEREN.Views
                     // show the same times.
                     if (_resourceDetailViewModel.ResourceItem.TimeZoneGMT == null)
                     {
-                        startDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(newStart, Shared.Instance.UserSpecificTimeZone).LocalTime;
-                        endDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(newEnd, Shared.Instance.UserSpecificTimeZone).LocalTime;
+                        startDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(newStart, Shared.Instance.UserSpecificTimeZone).Item1;
+                        endDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(newEnd, Shared.Instance.UserSpecificTimeZone).Item1;
                     }
                     else
                     {
-                        startDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(newStart, _resourceDetailViewModel.ResourceItem.TimeZoneGMT).LocalTime;
-                        endDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(newEnd, _resourceDetailViewModel.ResourceItem.TimeZoneGMT).LocalTime;
+                        startDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(newStart, _resourceDetailViewModel.ResourceItem.TimeZoneGMT).Item1;
+                        endDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(newEnd, _resourceDetailViewModel.ResourceItem.TimeZoneGMT).Item1;
                     }
 
                     // Uses a 12-hour clock with AM/PM unless the user prefers 24-hour time.

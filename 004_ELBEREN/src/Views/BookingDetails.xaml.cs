@@ -17,6 +17,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {
@@ -269,8 +270,8 @@ namespace ELBEREN.Views
                             timeText.IsVisible = false;
                             // Both zones are the same here, so the user's zone gives the property
                             // time directly.
-                            resourceStartTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(StartBookingUserSpecificDateTime, Shared.Instance.UserSpecificTimeZone).localTime;
-                            resourceEndTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(FinishBookingUserSpecificDateTime, Shared.Instance.UserSpecificTimeZone).localTime;
+                            resourceStartTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(StartBookingUserSpecificDateTime, Shared.Instance.UserSpecificTimeZone).Item1;
+                            resourceEndTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(FinishBookingUserSpecificDateTime, Shared.Instance.UserSpecificTimeZone).Item1;
 
                             startTimeProperty.Text = !Shared.Instance.Is24HourFormat ? resourceStartTime.ToString("hh:mm tt") ?? ""
                                            : resourceStartTime.ToString("HH:mm") ?? "";
@@ -296,16 +297,16 @@ namespace ELBEREN.Views
                                 frontFrame.IsVisible = true;
                                 backFrame.IsVisible = false;
                                 timeText.Text = GeneralConstants.MyTimeText;
-                                resourceStartTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(StartBookingUserSpecificDateTime, Shared.Instance.UserSpecificTimeZone).localTime;
-                                resourceEndTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(FinishBookingUserSpecificDateTime, Shared.Instance.UserSpecificTimeZone).localTime;
+                                resourceStartTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(StartBookingUserSpecificDateTime, Shared.Instance.UserSpecificTimeZone).Item1;
+                                resourceEndTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(FinishBookingUserSpecificDateTime, Shared.Instance.UserSpecificTimeZone).Item1;
                             }
                             else
                             {
                                 timeText.Text = GeneralConstants.SelectedPropertyTimeText;
                                 frontFrame.IsVisible = false;
                                 backFrame.IsVisible = true;
-                                resourceStartTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(StartBookingUserSpecificDateTime, _resourceDetailViewModel.ResourceItem.TimeZoneGMT).localTime;
-                                resourceEndTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(FinishBookingUserSpecificDateTime, _resourceDetailViewModel.ResourceItem.TimeZoneGMT).localTime;
+                                resourceStartTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(StartBookingUserSpecificDateTime, _resourceDetailViewModel.ResourceItem.TimeZoneGMT).Item1;
+                                resourceEndTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(FinishBookingUserSpecificDateTime, _resourceDetailViewModel.ResourceItem.TimeZoneGMT).Item1;
                             }
                             startTimeProperty.Text = !Shared.Instance.Is24HourFormat ? resourceStartTime.ToString("hh:mm tt") ?? ""
                                            : resourceStartTime.ToString("HH:mm") ?? "";
@@ -381,16 +382,16 @@ namespace ELBEREN.Views
                                 // This keeps it in line with the times shown on the page.
                                 if (Shared.Instance.IsTimeZoneCheck)
                                 {
-                                    validateDatetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).localTime;
+                                    validateDatetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                                 }
                                 else
                                 {
-                                    validateDatetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).localTime;
+                                    validateDatetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
                                 }
                             }
                             else
                             {
-                                validateDatetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).localTime;
+                                validateDatetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                             }
 
                         }

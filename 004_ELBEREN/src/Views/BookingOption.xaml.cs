@@ -10,6 +10,7 @@ using ELBEREN.Contracts;
 using ELBEREN.Models;
 using ELBEREN.Utilities;
 using ELBEREN.ViewModels;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {

@@ -16,6 +16,7 @@ using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
 using Application = Xamarin.Forms.Application;
 using ELBEREN.Contracts;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {

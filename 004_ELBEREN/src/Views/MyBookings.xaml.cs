@@ -11,6 +11,7 @@ using ELBEREN.Models;
 using System.Linq;
 using Microsoft.AppCenter.Crashes;
 using ELBEREN.Contracts;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {
@@ -33,7 +34,7 @@ namespace ELBEREN.Views
 
         async void BookingList_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            Models.Shared.Instance.UserSpecificDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Models.Shared.Instance.UserSpecificTimeZone).LocalDateCalendar;
+            Models.Shared.Instance.UserSpecificDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Models.Shared.Instance.UserSpecificTimeZone).Item1;
             DateTime now = Models.Shared.Instance.UserSpecificDateTime;
             // Taps less than one second apart are ignored. The timestamp is refreshed even on an
             // ignored tap, so a steady burst of taps keeps being dropped until there is a

@@ -7,6 +7,7 @@ using System;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {

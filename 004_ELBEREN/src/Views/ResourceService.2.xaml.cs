@@ -10,6 +10,7 @@ using Microsoft.AppCenter.Crashes;
 using System.Collections.Generic;
 
 using ELBEREN.Utilities;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {

@@ -10,6 +10,7 @@ using ELBEREN.Models.Booking;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
 using ELBEREN.Utilities;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {

@@ -13,6 +13,7 @@ using ELBEREN.Contracts;
 using ELBEREN.ViewModels;
 using Plugin.Connectivity;
 using TimeZoneConverter;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {

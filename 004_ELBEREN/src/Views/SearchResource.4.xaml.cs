@@ -11,6 +11,7 @@ using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using TimeZoneConverter;
 using NodaTime;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {

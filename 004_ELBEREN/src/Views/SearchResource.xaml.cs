@@ -14,6 +14,7 @@ using ELBEREN.ViewModels;
 using NodaTime;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Version = System.Version;
 
 namespace ELBEREN.Views
 {

@@ -236,11 +236,11 @@ namespace ELBEREN.Models.Booking
                         // UTC is used only when no web app version is known; otherwise it is local
                         // time.
                         var currentTime = DateTime.UtcNow;
-                        Version webVersionNo;
+                        System.Version webVersionNo;
                         if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
                         {
-                            webVersionNo = new Version(Shared.Instance.WebAppVersion);
-                            Version versionFixedUTC = new Version(Utilities.GeneralConstants.AppVersion_V9100);
+                            webVersionNo = new System.Version(Shared.Instance.WebAppVersion);
+                            System.Version versionFixedUTC = new System.Version(Utilities.GeneralConstants.AppVersion_V9100);
                             // From that version the property time zone is used; older servers use
                             // the user's own time zone.
                             if (webVersionNo >= versionFixedUTC)

@@ -1,10 +1,11 @@
 namespace ELBEREN.Models.Scan
 {
     /// <summary>
-    /// This starts at 1, so zero, the default value, matches no member.
+    /// Blank is zero, the default value: a reply that names no outcome.
     /// </summary>
     public enum ScanBarCodeBookingResponseTypeEnum
     {
+        Blank = 0,
         ResourceNotFound = 1,
         BookingFound = 2,
         BookingFoundForOtherUser = 3,

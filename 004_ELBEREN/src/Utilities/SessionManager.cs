@@ -1,0 +1,48 @@
+using System;
+using Xamarin.Forms;
+
+namespace ELBEREN.Utilities
+{
+    /// <summary>
+    /// The signed-in user's session. It starts at login and every touch extends it; once it has
+    /// gone unused for Timeout the user is told (SESSIONTITLE, SESSIONMESSAGE) and logged out.
+    /// </summary>
+    public class SessionManager
+    {
+        public static SessionManager Instance { get; } = new SessionManager();
+
+        public TimeSpan Timeout { get; set; } = TimeSpan.FromMinutes(20);
+
+        private int session;
+        private bool isActive;
+        private DateTime lastActivity;
+
+        public void StartSession()
+        {
+            int current = ++session;
+            isActive = true;
+            ExtendSession();
+            Device.StartTimer(TimeSpan.FromSeconds(1), () =>
+            {
+                if (!isActive || current != session)
+                    return false;
+                if (DateTime.UtcNow - lastActivity < Timeout)
+                    return true;
+                EndSession();
+                Application.Current.MainPage.DisplayAlert(GeneralConstants.SESSIONTITLE, GeneralConstants.SESSIONMESSAGE, MessageConstants.Alert_Ok);
+                PageHelper.LogOut();
+                return false;
+            });
+        }
+
+        public void ExtendSession()
+        {
+            lastActivity = DateTime.UtcNow;
+        }
+
+        public void EndSession()
+        {
+            isActive = false;
+        }
+    }
+}
