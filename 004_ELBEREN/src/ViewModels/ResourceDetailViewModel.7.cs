@@ -1,10 +1,8 @@
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
-using ELBEREN.Framework.UnityHelpers;
 using ELBEREN.Models;
 using ELBEREN.Utilities;
-using ELBEREN.ViewModels.ViewModelHelpers;
 using ELBEREN.Views;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
