@@ -302,7 +302,7 @@ namespace ELBEREN.Views
                 _scanViewModel.Resource = _resourceDetailViewModel.ResourceItem;
                 CheckInCheckOutResponse error_CHECKEDIN = await _scanViewModel.CheckIn(_resourceDetailViewModel.ResourceItem.BookingItemId);
 
-                if (error_CHECKEDIN.ErrorCode == ErrorCodes.RecordCreated)
+                if (error_CHECKEDIN.ErrorCode == CheckInCheckOutResponseTypeEnum.NoError)
                 {
                     if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
                     {
@@ -349,7 +349,7 @@ namespace ELBEREN.Views
                 // the success message differ.
                 CheckInCheckOutResponse error_CHECKEDIN = await _scanViewModel.CheckOut(_resourceDetailViewModel.ResourceItem.BookingItemId);
 
-                if (error_CHECKEDIN.ErrorCode == ErrorCodes.RecordCreated)
+                if (error_CHECKEDIN.ErrorCode == CheckInCheckOutResponseTypeEnum.NoError)
                 {
                     if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
                     {

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ELBEREN.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BookingDetails : ContentPage
     {
         private async void BlinkingTime()

@@ -41,7 +41,7 @@ namespace ELBEREN.Views
                     {
                         new Setter { Property = Label.TextColorProperty, Value = Color.Black },
                         new Setter { Property = Label.FontSizeProperty, Value = Device.GetNamedSize(NamedSize.Small, typeof(Label)) },
-                        new Setter { Property = HorizontalOptionsProperty, Value = LayoutOptions.Start }
+                        new Setter { Property = Label.HorizontalOptionsProperty, Value = LayoutOptions.Start }
                     }
         };
         Style labelStyleAdmin = new Style(typeof(Label))
@@ -50,7 +50,7 @@ namespace ELBEREN.Views
                     {
                         new Setter { Property = Label.TextColorProperty, Value = Color.Blue },
                         new Setter { Property = Label.FontSizeProperty, Value = Device.GetNamedSize(NamedSize.Medium, typeof(Label)) },
-                        new Setter { Property = HorizontalOptionsProperty, Value = LayoutOptions.Start }
+                        new Setter { Property = Label.HorizontalOptionsProperty, Value = LayoutOptions.Start }
                     }
         };
         Style labelStyleRightAlign = new Style(typeof(Label))
@@ -59,7 +59,7 @@ namespace ELBEREN.Views
                     {
                         new Setter { Property = Label.TextColorProperty, Value = Color.Black },
                         new Setter { Property = Label.FontSizeProperty, Value = Device.GetNamedSize(NamedSize.Small, typeof(Label)) },
-                        new Setter { Property = HorizontalOptionsProperty, Value = LayoutOptions.End },
+                        new Setter { Property = Label.HorizontalOptionsProperty, Value = LayoutOptions.End },
                         new Setter { Property = MinimumWidthRequestProperty, Value = 80 }
                     }
         };

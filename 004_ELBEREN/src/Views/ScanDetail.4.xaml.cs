@@ -12,7 +12,6 @@ using Microsoft.AppCenter.Analytics;
 
 namespace ELBEREN.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ScanDetail : ContentPage
     {
         /// <summary>

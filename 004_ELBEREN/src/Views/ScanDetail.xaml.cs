@@ -197,7 +197,7 @@ namespace ELBEREN.Views
                             propertyendTime.IsVisible = true;
                         }
                     }
-                    Blink();
+                    start_alarm();
                 }
                 this.BindingContext = scanViewModel;
             }
