@@ -42,7 +42,6 @@ namespace ELBEREN.Views
             var updateBarcodeTap = new TapGestureRecognizer();
             updateBarcodeTap.Tapped += (s, e) => UpdateBarcode_Clicked();
             imgEditScanCode.GestureRecognizers.Add(updateBarcodeTap);
-            Task.Run(() => CheckServerStatus());
         }
 
         /// <summary>
@@ -57,6 +56,8 @@ namespace ELBEREN.Views
             // The capacity row is shown only when participants are allowed.
             capacityLayout.IsVisible = Shared.Instance.IsAllowParticipants;
             InitizalizeScanner();
+            // Started once the view model is set: CheckServerStatus reads it.
+            Task.Run(() => CheckServerStatus());
         }
 
         private async void UpdateBarcode_Clicked()
