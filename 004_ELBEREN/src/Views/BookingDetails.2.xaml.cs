@@ -321,7 +321,7 @@ namespace ELBEREN.Views
                 }
                 else
                 {
-                    // Any code other than RecordCreated is passed to the shared error-code
+                    // Any code other than NoError is passed to the shared error-code
                     // handler, and the user stays on this page.
                     CheckInCheckOutResponseErrorCodes(error_CHECKEDIN);
                 }
