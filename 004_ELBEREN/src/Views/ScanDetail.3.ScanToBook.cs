@@ -7,7 +7,6 @@ namespace ELBEREN.Views
 {
 	public partial class ScanDetail : ContentPage
 	{
-
 		/// <summary>
 		/// Builds the scan detail page in code and registers ScanToBook as the IScanToBook service
 		/// that the button handlers fetch.
