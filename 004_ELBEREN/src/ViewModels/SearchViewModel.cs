@@ -78,7 +78,7 @@ namespace ELBEREN.ViewModels
                         // constructor this setter runs before StartDate is assigned, so that first
                         // text is built on the default date; setting StartDate later does not
                         // refresh it, and only a new StartTime does.
-                        var selectedPropertyTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(SelectedPropertyTimeZone, regionCode: "001"));
+                        var selectedPropertyTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(SelectedPropertyTimeZone, "001"));
                         Shared.Instance.SelectedPropertyTimeZone = selectedPropertyTimeZone;
                         var selectedDatetime = DependencyService.Get<IDeviceInfoService>().ConvertSourcetoDesitationTime(selectedStartDateTime, selectedPropertyTimeZone?.DisplayName, Shared.Instance.UserSpecificTimeZoneInfo?.DisplayName);
                         var localTime = selectedDatetime.LocalDateTime;

@@ -155,8 +155,8 @@ namespace ELBEREN.Views
                     Shared.Instance.SearchCriteria.NeighbourhoodId = NeighbourhoodList.SelectedIndex > 0 ? neighborHood.NeighbourhoodId.ToString() : null;
                     // Any layout selection is sent, even for desks, where choosing one was
                     // optional.
-                    Shared.Instance.SearchCriteria.LayoutId = layoutList.SelectedIndex != -1 ? (layoutList.SelectedItem as Layout).ResourceTypeAttributeId : null;
-                    Shared.Instance.SearchCriteria.BookingLayoutId = layoutList.SelectedIndex != -1 ? (layoutList.SelectedItem as Layout).AttributeExtraValue : null;
+                    Shared.Instance.SearchCriteria.LayoutId = layoutList.SelectedIndex != -1 ? (layoutList.SelectedItem as Models.Layout).ResourceTypeAttributeId : null;
+                    Shared.Instance.SearchCriteria.BookingLayoutId = layoutList.SelectedIndex != -1 ? (layoutList.SelectedItem as Models.Layout).AttributeExtraValue : null;
                     Shared.Instance.SearchCriteria.BookingDate = startDate.Date;
                     Shared.Instance.SearchCriteria.StartTime = startTime.Time;
                     Shared.Instance.SearchCriteria.EndTime = endTime.Time;
@@ -469,6 +469,38 @@ namespace ELBEREN.Views
             frame.IsEnabled = false;
             frame.BackgroundColor = Xamarin.Forms.Color.LightGray;
             picker.IsEnabled = false;
+        }
+
+        // While a field of the form has the focus, its frame takes the primary colour as border.
+        void regionListFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, true);
+        void regionListUnFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, false);
+        void propertyListFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, true);
+        void propertyListUnFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, false);
+        void resourceTypeListFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, true);
+        void resourceTypeListUnFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, false);
+        void areaListFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, true);
+        void areaListUnFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, false);
+        void NeighbourhoodListFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, true);
+        void NeighbourhoodListUnFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, false);
+        void layoutListFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, true);
+        void layoutListUnFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, false);
+        void startDateFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, true);
+        void startDateUnFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, false);
+        void startTimeFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, true);
+        void startTimeUnFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, false);
+        void endTimeFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, true);
+        void endTimeUnFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, false);
+        void AttendiesFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, true);
+        void AttendiesUnFocused(object sender, FocusEventArgs e) => MarkFieldFrame(sender, false);
+
+        void MarkFieldFrame(object sender, bool focused)
+        {
+            var parent = (sender as Element)?.Parent;
+            while (parent != null && !(parent is Frame))
+            {
+                parent = parent.Parent;
+            }
+            (parent as Frame)?.SetDynamicResource(Frame.BorderColorProperty, focused ? "Main_Primary" : "Border_Active");
         }
 
         void SetupTimeOptions()

@@ -168,7 +168,7 @@ namespace ELBEREN.Views
                 await ViewModel.GetPropertyBasedSettings((propertyList.SelectedItem as Property).PropertyId);
 
                 // Call get booking type duration
-                ViewModel.GetBookingTypeDuration(propertyList.SelectedIndex.ToString());
+                ViewModel.GetBookingTypeDuration((propertyList.SelectedItem as Property).PropertyId);
 
             }
             catch (Exception exc)
