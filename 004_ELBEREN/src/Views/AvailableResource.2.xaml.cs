@@ -234,7 +234,7 @@ namespace ELBEREN.Views
                             },
                             new Setter
                             {
-                                Property = Layout.PaddingProperty,
+                                Property = Xamarin.Forms.Layout.PaddingProperty,
                                 Value = new Thickness(5, 0, 5, 0)
                             },
                             new Setter

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ELBEREN.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AvailableResource : ContentPage
     {
         /// <summary>

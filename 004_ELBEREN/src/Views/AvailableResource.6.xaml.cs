@@ -8,27 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ELBEREN.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AvailableResource : ContentPage
     {
-        async void StackLayout_BindingContextChanged(object sender, EventArgs e)
-        {
-            StackLayout _stackLayout = (sender as StackLayout);
-            bool viewVisible = false;
-            // The feature row's binding context is expected to be a List<bool> with one flag per
-            // feature. Any other type makes the cast yield null and the loop throws; an empty list
-            // leaves the row hidden.
-            foreach (var item in _stackLayout.BindingContext as List<bool>)
-            {
-                viewVisible = viewVisible || item;
-            }
-            // The row is shown when at least one flag is true, so a resource with no applicable
-            // feature takes no space.
-            _stackLayout.IsVisible = viewVisible;
-            // The handler has no real asynchronous work; it completes synchronously.
-            await Task.CompletedTask;
-        }
-
         ViewCell CreateAvailableResourceCell()
         {
             var deskFavicon = new SvgCachedImage

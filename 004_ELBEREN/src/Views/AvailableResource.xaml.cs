@@ -37,6 +37,8 @@ namespace ELBEREN.Views
         public AvailableResource()
         {
             InitializeComponent();
+            AvailableRoomView.ItemTemplate = new DataTemplate(CreateResourceCell);
+            AvailableDeskView.ItemTemplate = new DataTemplate(CreateAvailableResourceCell);
             NavigationPage.SetBackButtonTitle(this, GeneralConstants.BACK);
             ViewModel = ServiceLocator.Current.GetInstance<AvailableViewModel>();
             // The page works on the shared search criteria, so any time shift made here changes
