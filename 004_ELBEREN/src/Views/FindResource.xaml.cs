@@ -17,7 +17,7 @@ namespace ELBEREN.Views
     public partial class FindResource : ContentPage
     {
         public AdminResourceViewModel ViewModel;
-        private List<SearchResource> searchedResourceList;
+        private List<Models.Admin.SearchResource> searchedResourceList;
 
         private bool isItemSeletedFromList = false;
 
@@ -99,10 +99,10 @@ namespace ELBEREN.Views
         {
             try
             {
-                SearchResource selectedItem = (SearchResource)e.SelectedItem;
+                Models.Admin.SearchResource selectedItem = (Models.Admin.SearchResource)e.SelectedItem;
                 // Matches on ResourceId against the full search result. A null selection makes
                 // this throw, which ends in the catch below.
-                SearchResource searchedResource = searchedResourceList.Where(
+                Models.Admin.SearchResource searchedResource = searchedResourceList.Where(
                                         w => w.ResourceId == selectedItem.ResourceId)
                                         .FirstOrDefault();
 
