@@ -447,7 +447,7 @@ namespace ELBEREN.Views
             NavigationPage.SetHasBackButton(this, true);
             // Only a chosen colleague, shown by the "Remove" label, is cleared on close. A plain
             // cancel keeps the current state.
-            if (lblCancelColleagueSearch.Text == "Remove")
+            if (lblCancelColleagueSearch.Text == GeneralConstants.RemoveText)
             {
                 txtSearchColleague.Text = "";
                 searchColleague.Text = "";
