@@ -95,8 +95,8 @@ namespace ELBEREN.ViewModels
         public ResourceAddon Addon { get; set; }
 
         /// <summary>
-        /// The injected helper is stored in zi, the field all API calls in these view models go
-        /// through.
+        /// The injected helper is stored in _client, the field all API calls in these view models
+        /// go through.
         /// </summary>
         public ServiceDetailViewModel(IApiHelper apiHelper)
         {

@@ -9,6 +9,20 @@ namespace ELBEREN.Views
 {
     public partial class ResourceService : ContentPage
     {
+        private ResourceService resourceServices;
+        private StackLayout flipStack;
+        private StackLayout marqueeResourceName;
+        private SvgCachedImage location;
+        private StackLayout capacityLayout;
+        private SvgCachedImage capacity;
+        private Label StartTimeUpdated;
+        private Label StartEndTimeHifen;
+        private Label EndTimeUpdated;
+        private ListView AddonList;
+        private StackLayout buttonLayout;
+        private Button btnAttendees;
+        private Button btnContinue;
+
         /// <summary>
         /// Builds the page in code; named fields are assigned here before registration in the page
         /// name scope.
@@ -49,7 +63,7 @@ namespace ELBEREN.Views
             Resources = resources;
 
             resourceServices = this;
-            SetBinding(Page.TitleProperty, "ResourceServiceTitleText");
+            this.SetBinding(Page.TitleProperty, "ResourceServiceTitleText");
             BackgroundColor = (Color)FindResource("LightBackgroundColor");
 
             Color subHeaderTextColour = (Color)FindResource("SubHeaderButtonTextColour");
@@ -273,23 +287,9 @@ namespace ELBEREN.Views
             AddonList.ItemSelected += AddonList_ItemSelected;
             AddonList.SetBinding(ListView.ItemsSourceProperty, "Addons");
 
-            var groupHeaderTemplate = new DataTemplate();
-            var groupHeaderLoader = new hr
-            {
-                parentValues = new object[] { groupHeaderTemplate, AddonList, contentGrid, pageLayout, this },
-                root = this
-            };
-            ((IDataTemplate)groupHeaderTemplate).LoadTemplate = groupHeaderLoader.LoadDataTemplate;
-            AddonList.GroupHeaderTemplate = groupHeaderTemplate;
-
-            var itemTemplate = new DataTemplate();
-            var itemLoader = new hs
-            {
-                parentValues = new object[] { itemTemplate, AddonList, contentGrid, pageLayout, this },
-                root = this
-            };
-            ((IDataTemplate)itemTemplate).LoadTemplate = itemLoader.LoadDataTemplate;
-            AddonList.ItemTemplate = itemTemplate;
+            // Group headers show the sub-category and category; each row is an add-on cell.
+            AddonList.GroupHeaderTemplate = CreateAddonItemTemplate();
+            AddonList.ItemTemplate = new DataTemplate(CreateAddOnCell);
 
             contentGrid.Children.Add(AddonList);
 
@@ -300,7 +300,7 @@ namespace ELBEREN.Views
             };
             Grid.SetRow(messageLabel, 0);
             Grid.SetColumn(messageLabel, 0);
-            messageLabel.SetBinding(VisualElement.StyleProperty, "CategoryLabel");
+            messageLabel.Style = categoryLabelStyle;
             messageLabel.SetBinding(Label.TextProperty, "CustomeMessage");
             contentGrid.Children.Add(messageLabel);
 
@@ -308,6 +308,8 @@ namespace ELBEREN.Views
             {
                 BackgroundColor = (Color)FindResource("LightBackgroundColor")
             };
+            activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "IsBusy");
+            activityIndicator.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
             Grid.SetRow(activityIndicator, 0);
             Grid.SetColumn(activityIndicator, 0);
             contentGrid.Children.Add(activityIndicator);

@@ -9,14 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ELBEREN.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResourceService : ContentPage
     {
-        public ResourceService()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateAddonItemTemplate()
         {
             // The factory runs once per created cell, so every row gets its own labels and

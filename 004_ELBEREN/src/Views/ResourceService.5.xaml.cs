@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ELBEREN.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResourceService : ContentPage
     {
-        public ResourceService()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the template for one add-on row. Every binding path is resolved against the row's
         /// item, so that item must expose IsSelected, AddOnName, Quantity, TotalPrice, ShowPrice,
