@@ -29,6 +29,8 @@ namespace ELBEREN.ViewModels
         private Color lastNameBorderColor = Color.Default;
         private Color emailBorderColor = Color.Default;
         private Color companyBorderColor = Color.Default;
+        private string internalColleagueEmail;
+        private string externalColleagueEmail;
         public string CancelText => GeneralConstants.CANCEL;
         public string SearchIntColleagueText => GeneralConstants.SearchIntColleagueText;
         public string SearchExtColleagueText => GeneralConstants.SearchExtColleagueText;
@@ -142,6 +144,33 @@ namespace ELBEREN.ViewModels
             {
                 isExternalColleagueVisible = value;
                 OnPropertyChanged("IsExternalColleagueVisible");
+            }
+        }
+        /// <summary>
+        /// Search text shared by the form's entry and the open search panel's entry.
+        /// </summary>
+        public string InternalColleagueEmail
+        {
+            get
+            {
+                return internalColleagueEmail;
+            }
+            set
+            {
+                internalColleagueEmail = value;
+                OnPropertyChanged("InternalColleagueEmail");
+            }
+        }
+        public string ExternalColleagueEmail
+        {
+            get
+            {
+                return externalColleagueEmail;
+            }
+            set
+            {
+                externalColleagueEmail = value;
+                OnPropertyChanged("ExternalColleagueEmail");
             }
         }
         public string FirstName { get; set; }

@@ -51,6 +51,14 @@ namespace ELBEREN.Views
             MandatoryEmailmessagestack.IsVisible = false;
         }
 
+        /// <summary>
+        /// The close and cancel labels of both search panels.
+        /// </summary>
+        private void Close_Tapped(object sender, EventArgs e)
+        {
+            OnCancelColleagueSearch();
+        }
+
         private void EnableFrame(Frame frame, Picker picker)
         {
             frame.IsEnabled = true;

@@ -87,7 +87,7 @@ namespace ELBEREN.Views
             BindingContext = ViewModel;
         }
 
-        private void IntSearch_Tapped(object sender, EventArgs e)
+        private void Search_Tapped(object sender, EventArgs e)
         {
             IntColleaguePanelDialog.IsVisible = true;
             ExtColleaguePanelDialog.IsVisible = false;
@@ -101,7 +101,7 @@ namespace ELBEREN.Views
             }
         }
 
-        private void ExtSearch_Tapped(object sender, EventArgs e)
+        private void SearchExt_Tapped(object sender, EventArgs e)
         {
             IntColleaguePanelDialog.IsVisible = false;
             ExtColleaguePanelDialog.IsVisible = true;
@@ -174,7 +174,7 @@ namespace ELBEREN.Views
         /// </summary>
         private async void searchExtColleague_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Dynamic search is off here; ExtSearch_Tapped already shows the manual add layout
+            // Dynamic search is off here; SearchExt_Tapped already shows the manual add layout
             // instead of the result list.
             if (Shared.Instance.IsDisableDynamicSearchExternalVisitors)
             {
