@@ -291,7 +291,7 @@ namespace ELBEREN.ViewModels
         {
             try
             {
-                var request = new GetFavouriteResourcesRequest() { FavouriteType = (int)FavouriteType.Resource, ForeignSystemContactId = Shared.Instance.User.AppUserId, SelectedProperty = Shared.Instance.User.PrimaryPropertyId };
+                var request = new GetFavouriteResourcesRequest() { FavouriteType = (int)UserFavouritesType.Resources, ForeignSystemContactId = Shared.Instance.User.AppUserId, SelectedProperty = Shared.Instance.User.PrimaryPropertyId };
 
 
                 var result = await this._client.PostJsonAsync<object, List<GetFavouriteResourcesResponse>>("/api/UserFavourites", request).ConfigureAwait(false);

@@ -177,7 +177,7 @@ namespace ELBEREN.Views
                     var file = await CrossMedia.Current.TakePhotoAsync(new Plugin.Media.Abstractions.StoreCameraMediaOptions
                     {
                         PhotoSize = Plugin.Media.Abstractions.PhotoSize.Medium,
-                        CustomPhotoSize = (float)50,
+                        CustomPhotoSize = 50,
                         Directory = "Photos",
                         Name = "user.jpg"
                     });
