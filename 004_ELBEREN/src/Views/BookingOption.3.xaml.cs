@@ -31,8 +31,8 @@ namespace ELBEREN.Views
                     Grid.SetColumn(frmFloorPlanColleague, 0);
                     Grid.SetColumnSpan(frmFloorPlanColleague, 2);
                     frmFloorPlan.IsVisible = false;
-                    // CheckScanButtonFlag is not awaited, so the scan icon may change after this
-                    // method returns, and an exception it throws is not caught by this try.
+                    // CheckScanButtonFlag gives My Bookings the scan tile's place when code
+                    // scanning is off.
                     CheckScanButtonFlag();
                 }
                 else if (shared.IsFloorPlanEnabled && !shared.IsEnableColleagueSearchOnFloorPlan && shared.IsBookADeskEnabled && shared.IsBookARoomEnabled)
@@ -184,8 +184,7 @@ namespace ELBEREN.Views
                 else
                 {
                     // Default two-by-three grid: floor plan tiles on row 0, booking tiles on row
-                    // 1, My Bookings and scan on row 2. The scan icon is not refreshed on this
-                    // path.
+                    // 1, My Bookings and scan on row 2.
                     Grid.SetRow(frmFloorPlan, 0);
                     Grid.SetColumn(frmFloorPlan, 0);
                     Grid.SetRow(frmFloorPlanColleague, 0);
@@ -205,23 +204,6 @@ namespace ELBEREN.Views
                 // Layout errors are reported to App Center and swallowed, so the page keeps
                 // whatever layout was applied before the failure.
                 Crashes.TrackError(ex);
-            }
-        }
-
-        /// <summary>
-        /// Shows the active scan icon only when the user has an in-person booking today. A null
-        /// result means no booking and gives the disabled icon.
-        /// </summary>
-        async Task CheckScanButtonFlag()
-        {
-            var BookedDetails = await BookingServices.GetInPersonBookingForToday(false);
-            if (BookedDetails != null)
-            {
-                imgScan.Source = "Scan.svg";
-            }
-            else
-            {
-                imgScan.Source = "NOScan.svg";
             }
         }
     }

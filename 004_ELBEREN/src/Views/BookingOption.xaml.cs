@@ -198,6 +198,8 @@ namespace ELBEREN.Views
 
         private async Task CheckButtonFlags()
         {
+            // The tiles are placed by the mobile settings; layout changes belong on the main thread.
+            await Device.InvokeOnMainThreadAsync(ArrangeButtons);
         }
 
         private void CheckScanButtonFlag()
@@ -377,7 +379,7 @@ namespace ELBEREN.Views
                     {
                         if (selectedFrame == "frmFloorPlanColleague" || selectedFrame == "frmFloorPlanColleague1")
                         {
-                            await Navigation.PushAsync(new FloorPlan(true));
+                            await Navigation.PushAsync(new FloorPlan(true, false));
                         }
                         else
                         {
@@ -441,7 +443,7 @@ namespace ELBEREN.Views
                         {
                             if (selectedFrame == "frmFloorPlanColleague" || selectedFrame == "frmFloorPlanColleague1")
                             {
-                                await Navigation.PushAsync(new FloorPlan(true));
+                                await Navigation.PushAsync(new FloorPlan(true, false));
                             }
                             else
                             {
