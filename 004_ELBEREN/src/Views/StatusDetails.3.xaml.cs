@@ -4,11 +4,6 @@ namespace ELBEREN.Views
 {
 	public partial class StatusDetails : ContentPage
 	{
-		public StatusDetails()
-		{
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Builds one cell of the day row: a colour-coded frame holding the status initial, with
 		/// the date label beneath.

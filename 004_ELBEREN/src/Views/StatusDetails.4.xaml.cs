@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ELBEREN.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StatusDetails : ContentPage
     {
         /// <summary>
@@ -111,7 +110,7 @@ namespace ELBEREN.Views
             weeklyData.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("TeamMemberWeeklyData"));
             // Each weekly figure is built by its own template factory, once per item in the bound
             // collection.
-            BindableLayout.SetItemTemplate(weeklyData, new DataTemplate(LoadWeeklyDataTemplate));
+            BindableLayout.SetItemTemplate(weeklyData, new DataTemplate(new CalendarTemplates.CalendarDayTemplate().LoadDataTemplate));
             grid.Children.Add(weeklyData);
 
             var separator = new BoxView

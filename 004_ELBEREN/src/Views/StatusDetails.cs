@@ -19,7 +19,7 @@ namespace ELBEREN.Views {
 					// registered below is resolved per day cell and never clashes between cells.
 					INameScope @__namescope = new NameScope();
 					NameScope.SetNameScope(@dayGrid, @__namescope);
-					@dayGrid.SetValue(Layout.PaddingProperty, (object)new Thickness(0d, 0d, 0d, 7d));
+					@dayGrid.SetValue(Xamarin.Forms.Layout.PaddingProperty, (object)new Thickness(0d, 0d, 0d, 7d));
 					// <Frame x:Name="CalendarFrame"
 					global::Xamarin.Forms.Frame @CalendarFrame = new global::Xamarin.Forms.Frame();
 					@__namescope.RegisterName("CalendarFrame", @CalendarFrame);
@@ -35,7 +35,7 @@ namespace ELBEREN.Views {
 					@CalendarFrame.SetValue(Frame.HasShadowProperty, (object)false);
 					@CalendarFrame.SetValue(Frame.HeightRequestProperty, (object)35d);
 					@CalendarFrame.SetValue(Frame.WidthRequestProperty, (object)35d);
-					@CalendarFrame.SetValue(Layout.PaddingProperty, (object)new Thickness(0.0));
+					@CalendarFrame.SetValue(Xamarin.Forms.Layout.PaddingProperty, (object)new Thickness(0.0));
 					// The corner radius differs by platform; on iOS, 18 is just over half of the
 					// 35 width, which keeps the badge round.
 					@CalendarFrame.SetValue(Frame.CornerRadiusProperty, (float)new OnPlatform<float>() {
@@ -57,7 +57,7 @@ namespace ELBEREN.Views {
 					global::Xamarin.Forms.StackLayout @crossLayout = new global::Xamarin.Forms.StackLayout();
 					// The 15 bottom padding pushes the cross below the badge's centre within the
 					// same grid cell.
-					@crossLayout.SetValue(Layout.PaddingProperty, (object)new Thickness(0d, 0d, 0d, 15d));
+					@crossLayout.SetValue(Xamarin.Forms.Layout.PaddingProperty, (object)new Thickness(0d, 0d, 0d, 15d));
 					// This binding keeps the default mode, unlike the other two, and IsVisible
 					// hides the whole cross layout on non-weekend days.
 					global::Xamarin.Forms.BindingBase @__Binding_IsWeekendCrossVisible = new global::Xamarin.Forms.Binding("IsWeekendCrossVisible");

@@ -18,6 +18,9 @@ namespace ELBEREN.Views
         public StatusDetails()
         {
             InitializeComponent();
+            // The user's day cells (tap sets that day's status) and the team rows are built in code.
+            BindableLayout.SetItemTemplate(weeklist, CreateDayStatusTemplate());
+            BindableLayout.SetItemTemplate(teamlist, new DataTemplate(LoadTeamMemberTemplate));
             // Throws if the ClientBackGroundColor property was never stored, so the brand colour
             // must be set before this page is built.
             subgrid.BackgroundColor = Color.FromHex(Application.Current.Properties["ClientBackGroundColor"].ToString());
