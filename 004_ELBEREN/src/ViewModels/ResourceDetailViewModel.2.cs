@@ -16,11 +16,6 @@ namespace ELBEREN.ViewModels
 {
     public partial class ResourceDetailViewModel : BaseViewModel, INotifyPropertyChanged
     {
-        #region "Properties"
-        public Models.Booking.Booking Booking { get; set; }
-        public Models.Resource Resource { get; set; }
-        #endregion
-
         /// <summary>
         /// Loads the resource types allowed for the property and the user's role.
         /// </summary>

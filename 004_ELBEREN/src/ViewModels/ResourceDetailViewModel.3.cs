@@ -17,21 +17,8 @@ namespace ELBEREN.ViewModels
     /// current search criteria, and it cancels either a whole booking or a single resource item
     /// within one.
     /// </summary>
-    public class ResourceDetailViewModel : BaseViewModel
+    public partial class ResourceDetailViewModel : BaseViewModel
     {
-        public ResourceItem ResourceItem { get; set; }
-
-        public Booking Booking { get; set; }
-
-        public string BookingTitle { get; set; }
-        public string BookingNotes { get; set; }
-
-        public bool IsSkipCutOffTimeValidationForDC = false;
-
-        public Resource Resource { get; set; }
-        public bool IsClientMatterVisible { get; set; }
-        public bool IsCodeLookupVisible { get; set; }
-        public List<BookingChargeback> BookingChargebacks { get; set; }
         // Book Resource via API
 
         public async Task<bool> BookResource()

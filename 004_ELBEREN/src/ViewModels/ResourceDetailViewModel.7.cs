@@ -249,7 +249,7 @@ namespace ELBEREN.ViewModels
                 }
 
                 // All-empty criteria request the whole master list rather than a filtered one.
-                ClientMatterCriteria clientMatterCriteria = new ClientMatterCriteria(ClientNo: string.Empty, ClientName: string.Empty, MatterNo: string.Empty, MatterName: string.Empty, SpareField: string.Empty);
+                ClientMatterCriteria clientMatterCriteria = new ClientMatterCriteria(clientNoLike: string.Empty, clientNameLike: string.Empty, matterNoLike: string.Empty, matterNameLike: string.Empty, spareFieldLike: string.Empty);
 
                 // After ConfigureAwait(false), the following assignments are not necessarily made
                 // on the captured synchronization context.
@@ -282,7 +282,7 @@ namespace ELBEREN.ViewModels
                     return;
                 }
 
-                CodeLookupCriteria codeLookupCriteria = new CodeLookupCriteria(Field1: string.Empty, Field2: string.Empty, Field3: string.Empty, Field4: string.Empty);
+                CodeLookupCriteria codeLookupCriteria = new CodeLookupCriteria(field1Like: string.Empty, field2Like: string.Empty, field3Like: string.Empty, field4Like: string.Empty);
 
                 var lst = await _client.PostJsonAsync<object, List<CodeLookup>>("/api/Chargeback/GetCodeLookupMasterRecords", codeLookupCriteria).ConfigureAwait(false);
 
