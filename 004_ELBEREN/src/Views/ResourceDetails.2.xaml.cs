@@ -6,6 +6,12 @@ namespace ELBEREN.Views {
     using Xamarin.Forms;
 
     public partial class ResourceDetails : ContentPage {
+        private ResourceDetails resourceDetails;
+        private Frame flipFrame;
+        private Label BookingDate, StartTimeUpdated, StartEndTimeHifen, EndTimeUpdated, feature;
+        private StackLayout marqueeResourceName, capacityLayout, buttonLayout;
+        private SvgCachedImage location, capacity;
+        private Button btnAttendees, btnService, btnContinue;
 
         /// <summary>
         /// Root grid splits height 30:70 between header picture and details.
@@ -32,7 +38,7 @@ namespace ELBEREN.Views {
             var primaryButtonStyle = (Style)appResources["PrimaryButtonStyle"];
             var smallFontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
 
-            SetBinding(Page.TitleProperty, "ResourceDetailsTitleText");
+            this.SetBinding(Page.TitleProperty, "ResourceDetailsTitleText");
             BackgroundColor = lightBackgroundColor;
 
             // Header picture

@@ -9,6 +9,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Microsoft.AppCenter.Crashes;
 using ELBEREN.Utilities;
+using CommonServiceLocator;
 
 namespace ELBEREN.Views
 {
@@ -82,6 +83,9 @@ namespace ELBEREN.Views
             // binding context.
             try
             {
+                ViewModel = ServiceLocator.Current.GetInstance<ResourceDetailViewModel>();
+                ViewModel.Resource = resourceDetail;
+
                 // The resource takes its date and times from the shared search criteria, so it
                 // always shows the searched slot and not its own stored values.
                 resourceDetail.BookingDate = Models.Shared.Instance.SearchCriteria.BookingDate;
@@ -123,8 +127,9 @@ namespace ELBEREN.Views
             }
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
+            var resourceDetail = BindingContext as Resource;
             try
             {
                 if (!string.IsNullOrWhiteSpace(Models.Shared.Instance.WebAppVersion))
@@ -156,9 +161,51 @@ namespace ELBEREN.Views
                     // The base call only happens when a web app version exists.
                     base.OnAppearing();
                 }
+
+                BookingDate.Text = ViewModel.GetLongFormatDate(resourceDetail.BookingDate);
+
+                // The resource is blocked before add-ons and services load, and the result is held
+                // until the end to decide button visibility. It is held once per booking, as on the
+                // services and booking pages: coming back to this page keeps the hold it has.
+                var blockResourceResult = !string.IsNullOrWhiteSpace(Models.Shared.Instance.BookingId) || await ViewModel.BlockResource();
+                await ViewModel.CheckAndGetResourceAutoAddons(resourceDetail.ResourceId);
+
+                ViewModel.IsLoaderVisibleinDetail = true;
+
+                // Participant rules are looked up only when the floor plan carries both a property
+                // and a resource type; otherwise IsAllowParticipants keeps whatever value it
+                // already had.
+                if (Models.Shared.Instance.FloorPlanToMobile != null &&
+                !string.IsNullOrEmpty(Models.Shared.Instance.FloorPlanToMobile.PropertyId) &&
+                !string.IsNullOrEmpty(Models.Shared.Instance.FloorPlanToMobile.ResourceTypeId))
+                {
+                    var resourcetypes = await ViewModel.GetResourceTypes(Models.Shared.Instance.FloorPlanToMobile.PropertyId);
+                    if (resourcetypes != null && resourcetypes.Any())
+                    {
+                        var resource = resourcetypes.FirstOrDefault(x => x.ResourceTypeId == Models.Shared.Instance.FloorPlanToMobile.ResourceTypeId);
+
+                        if (resource != null)
+                            Models.Shared.Instance.IsAllowParticipants = resource.AllowParticipants;
+                    }
+                }
+
+                // ConfigureAwait(false) means the rest of this method may resume off the UI
+                // thread, so the control updates below must be marshalled back with
+                // BeginInvokeOnMainThread.
+                await Task.Run(async () => await GetServicesForResource()).ConfigureAwait(false);
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    btnAttendees.IsVisible = Models.Shared.Instance.IsAllowParticipants;
+                    // Action buttons are shown only when the resource block succeeded, so a failed
+                    // reservation leaves the user with no way to continue from here.
+                    buttonLayout.IsVisible = blockResourceResult;
+                    resourceDetail.IsBusy = false;
+                });
             }
             catch (Exception ex)
             {
+                // Any failure clears the busy flag so the page does not stay in a loading state.
+                resourceDetail.IsBusy = false;
                 Crashes.TrackError(ex);
             }
         }
@@ -167,9 +214,8 @@ namespace ELBEREN.Views
         /// </summary>
         private async Task GetServicesForResource()
         {
-            // ViewModel is never set in this file, so it must be assigned before the resource
-            // constructor runs. ConfigureAwait(false) can resume off the UI thread, which is why
-            // the button changes below are marshalled back onto it.
+            // ViewModel is assigned by the resource constructor. ConfigureAwait(false) can resume
+            // off the UI thread, which is why the button changes below are marshalled back onto it.
             bool isServicesAvailable = await ViewModel.GetServices(ViewModel.Resource.ResourceId).ConfigureAwait(false);
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -377,7 +423,7 @@ namespace ELBEREN.Views
                     ViewModel.IsBusy = false;
                     // On success the confirmation replaces the whole main page, so there is no way
                     // to go back to this page.
-                    Application.Current.MainPage = new BookingConfirmation(ViewModel);
+                    Application.Current.MainPage = new BookingConfirmation(ViewModel, false);
 
                 }
                 else
