@@ -6,15 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ELBEREN.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\ResourceBooking.xaml")]
     public partial class ResourceBooking : ContentPage
     {
-        public ResourceBooking()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateSearchResultTemplate()
         {
             // The factory runs once for each realized cell, so every row gets its own set of views

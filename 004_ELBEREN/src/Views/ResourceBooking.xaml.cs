@@ -28,6 +28,10 @@ namespace ELBEREN.Views
             this.confirmBooking.Clicked += new EventHandler(new SingleClick(this.confirmBooking_Clicked).Click);
             #endregion
 
+            // Code lookup results are drawn by the template built in code; a tap selects the row.
+            codeLookupList.ItemTemplate = CreateSearchResultTemplate();
+            codeLookupList.ItemTapped += (sender, e) => ViewModel.CodeLookupTappedCommand.Execute(e.Item);
+
             // Smaller time fonts for de-AT, de-DE and de-CH. The comparison is not case-sensitive
             // because the preference is lowercased first.
             if (Shared.Instance.User.LanguagePreference.ToLower().Equals("de-at") || Shared.Instance.User.LanguagePreference.ToLower().Equals("de-de") || Shared.Instance.User.LanguagePreference.ToLower().Equals("de-ch"))
@@ -336,7 +340,7 @@ namespace ELBEREN.Views
 
                                     // Replacing MainPage drops the whole navigation stack, so the
                                     // confirmation page cannot go back to this page.
-                                    Application.Current.MainPage = new BookingConfirmation(ViewModel, isBSTFailRoomSearch: false);
+                                    Application.Current.MainPage = new BookingConfirmation(ViewModel, false);
                                 }
                                 else
                                 {
@@ -361,7 +365,7 @@ namespace ELBEREN.Views
                                         ViewModel.Resource.EndTimeUpdated = Shared.Instance.SelectedPropertyEndTime;
                                     }
 
-                                    Application.Current.MainPage = new BookingConfirmation(ViewModel, isBSTFailRoomSearch: false);
+                                    Application.Current.MainPage = new BookingConfirmation(ViewModel, false);
                                 }
                                 else
                                 {
@@ -377,7 +381,7 @@ namespace ELBEREN.Views
                                 {
                                     Shared.Instance.SelectedAttendeesList = null;
                                     this.backToSearch.IsVisible = false;
-                                    Application.Current.MainPage = new BookingConfirmation(ViewModel, isBSTFailRoomSearch: false);
+                                    Application.Current.MainPage = new BookingConfirmation(ViewModel, false);
                                 }
                                 else
                                 {
@@ -394,7 +398,7 @@ namespace ELBEREN.Views
                             {
                                 Shared.Instance.SelectedAttendeesList = null;
                                 this.backToSearch.IsVisible = false;
-                                Application.Current.MainPage = new BookingConfirmation(ViewModel, isBSTFailRoomSearch: false);
+                                Application.Current.MainPage = new BookingConfirmation(ViewModel, false);
                             }
                             else
                             {
