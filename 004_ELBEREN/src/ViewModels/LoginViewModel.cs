@@ -1,5 +1,6 @@
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
+using ELBEREN.Common.Mobile;
 using ELBEREN.Contracts;
 using ELBEREN.Models;
 using ELBEREN.Services;
@@ -364,7 +365,7 @@ namespace ELBEREN.ViewModels
                 User user = await _client.PostJsonAsync<UserLogin, User>("/api/Account/Login", new UserLogin
                 {
                     Username = UserName,
-                    Password = Cryptography.Encrypt(Password),
+                    Password = Cryptography.Encrypt(Password, new System.Version(Shared.Instance.WebAppVersion)),
                     CheckForAD = false
                 }, UserName, true).ConfigureAwait(false);
 
@@ -426,7 +427,7 @@ namespace ELBEREN.ViewModels
             {
                 response = await _client.PostJsonAsync<object, ResetPassword>("/api/Account/ResetPassword", new
                 {
-                    Password = Cryptography.Encrypt(Password),
+                    Password = Cryptography.Encrypt(Password, new System.Version(Shared.Instance.WebAppVersion)),
                     VerificationKey = VerificationKey,
                 }).ConfigureAwait(false);
             }
@@ -557,7 +558,7 @@ namespace ELBEREN.ViewModels
                 response = await _client.PostJsonAsync<object, RegisterPassword>("/api/Account/RegisterPassword", new
                 {
                     emailAddress = emailId,
-                    password = Cryptography.Encrypt(passWord)
+                    password = Cryptography.Encrypt(passWord, new System.Version(Shared.Instance.WebAppVersion))
                 }).ConfigureAwait(false);
             }
             catch (Exception ex)

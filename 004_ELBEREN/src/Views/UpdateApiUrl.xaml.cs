@@ -502,14 +502,14 @@ namespace ELBEREN.Views
 
             try
             {
-                Application.Current.Resources["Navbarcolor"] = Color.FromHex(Application.Current.Properties["headerBackgroundColour"].ToString());
+                Application.Current.Resources["Navbarcolor"] = Color.FromHex(Application.Current.Properties["ClientBackGroundColor"].ToString());
                 Application.Current.Resources["DarkBackgroundColor"] = Color.FromHex(Application.Current.Properties["ClientBackGroundColor"].ToString());
-                Application.Current.Resources["LightBackgroundColor"] = Color.FromHex(Application.Current.Properties["bodyBackgroundColour"].ToString());
-                Application.Current.Resources["ButtonColor"] = Color.FromHex(Application.Current.Properties["buttonsBackgroundColour"].ToString());
+                Application.Current.Resources["LightBackgroundColor"] = Color.FromHex(Application.Current.Properties["MobileGlobalSection2Colour"].ToString());
+                Application.Current.Resources["ButtonColor"] = Color.FromHex(Application.Current.Properties["MobileGlobalSection1Colour"].ToString());
                 Application.Current.Resources["LoaderColor"] = Color.FromHex(Application.Current.Properties["ClientBackGroundColor"].ToString());
                 Application.Current.Resources["Primary"] = Color.FromHex(Application.Current.Properties["ClientBackGroundColor"].ToString());
-                Application.Current.Resources["SubHeaderBGColor"] = Color.FromHex(Application.Current.Properties["subHeaderBackgroundColour"].ToString());
-                Application.Current.Resources["SubHeaderDateTimeBGColor"] = Color.FromHex(Application.Current.Properties["subHeaderDateTimeBackgroundColour"].ToString());
+                Application.Current.Resources["SubHeaderBGColor"] = Color.FromHex(Application.Current.Properties["MobileGlobalSection1Colour"].ToString());
+                Application.Current.Resources["SubHeaderDateTimeBGColor"] = Color.FromHex(Application.Current.Properties["MobileGlobalSection5Colour"].ToString());
                 Application.Current.Resources["Active"] = Color.FromHex(Application.Current.Properties["ClientBackGroundColor"].ToString());
             }
 
