@@ -1,11 +1,13 @@
 using System;
+using ELBEREN.Models;
 using Xamarin.Forms;
 
 namespace ELBEREN.Utilities
 {
     /// <summary>
-    /// The signed-in user's session. It starts at login and every touch extends it; once it has
-    /// gone unused for Timeout the user is told (SESSIONTITLE, SESSIONMESSAGE) and logged out.
+    /// The signed-in user's session. It starts at login and every touch extends it; it ends when the
+    /// user logs out, or once it has gone unused for Timeout the user is told (SESSIONTITLE,
+    /// SESSIONMESSAGE) and logged out.
     /// </summary>
     public class SessionManager
     {
@@ -24,7 +26,7 @@ namespace ELBEREN.Utilities
             ExtendSession();
             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
             {
-                if (!isActive || current != session)
+                if (!isActive || current != session || Shared.Instance.User == null)
                     return false;
                 if (DateTime.UtcNow - lastActivity < Timeout)
                     return true;

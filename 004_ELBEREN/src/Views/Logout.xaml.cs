@@ -15,6 +15,7 @@ namespace ELBEREN.Views
         public Logout()
         {
             InitializeComponent();
+            BindingContext = this;
         }
 
         private void Submit_Clicked(object sender, EventArgs e)
