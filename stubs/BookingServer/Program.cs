@@ -153,9 +153,13 @@ Post("/api/Account/Login", (b, ctx) =>
 Post("/api/Account/ForgotPassword", (b, ctx) =>
 {
     var user = store.UserByName(b.Str("EmailAddress")) ?? store.UserByName(b.Str("Username"));
-    if (user == null || user.Password == null)
+    if (user == null)
     {
         return new { IsVerified = false, ResponseMessage = "No registered user has this e-mail address or user name." };
+    }
+    if (user.Password == null)
+    {
+        return new { IsVerified = false, ResponseMessage = "Password is not registered yet, So can not request to reset password." };
     }
     var key = Guid.NewGuid().ToString("N")[..8].ToUpperInvariant();
     store.MailKeys[key] = (user.AppUserId, null, true);
@@ -171,7 +175,7 @@ Post("/api/Account/ResetPassword", (b, ctx) =>
     }
     store.User(k.UserId).Password = password;
     store.MailKeys.Remove(b.Str("VerificationKey"));
-    return new { IsVerified = true, ResponseMessage = "The password has been reset." };
+    return new { IsVerified = true, ResponseMessage = "Password reset successful." };
 });
 Post("/api/Account/RegisterPassword", (b, ctx) =>
 {
@@ -846,9 +850,13 @@ Post("/api/booking/cancelbooking", (b, ctx) =>
 {
     var booking = store.Booking(b.Str("BookingId"));
     var user = store.User(b.Str("APPUSERID", "UserId"));
-    if (booking == null || booking.Cancelled)
+    if (booking == null)
     {
         return Failed(1, "No such booking to cancel.");
+    }
+    if (booking.Cancelled)
+    {
+        return Failed(6, "The booking is already cancelled.");
     }
     if (!store.MayChange(booking, user))
     {
@@ -1050,7 +1058,7 @@ Post("/api/Booking/CheckIn", (b, ctx) =>
     var now = store.Now;
     (error, message) = item.MeetingStatus == 2 ? (9, "Already checked in.") : item.MeetingStatus == 3 ? (10, "Already checked out.")
         : now < item.Start.AddMinutes(-window.Before) ? (6, $"Check-in opens {window.Before} minutes before the start.")
-        : now >= item.Finish || (window.After > 0 && now >= item.Start.AddMinutes(window.After)) ? (11, "The check-in time is over.") : (0, "Checked in.");
+        : now >= item.Finish || (window.After > 0 && now >= item.Start.AddMinutes(window.After)) ? (11, "The check-in time is over.") : (0, (string)null);
     if (error == 0)
     {
         item.MeetingStatus = 2;
@@ -1064,7 +1072,7 @@ Post("/api/Booking/CheckOut", (b, ctx) =>
     var (booking, item, error, message) = FindForCheck(b);
     if (error == 0)
     {
-        (error, message) = item.MeetingStatus == 0 ? (8, "Not checked in yet.") : item.MeetingStatus == 3 ? (10, "Already checked out.") : (0, "Checked out.");
+        (error, message) = item.MeetingStatus == 0 ? (8, "Not checked in yet.") : item.MeetingStatus == 3 ? (10, "Already checked out.") : (0, (string)null);
     }
     if (error == 0)
     {

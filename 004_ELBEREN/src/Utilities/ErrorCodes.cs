@@ -1,12 +1,12 @@
 namespace ELBEREN.Utilities
 {
     /// <summary>
-    /// Codes the booking server answers a booking change with; zero is a plain success.
+    /// Codes the booking server answers a booking change with; zero is success.
     /// </summary>
     public enum ErrorCodes
     {
         RecordCreated = 0,
-        Success = 1,
+        Success = 0,
         Duplicate_Request = 6,
         OutDatedbooking = 7
     }

@@ -50,8 +50,7 @@ namespace ELBEREN.Views
             // Cancels only this booking, identified by the current resource item's BookingItemId;
             // the Cancel All button calls CancelBooking instead.
             var cancel = await _resourceDetailViewModel.MultiCancelBooking(_resourceDetailViewModel.ResourceItem.BookingItemId);
-            // Zero is treated as success here. Success and Duplicate_Request are handled
-            // separately below, so their enum values are presumably not zero.
+            // Zero is success. A repeated request (Duplicate_Request) shows no alert either.
             if (cancel == 0)
             {
                 _resourceDetailViewModel.IsBusy = false;
