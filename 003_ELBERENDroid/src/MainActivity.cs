@@ -13,7 +13,6 @@ using Xamarin.Forms.Platform.Android;
 using ZXing.Mobile;
 using ZXing.QrCode;
 using ELBEREN.Models;
-using static ELBEREN.CustomRenderers.ScanQRSticker;
 using ELBEREN.Utilities;
 
 namespace ELBEREN.Droid
@@ -22,7 +21,7 @@ namespace ELBEREN.Droid
     /// SingleTask keeps one instance of this activity in its task, so a relaunch reuses it rather
     /// than stacking a second copy.
     /// </summary>
-    [Activity(Label = "@string/app_name", Icon = "@drawable/nfslogo", Exported = false, MainLauncher = false, ScreenOrientation = ScreenOrientation.Portrait, Theme = "@style/MainTheme", LaunchMode = Android.Content.PM.LaunchMode.SingleTask)]
+    [Activity(Label = "@string/app_name", Icon = "@drawable/nfslogo", Exported = false, MainLauncher = true, ScreenOrientation = ScreenOrientation.Portrait, Theme = "@style/MainTheme", LaunchMode = Android.Content.PM.LaunchMode.SingleTask)]
     public class MainActivity : FormsAppCompatActivity
     {
         private ELBEREN.Droid.Services.RestrictionsChangedBroadcastReceiver receiver;

@@ -10,7 +10,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Path = Android.Graphics.Path;
 
-[assembly: ExportRenderer(typeof(ExtendedFFCircleImage), typeof(ExtendedImageCircle_driod))]
+[assembly: ExportRenderer(typeof(ImageCircle), typeof(ExtendedImageCircle_driod))]
 namespace ELBEREN.Droid.Renderers
 {
     /// <summary>

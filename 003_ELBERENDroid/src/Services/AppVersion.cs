@@ -9,6 +9,7 @@ using Android.Widget;
 using ELBEREN.Contracts;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(ELBEREN.Droid.Services.AppVersion))]
 namespace ELBEREN.Droid.Services
 {
     /// <summary>

@@ -10,7 +10,7 @@ using ELBEREN.Utilities;
 using ELBEREN.Models;
 using Microsoft.AppCenter.Crashes;
 
-
+[assembly: Dependency(typeof(ELBEREN.Droid.Services.DeviceInfoService))]
 namespace ELBEREN.Droid.Services
 {
     public class DeviceInfoService : ELBEREN.Contracts.IDeviceInfoService
@@ -100,7 +100,7 @@ namespace ELBEREN.Droid.Services
                     return Tuple.Create(nodatimezone.ToDateTimeUnspecified(), timeZoneInfo);
                 }
 
-                return Tuple.Create(TimeZoneInfo.ConvertTimeBySystemTimeZoneId(datetime, timeZoneInfo.ToString()), timeZoneInfo);
+                return Tuple.Create(TimeZoneInfo.ConvertTimeBySystemTimeZoneId(datetime, timeZoneInfo.Id), timeZoneInfo);
 
             }
             catch (Exception)
