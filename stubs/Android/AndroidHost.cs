@@ -1,7 +1,8 @@
 // Stands in for the part of Android and of Xamarin.Forms.Platform.Android that runs an app: starts an
-// activity on the main thread, gives Xamarin.Forms its platform services (Forms.Init), answers and
-// records alerts, provides modal navigation and drives the page lifecycle (Appearing/Disappearing)
-// as a device's renderers would. Nothing is drawn.
+// activity on the main thread (Launch: the one the app marks as its main launcher), gives
+// Xamarin.Forms its platform services (Forms.Init), answers and records alerts, provides modal
+// navigation and drives the page lifecycle (Appearing/Disappearing) as a device's renderers would.
+// Nothing is drawn.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -37,6 +38,16 @@ namespace Xamarin.Forms.Platform.Android
             activity.OnResume();
             return activity;
         });
+
+        /// <summary>
+        /// Launches the app as Android does from its manifest: starts (StartActivity) the activity the
+        /// assembly marks as its main launcher, [Activity(MainLauncher = true)].
+        /// </summary>
+        public static Activity Launch(Assembly app)
+        {
+            var main = app.GetTypes().Single(t => t.GetCustomAttribute<global::Android.App.ActivityAttribute>()?.MainLauncher == true);
+            return (Activity)typeof(AndroidHost).GetMethod(nameof(StartActivity)).MakeGenericMethod(main).Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
+        }
 
         /// <summary>The page now shown: the top popup or modal page, else MainPage's current page.</summary>
         public static Page ShownPage => MainLoop.Current.Invoke(() => Popups().LastOrDefault() ?? Current(modals.LastOrDefault() ?? application?.MainPage));
