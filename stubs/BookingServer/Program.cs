@@ -1,7 +1,7 @@
 // Stands in for the booking web API server, which cannot be had here: a small working replacement
 // that answers every /api/... call of the app from an in-memory store seeded from seed.json.
 // Start: dotnet run --project stubs/BookingServer -- --urls http://127.0.0.1:5080 (binds 127.0.0.1 only).
-// Settings of the seed can be overridden at start, e.g. --Settings:Mobile_EnableSAMLSSO=False.
+// Settings of the seed can be overridden at start, e.g. --Settings:Mobile_EnableSAMLSSO=True.
 using System.Net;
 using System.Text.Json.Nodes;
 using BookingServer;
