@@ -114,6 +114,7 @@ namespace Xamarin.Forms.Platform.Android
         internal static void Load(Application app)
         {
             application = app;
+            modals.Clear();
             Application.SetCurrentApplication(app);
             app.NavigationProxy.Inner = new ModalNavigation();
             app.PropertyChanged += (sender, e) =>
