@@ -25,8 +25,7 @@ namespace ELBEREN.Tests
     public sealed class Phone
     {
         private readonly int alertsBefore;
-        private Element lastTapped;
-        private DateTime lastTap;
+        private readonly System.Collections.Generic.Dictionary<Element, DateTime> taps = new System.Collections.Generic.Dictionary<Element, DateTime>();
 
         private Phone(string home)
         {
@@ -119,10 +118,9 @@ namespace ELBEREN.Tests
         public void Tap(Element element)
         {
             // A person does not tap the same thing twice within a second (SingleClick drops such taps).
-            if (lastTapped == element)
-                Thread.Sleep(Math.Max(0, 1000 - (int)(DateTime.UtcNow - lastTap).TotalMilliseconds));
-            lastTapped = element;
-            lastTap = DateTime.UtcNow;
+            if (taps.TryGetValue(element, out var last))
+                Thread.Sleep(Math.Max(0, 1000 - (int)(DateTime.UtcNow - last).TotalMilliseconds));
+            taps[element] = DateTime.UtcNow;
             Main(() =>
             {
                 switch (element)
