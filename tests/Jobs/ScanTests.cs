@@ -1,0 +1,84 @@
+using System;
+using ELBEREN.Views;
+using ZXing.Net.Mobile.Forms;
+using Xunit;
+
+namespace ELBEREN.Tests.Jobs
+{
+    [Collection("app")]
+    public class ScanTests
+    {
+        [Fact]
+        public void ScanningTheStickerChecksInExtendsAndChecksOutTheUsersBookingNow()
+        {
+            using var server = new BookingServerProcess();
+            var now = Seeded.LondonNow;
+            var booking = server.Book(Seeded.Jane, Seeded.Thames, now.AddMinutes(5), now.AddMinutes(65), "Stand-up");
+            var phone = Phone.Start(server.Url);
+            phone.LogInWhenReady("jane.doe", "Welcome#1");
+
+            phone.ScanSticker("QR-THAMES-01");
+            phone.WaitFor<ScanDetail>();
+            phone.Tap("btnCheckIn");
+            phone.WaitFor<ScanConfirmation>();
+            Assert.Equal(2, server.Booked(booking)["MeetingStatus"].GetValue<int>());
+
+            phone.Tap("Home1");
+            phone.ScanSticker("QR-THAMES-01");
+            phone.WaitFor<ScanDetail>();
+            var finish = server.Booked(booking)["FinishWithBreakDownTime"].GetValue<DateTime>();
+            phone.Select("extendHours", item => item.ToString().StartsWith("00:30"));
+            phone.Tap("btnExtend");
+            phone.WaitFor<ScanConfirmation>();
+            Assert.Equal(finish.AddMinutes(30), server.Booked(booking)["FinishWithBreakDownTime"].GetValue<DateTime>());
+
+            phone.Tap("Home1");
+            phone.ScanSticker("QR-THAMES-01");
+            phone.WaitFor<ScanDetail>();
+            phone.Tap("btnCheckOut");
+            phone.WaitFor<ScanConfirmation>();
+            Assert.Equal(3, server.Booked(booking)["MeetingStatus"].GetValue<int>());
+        }
+
+        [Fact]
+        public void AnUnknownCodeIsRefusedAndAFreeResourceIsBookedNow()
+        {
+            using var server = new BookingServerProcess();
+            var phone = Phone.Start(server.Url);
+            phone.LogInWhenReady("jane.doe", "Welcome#1");
+
+            phone.ScanSticker("QR-NOWHERE-99");
+            phone.WaitForAlert("QR-NOWHERE-99");
+            Assert.IsType<ScanResource>(phone.Page);
+
+            phone.ShowCamera("QR-SEVERN-02");
+            phone.WaitFor<ScanDetail>();
+            phone.Tap("btnBookThisRoom");
+            phone.WaitFor<ScanConfirmation>();
+            var mine = server.Post("/api/Booking/MyBooking", new { UserId = Seeded.Jane })["Bookings"]!.AsArray();
+            var item = Assert.Single(mine)!["Resources"]!["ResourceItems"]![0]!;
+            Assert.Equal("Severn", item["ResourceName"]!.GetValue<string>());
+            Assert.InRange(item["StartWithSetUpTime"]!.GetValue<DateTime>(), DateTime.UtcNow.AddMinutes(-2), DateTime.UtcNow);
+        }
+    }
+
+    internal static class Scanning
+    {
+        /// <summary>Taps the scan tile on the booking options and shows the camera the sticker's code.</summary>
+        public static void ScanSticker(this Phone phone, string code)
+        {
+            phone.WaitFor<BookingOption>();
+            phone.Tap("frmScan");
+            phone.WaitFor<ScanResource>();
+            phone.ShowCamera(code);
+        }
+
+        /// <summary>Shows the scan page's camera a code, once it is looking.</summary>
+        public static void ShowCamera(this Phone phone, string code)
+        {
+            var camera = phone.Find<ZXingScannerView>("zxing");
+            Phone.Wait(() => Phone.Main(() => camera.IsScanning && camera.IsAnalyzing), "the camera");
+            Phone.Main(() => camera.Scan(code));
+        }
+    }
+}
