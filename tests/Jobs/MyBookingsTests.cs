@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using ELBEREN.Models;
 using ResourceItem = ELBEREN.Models.Booking.ResourceItem;
 using ELBEREN.ViewModels;
 using ELBEREN.Views;
@@ -81,6 +80,7 @@ namespace ELBEREN.Tests.Jobs
     /// <summary>Seeded ids, and bookings made on the server through its HTTP API to set up a test.</summary>
     internal static class Seeded
     {
+        public const string Admin = "7a000000-0000-4000-8000-000000000001";
         public const string Jane = "7a000000-0000-4000-8000-000000000002";
         public const string Raj = "7a000000-0000-4000-8000-000000000004";
         public const string Thames = "d1000000-0000-4000-8000-000000000001";
@@ -118,7 +118,7 @@ namespace ELBEREN.Tests.Jobs
         }
     }
 
-    internal static class GroupedLists
+    internal static class Steps
     {
         /// <summary>
         /// Logs in once the login page offers its button: it shows it when the server has

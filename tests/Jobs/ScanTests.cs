@@ -1,5 +1,8 @@
 using System;
+using SearchResource = ELBEREN.Models.Admin.SearchResource;
+using ELBEREN.Utilities;
 using ELBEREN.Views;
+using Xamarin.Forms;
 using ZXing.Net.Mobile.Forms;
 using Xunit;
 
@@ -60,10 +63,44 @@ namespace ELBEREN.Tests.Jobs
             Assert.Equal("Severn", item["ResourceName"]!.GetValue<string>());
             Assert.InRange(item["StartWithSetUpTime"]!.GetValue<DateTime>(), DateTime.UtcNow.AddMinutes(-2), DateTime.UtcNow);
         }
+
+        [Fact]
+        public void AnAdminGivesAResourceANewScanCodeButNotOneInUse()
+        {
+            using var server = new BookingServerProcess();
+            var phone = Phone.Start(server.Url);
+            phone.LogInWhenReady("admin", "Admin#2024");
+
+            phone.Tap(Phone.Main(() => phone.Find<StackLayout>("humburgerStack").Children[0]));
+            phone.Tap(Phone.Main(() => ((Home)Application.Current.MainPage).Master.FindByName<View>("stkUpdateResource")));
+            phone.WaitFor<FindResource>();
+            phone.Type("find_Resource", "Tham");
+            phone.TapRow<SearchResource>("resourceList", r => r.Name == "Thames");
+            phone.WaitFor<UpdateResource>();
+            phone.Tap("imgEditScanCode");
+            phone.ShowCamera("QR-THAMES-NEW");
+            Phone.Wait(() => Phone.Main(() => phone.Find<Editor>("lblScanCode").Text == "QR-THAMES-NEW"), "the new scan code shown");
+            Assert.Equal("Thames", server.ScannedResource("QR-THAMES-NEW"));
+            Assert.Null(server.ScannedResource("QR-THAMES-01"));
+
+            phone.Tap("imgEditScanCode");
+            phone.ShowCamera("QR-SEVERN-02");
+            phone.WaitForAlert(MessageConstants.UpdateScanCode_Duplicate);
+            Assert.Equal("QR-THAMES-NEW", Phone.Main(() => phone.Find<Editor>("lblScanCode").Text));
+            Assert.Equal("Thames", server.ScannedResource("QR-THAMES-NEW"));
+            Assert.Equal("Severn", server.ScannedResource("QR-SEVERN-02"));
+        }
     }
 
     internal static class Scanning
     {
+        /// <summary>The name of the resource the server answers a scan of the code with (null: none).</summary>
+        public static string ScannedResource(this BookingServerProcess server, string code)
+        {
+            var answer = server.Post("/api/Booking/ScanResourceForCheckInCheckout", new { ScanCode = code, AppUserId = Seeded.Admin });
+            return answer["ResourceLite"]?["ResourceName"]?.GetValue<string>();
+        }
+
         /// <summary>Taps the scan tile on the booking options and shows the camera the sticker's code.</summary>
         public static void ScanSticker(this Phone phone, string code)
         {
