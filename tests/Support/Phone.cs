@@ -80,7 +80,9 @@ namespace ELBEREN.Tests
             bool introductionDue = Main(() => !Application.Current.Properties.ContainsKey("IsProfileInstructionPopupAlreadyVisible"));
             Type("userName", user);
             Type("password", password);
-            Tap("Submit");
+            var submit = Find<Button>("Submit");
+            Wait(() => Main(() => submit.IsVisible && submit.IsEnabled), "the login button");
+            Tap(submit);
             if (introductionDue)
             {
                 WaitFor<Views.ProfileDetailsInstructionPopup>();
