@@ -39,14 +39,14 @@ namespace ELBEREN.Views
         }
         /// <summary>
         /// Chooses the first screen: the single sign-on page when SAML is enabled, otherwise Login.
-        /// The MainPage swap is posted to the UI thread because this can be called from a Task.Run
-        /// worker.
+        /// The theme and the MainPage swap are posted to the UI thread because this can be called from
+        /// a Task.Run worker.
         /// </summary>
         public async Task SetLandingPage()
         {
             try
             {
-                new Default();
+                Device.BeginInvokeOnMainThread(() => new Default());
                 if (Shared.Instance.IsSAMLEnabled)
                 {
                     Shared.Instance.SAML2URL = AppSettingHelper.GetGlobalSettingValueByKey("Mobile_SAMLRedirectURL");
