@@ -22,7 +22,7 @@ namespace ELBEREN.Tests.Jobs
         public void NewDeviceRefusesABadAddressThenKeepsTheTypedServer()
         {
             using var server = new BookingServerProcess();
-            var phone = Start();
+            var phone = Phone.Start();
             phone.WaitFor<UpdateApiUrl>();
             phone.Type("URLPath", "not an address");
             phone.Tap("Update");
@@ -33,14 +33,14 @@ namespace ELBEREN.Tests.Jobs
             phone.WaitForAlert("Changing the API URL will reset the app settings.");
             phone.LogIn("jane.doe", "Welcome#1");
 
-            Start(home: phone.Home).LogIn("jane.doe", "Welcome#1");
+            Phone.Start(home: phone.Home).LogIn("jane.doe", "Welcome#1");
         }
 
         [Fact]
         public void ScannedQrCodeGivesTheAddressAndCompanyKey()
         {
             using var server = new BookingServerProcess();
-            var phone = Start();
+            var phone = Phone.Start();
             phone.WaitFor<UpdateApiUrl>();
             phone.Tap("ScanQRCode");
             var camera = Phone.Wait(() => Phone.Main(() => phone.Find<Grid>("cameraSection").Children.OfType<ZXingScannerView>().LastOrDefault()), "the scanner");
@@ -59,12 +59,12 @@ namespace ELBEREN.Tests.Jobs
             string gone;
             using (var stopped = new BookingServerProcess())
                 gone = stopped.Url;
-            var phone = Start(gone);
+            var phone = Phone.Start(gone);
             phone.WaitFor<SetDefaultLandingPage>();
             Phone.Wait(() => Phone.Main(() => phone.Find<Button>("retryBtn").IsVisible && phone.Find<Label>("alertmsgText").Text == "Unable to connect to the server. Please check the API URL."), "the connection failure");
 
             using var server = new BookingServerProcess(("MobileGlobal_DefaultThemeColour", "#8b0000"), ("MobileGlobal_EnableDeskBooking", "False"));
-            phone = Start(server.Url);
+            phone = Phone.Start(server.Url);
             phone.LogIn("jane.doe", "Welcome#1");
             Phone.Wait(() => Phone.Main(() => !phone.Find<Frame>("frmBookDesk").IsVisible), "the desk tile hidden");
             Phone.Main(() =>
@@ -79,7 +79,7 @@ namespace ELBEREN.Tests.Jobs
         public void SamlSignInCallbackTakesTheUserHome()
         {
             using var server = new BookingServerProcess(("Mobile_EnableSAMLSSO", "True"));
-            var phone = Start(server.Url);
+            var phone = Phone.Start(server.Url);
             var webView = phone.WaitFor<SAML2Authentication>().FindByName<WebView>("Webview");
             var page = Phone.Main(() => ((UrlWebViewSource)webView.Source).Url);
             Assert.Equal(server.Url + "/saml/login", page);
@@ -105,7 +105,7 @@ namespace ELBEREN.Tests.Jobs
         public void ForgottenPasswordIsResetWithTheEmailedKey()
         {
             using var server = new BookingServerProcess();
-            var phone = Start(server.Url);
+            var phone = Phone.Start(server.Url);
             phone.WaitFor<Login>();
             phone.Tap("lblForgotPassword");
             phone.WaitFor<ForgotPassword>();
@@ -133,7 +133,7 @@ namespace ELBEREN.Tests.Jobs
         public void NewUserRegistersAPasswordAndVerifiesTheEmail()
         {
             using var server = new BookingServerProcess();
-            var phone = Start(server.Url);
+            var phone = Phone.Start(server.Url);
             phone.WaitFor<Login>();
             phone.Tap("lblRegisterPassword");
             phone.WaitFor<RegisterPassword>();
@@ -155,7 +155,7 @@ namespace ELBEREN.Tests.Jobs
         public void UsersLogOutFromHomeAndAnIdleSessionExpires()
         {
             using var server = new BookingServerProcess();
-            var phone = Start(server.Url);
+            var phone = Phone.Start(server.Url);
             phone.LogIn("jane.doe", "Welcome#1");
             phone.Tap(Phone.Main(() => Descendants(phone.Page).OfType<Image>().First(i => (i.Source as FileImageSource)?.File == "logout.png")));
             phone.LogIn("admin", "Admin#2024");
@@ -180,23 +180,6 @@ namespace ELBEREN.Tests.Jobs
             {
                 session.Timeout = timeout;
             }
-        }
-
-        /// <summary>
-        /// Phone.Start, after letting go of the pages of the app started before in this process: a new
-        /// process has none, but they stay subscribed to MainActivity's "ReadMDMAppConfig" and would
-        /// each put a landing page of their own on the restarted app.
-        /// </summary>
-        private static Phone Start(string mdmUrl = null, string home = null)
-        {
-            if (Forms.IsInitialized)
-                Phone.Main(() =>
-                {
-                    var subscriptions = (System.Collections.IDictionary)typeof(MessagingCenter).GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MessagingCenter.Instance);
-                    foreach (var stale in subscriptions.Keys.Cast<Tuple<string, Type, Type>>().Where(k => k.Item1 == "ReadMDMAppConfig").ToList())
-                        subscriptions.Remove(stale);
-                });
-            return Phone.Start(mdmUrl, home);
         }
 
         /// <summary>Goes through the introduction shown at the first sign-in on a device.</summary>

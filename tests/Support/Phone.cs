@@ -48,7 +48,16 @@ namespace ELBEREN.Tests
             Environment.SetEnvironmentVariable("MDM_COMPANYKEY", companyKey);
             typeof(Models.Shared).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             if (Forms.IsInitialized)
-                Main(() => PopupNavigation.Instance.PopAllAsync(false));
+                Main(() =>
+                {
+                    PopupNavigation.Instance.PopAllAsync(false);
+                    // A new process holds no page of the app started before, but those pages are still
+                    // subscribed to the app's messages here: only the host's own (alerts) stay.
+                    var subscriptions = (System.Collections.IDictionary)typeof(MessagingCenter).GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MessagingCenter.Instance);
+                    var hostSignals = new[] { Page.AlertSignalName, Page.ActionSheetSignalName, Page.PromptSignalName };
+                    foreach (var stale in subscriptions.Keys.Cast<Tuple<string, Type, Type>>().Where(k => !hostSignals.Contains(k.Item1)).ToList())
+                        subscriptions.Remove(stale);
+                });
             AndroidHost.Launch(typeof(MainActivity).Assembly);
             return new Phone(home);
         }
