@@ -344,7 +344,7 @@ Post("/api/BookingTypeDuartion/GetBookingTypeDuration", (b, ctx) =>
 object ResourceJson(ResourceInfo r) => new
 {
     r.ResourceId, ResourceName = r.Name, PropertyName = store.Property(r.PropertyId)?.Name, r.PropertyId, r.AreaId,
-    Floor = store.Area(r.AreaId)?.Name, MaxCapacity = r.MaxCapacity.ToString(), ResourceDescription = r.Description, r.ImageFileUrl, r.FeatureIcons,
+    Floor = store.Area(r.AreaId)?.Name, MaxCapacity = r.MaxCapacity.ToString(), ResourceDescription = r.Description ?? "", r.ImageFileUrl, r.FeatureIcons,
     r.IsRequireAuth, Setup = (int?)r.Setup, Breakdown = (int?)r.Breakdown, r.DisplayOnReaderBoard, Interval = 15, r.Price,
     AllowCurDayBkngsOnly = false, r.ExchangeMailId, ExchangeConfigurationName = r.ExchangeMailId == null ? null : "Exchange",
     store.Type(r.ResourceTypeId)?.AllowParticipants
