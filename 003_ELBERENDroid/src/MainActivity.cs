@@ -248,6 +248,9 @@ namespace ELBEREN.Droid
                         {
                             Xamarin.Forms.Application.Current.Properties.Remove("password");
                         }
+                        // The login page keeps the same login in Preferences too, and reads it from there.
+                        Preferences.Remove("username");
+                        Preferences.Remove("password");
                         Shared.Instance.MDMAppConfig_ApiUrl = appRestrictions.GetString("MDM_APIURL");
 
                     }
