@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using ELBEREN.Models;
+using ELBEREN.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace ELBEREN.Tests.Jobs
+{
+    [Collection("app")]
+    public class ProfileTests
+    {
+        [Fact]
+        public void ProfileShowsThePropertyAndLanguageAndCarriesOnWhenNoPhotoComes()
+        {
+            using var server = new BookingServerProcess();
+            var phone = Phone.Start(server.Url);
+            phone.LogInWhenReady("jane.doe", "Welcome#1");
+            phone.Tap("imgProfileSVG1");
+            phone.WaitFor<ProfilePage>();
+
+            var property = phone.Find<Picker>("propertyList");
+            var language = phone.Find<Picker>("languageList");
+            Assert.Equal("London HQ", Phone.Wait(() => Phone.Main(() => (property.SelectedItem as Property)?.Name), "the primary property"));
+            Assert.Equal("English (United Kingdom)", Phone.Wait(() => Phone.Main(() => (language.SelectedItem as LanguageModel)?.DisplayName), "the language"));
+
+            // The camera and the photo library come back empty (cancelled): nothing is kept, the page stays.
+            foreach (var choice in new[] { "Take photo", "Choose photo", "Take photo" })
+            {
+                int shown = AndroidHost.Alerts.Count;
+                phone.Answer(choice);
+                phone.Tap("imgProfileSVG1");
+                var menu = Phone.Wait(() => AndroidHost.Alerts.Skip(shown).FirstOrDefault(a => a.Answer as string == choice && a.Buttons.Contains("Choose photo")), "the photo menu");
+                Assert.DoesNotContain("Delete photo", menu.Buttons);
+            }
+            Assert.IsType<ProfilePage>(phone.Page);
+            Assert.True(Phone.Main(() => phone.Find<View>("imgProfileSVG1").IsVisible));
+        }
+
+        [Fact]
+        public void AFavouriteIsSavedAndShownAfterARestart()
+        {
+            using var server = new BookingServerProcess();
+            var phone = OpenFavourites(Phone.Start(server.Url));
+            phone.Type("searchResource", "Tham");
+            var list = Phone.Wait(() => Phone.Main(() => Descendants(phone.Page).OfType<ListView>().FirstOrDefault(l => l.ItemsSource?.Cast<object>().Any() == true)), "the resources found");
+            Phone.Main(() => list.NotifyRowTapped(0, null));
+            Phone.Wait(() => Favourites(phone).Contains("Thames"), "Thames among the favourites");
+            phone.Tap("confirmBooking");
+            phone.WaitForAlert("Favourite settings saved.");
+
+            var restarted = OpenFavourites(Phone.Start(server.Url, home: phone.Home));
+            Phone.Wait(() => Favourites(restarted).Contains("Thames"), "Thames among the favourites after a restart");
+        }
+
+        [Fact]
+        public void StatusesSetForADayAndForSeveralDaysAreShownAfterReopening()
+        {
+            using var server = new BookingServerProcess();
+            var phone = Phone.Start(server.Url);
+            phone.LogInWhenReady("jane.doe", "Welcome#1");
+            phone.Tap("imgProfileSVG1");
+            phone.WaitFor<ProfilePage>();
+            phone.Tap("UpdateStatusFrame");
+            phone.WaitFor<StatusDetails>();
+            var today = DateTime.Today;
+
+            TapOnce(Day(phone, today));
+            phone.WaitFor<SetStatusPopup>();
+            TapOnce(StatusChoice(phone, "Working from home"));
+            Phone.Wait(() => StatusColour(phone, today) == Color.FromHex("#1565c0"), "today working from home");
+
+            TapOnce(phone.Find<View>("MultiDateControl"));
+            phone.WaitFor<SetStatusPopup>();
+            var from = phone.Find<DatePicker>("FromDate1");
+            var to = phone.Find<DatePicker>("EndDate1");
+            Phone.Main(() => from.Date = today.AddDays(1));
+            Phone.Main(() => to.Date = today.AddDays(3));
+            TapOnce(StatusChoice(phone, "Travelling"));
+            phone.WaitFor<MultiDaySummaryPopup>();
+            Assert.Contains(Phone.Main(() => Descendants(phone.Page).OfType<Label>().Select(l => l.FormattedText?.ToString() ?? "").ToList()), t => t.Contains("Travelling"));
+            phone.Tap(Phone.Main(() => Descendants(phone.Page).OfType<Button>().Single()));
+            phone.WaitFor<StatusDetails>();
+
+            phone.Tap(Phone.Main(() => Descendants(phone.Page).OfType<Image>().First(i => (i.Source as FileImageSource)?.File == "navigationcross.png")));
+            phone.WaitFor<ProfilePage>();
+            phone.Tap("UpdateStatusFrame");
+            phone.WaitFor<StatusDetails>();
+            Phone.Wait(() => StatusColour(phone, today) == Color.FromHex("#1565c0"), "today working from home after reopening");
+            for (int i = 1; i <= 3; i++)
+            {
+                var day = today.AddDays(i);
+                if (day.DayOfWeek == DayOfWeek.Monday)
+                    TapOnce(phone.Find<View>("RightArrowButton1"));
+                Phone.Wait(() => StatusColour(phone, day) == Color.FromHex("#f9a825"), $"{day:d} travelling after reopening");
+            }
+        }
+
+        [Fact]
+        public void AnExceptionNoOneObservedIsReportedToTheServer()
+        {
+            using var server = new BookingServerProcess();
+            Phone.Start(server.Url).LogInWhenReady("jane.doe", "Welcome#1");
+            FaultABackgroundTask();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            server.WaitForOutput("Exception report: .*UnobservedTaskException.*the background work failed");
+        }
+
+        /// <summary>Work started in the background that fails while nobody waits for it.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void FaultABackgroundTask()
+        {
+            var task = Task.Run(() => throw new InvalidOperationException("the background work failed"));
+            Phone.Wait(() => task.IsCompleted, "the background work");
+        }
+
+        /// <summary>
+        /// A tap on a view whose recognizer has a command: SendTapped runs the command and the
+        /// Tapped event once, as the platform does (Phone.Tap runs such a command twice).
+        /// </summary>
+        private static void TapOnce(View view)
+        {
+            Phone.Wait(() => Phone.Main(() => AncestorsAndSelf(view).All(v => v.IsEnabled)), "an enabled " + view);
+            Phone.Main(() =>
+            {
+                for (var v = view; ; v = (View)v.Parent)
+                {
+                    if (v.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+                    {
+                        tap.SendTapped(v);
+                        return;
+                    }
+                }
+            });
+        }
+
+        private static IEnumerable<VisualElement> AncestorsAndSelf(Element element)
+        {
+            for (; element != null; element = element.Parent)
+                if (element is VisualElement visual)
+                    yield return visual;
+        }
+
+        private static View Day(Phone phone, DateTime date)
+        {
+            phone.WaitFor<StatusDetails>();
+            var week = phone.Find<StackLayout>("weeklist");
+            return Phone.Wait(() => Phone.Main(() => week.Children.FirstOrDefault(d => (d.BindingContext as UserWeeklyAvailabilityModel)?.CurrentDate == date)), "the day " + date);
+        }
+
+        private static Color StatusColour(Phone phone, DateTime date)
+        {
+            var day = Day(phone, date);
+            return Phone.Main(() => Descendants(day).OfType<Frame>().Single().BackgroundColor);
+        }
+
+        private static View StatusChoice(Phone phone, string status)
+        {
+            var statuses = phone.Find<StackLayout>("weeklist");
+            return Phone.Wait(() => Phone.Main(() => statuses.Children.FirstOrDefault(s => (s.BindingContext as StatusModel)?.StatusName == status)), "the status " + status);
+        }
+
+        private static Phone OpenFavourites(Phone phone)
+        {
+            phone.LogInWhenReady("jane.doe", "Welcome#1");
+            phone.Tap("imgProfileSVG1");
+            phone.WaitFor<ProfilePage>();
+            phone.Tap("FavouritesFrame");
+            phone.WaitFor<FavouritesView>();
+            return phone;
+        }
+
+        private static string[] Favourites(Phone phone)
+        {
+            var favourites = phone.Find<StackLayout>("DynamicExpanderLayout");
+            return Phone.Main(() => Descendants(favourites).OfType<Label>().Select(l => l.Text).ToArray());
+        }
+
+        private static IEnumerable<Element> Descendants(Element element)
+        {
+            return ((IElementController)element).LogicalChildren.SelectMany(c => Descendants(c).Prepend(c));
+        }
+    }
+
+    internal static class PhoneExtensions
+    {
+        /// <summary>
+        /// Logs in once the login button is shown and enabled, as a person waits for it (Phone.LogIn
+        /// taps it at once, and a tap on the disabled button while the page checks the server is lost).
+        /// </summary>
+        public static void LogInWhenReady(this Phone phone, string user, string password)
+        {
+            phone.WaitFor<Login>();
+            var submit = phone.Find<Button>("Submit");
+            Phone.Wait(() => Phone.Main(() => submit.IsVisible && submit.IsEnabled), "the login button");
+            phone.LogIn(user, password);
+        }
+    }
+}
