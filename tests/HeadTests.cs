@@ -57,7 +57,7 @@ namespace ELBEREN.Tests
             var phone = Phone.Start(first.Url);
             phone.WaitFor<Login>();
             phone.Tap("rememberme");
-            phone.LogInWhenReady("jane.doe", "Welcome#1");
+            phone.LogIn("jane.doe", "Welcome#1");
 
             var moved = Phone.Start(second.Url, home: phone.Home);
             moved.WaitFor<Login>();

@@ -252,7 +252,10 @@ namespace ELBEREN.Droid
                         Preferences.Remove("username");
                         Preferences.Remove("password");
                         Shared.Instance.MDMAppConfig_ApiUrl = appRestrictions.GetString("MDM_APIURL");
-
+                        // The address page takes the new address on the message sent next, so it is
+                        // brought up where another page (the landing page of the old address) shows.
+                        if (!(Xamarin.Forms.Application.Current.MainPage is ELBEREN.Views.UpdateApiUrl))
+                            Xamarin.Forms.Application.Current.MainPage = new ELBEREN.Views.UpdateApiUrl();
                     }
                 }
 

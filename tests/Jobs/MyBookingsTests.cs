@@ -24,7 +24,7 @@ namespace ELBEREN.Tests.Jobs
             server.Book(Seeded.Jane, Seeded.Severn, tomorrow.AddDays(1).AddHours(14), tomorrow.AddDays(1).AddHours(15), "Review");
             server.Book(Seeded.Raj, Seeded.Thames, tomorrow.AddHours(12), tomorrow.AddHours(13), "Not Jane's");
             var phone = Phone.Start(server.Url);
-            phone.LogInWhenReady("jane.doe", "Welcome#1");
+            phone.LogIn("jane.doe", "Welcome#1");
 
             phone.Tap("frmMyBooking");
             var page = phone.WaitFor<MyBookings>();
@@ -46,7 +46,7 @@ namespace ELBEREN.Tests.Jobs
             var booking = server.Book(Seeded.Jane, Seeded.Thames, now.AddMinutes(5), now.AddMinutes(65), "Stand-up");
             server.Book(Seeded.Jane, Seeded.Severn, now.AddHours(3), now.AddHours(4), "Later");
             var phone = Phone.Start(server.Url);
-            phone.LogInWhenReady("jane.doe", "Welcome#1");
+            phone.LogIn("jane.doe", "Welcome#1");
 
             phone.Tap("frmMyBooking");
             phone.WaitFor<MyBookings>();
@@ -120,18 +120,6 @@ namespace ELBEREN.Tests.Jobs
 
     internal static class Steps
     {
-        /// <summary>
-        /// Logs in once the login page offers its button: it shows it when the server has
-        /// answered, and a tap on it before then does nothing.
-        /// </summary>
-        public static void LogInWhenReady(this Phone phone, string user, string password)
-        {
-            phone.WaitFor<Login>();
-            var submit = phone.Find<Button>("Submit");
-            Phone.Wait(() => Phone.Main(() => submit.IsVisible && submit.IsEnabled), "the login button");
-            phone.LogIn(user, password);
-        }
-
         /// <summary>
         /// Taps the first row of the named grouped list whose item matches, a second after the list
         /// is shown, as a person would (MyBookings drops a row tap within a second of the last).

@@ -19,7 +19,7 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.LogInWhenReady("jane.doe", "Welcome#1");
+            phone.LogIn("jane.doe", "Welcome#1");
             phone.Tap("imgProfileSVG1");
             phone.WaitFor<ProfilePage>();
 
@@ -62,25 +62,25 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.LogInWhenReady("jane.doe", "Welcome#1");
+            phone.LogIn("jane.doe", "Welcome#1");
             phone.Tap("imgProfileSVG1");
             phone.WaitFor<ProfilePage>();
             phone.Tap("UpdateStatusFrame");
             phone.WaitFor<StatusDetails>();
             var today = DateTime.Today;
 
-            TapOnce(Day(phone, today));
+            phone.Tap(Day(phone, today));
             phone.WaitFor<SetStatusPopup>();
-            TapOnce(StatusChoice(phone, "Working from home"));
+            phone.Tap(StatusChoice(phone, "Working from home"));
             Phone.Wait(() => StatusColour(phone, today) == Color.FromHex("#1565c0"), "today working from home");
 
-            TapOnce(phone.Find<View>("MultiDateControl"));
+            phone.Tap(phone.Find<View>("MultiDateControl"));
             phone.WaitFor<SetStatusPopup>();
             var from = phone.Find<DatePicker>("FromDate1");
             var to = phone.Find<DatePicker>("EndDate1");
             Phone.Main(() => from.Date = today.AddDays(1));
             Phone.Main(() => to.Date = today.AddDays(3));
-            TapOnce(StatusChoice(phone, "Travelling"));
+            phone.Tap(StatusChoice(phone, "Travelling"));
             phone.WaitFor<MultiDaySummaryPopup>();
             Assert.Contains(Phone.Main(() => Descendants(phone.Page).OfType<Label>().Select(l => l.FormattedText?.ToString() ?? "").ToList()), t => t.Contains("Travelling"));
             phone.Tap(Phone.Main(() => Descendants(phone.Page).OfType<Button>().Single()));
@@ -95,7 +95,7 @@ namespace ELBEREN.Tests.Jobs
             {
                 var day = today.AddDays(i);
                 if (day.DayOfWeek == DayOfWeek.Monday)
-                    TapOnce(phone.Find<View>("RightArrowButton1"));
+                    phone.Tap(phone.Find<View>("RightArrowButton1"));
                 Phone.Wait(() => StatusColour(phone, day) == Color.FromHex("#f9a825"), $"{day:d} travelling after reopening");
             }
         }
@@ -104,7 +104,7 @@ namespace ELBEREN.Tests.Jobs
         public void AnExceptionNoOneObservedIsReportedToTheServer()
         {
             using var server = new BookingServerProcess();
-            Phone.Start(server.Url).LogInWhenReady("jane.doe", "Welcome#1");
+            Phone.Start(server.Url).LogIn("jane.doe", "Welcome#1");
             FaultABackgroundTask();
             GC.Collect();
             GC.WaitForPendingFinalizers();
@@ -117,33 +117,6 @@ namespace ELBEREN.Tests.Jobs
         {
             var task = Task.Run(() => throw new InvalidOperationException("the background work failed"));
             Phone.Wait(() => task.IsCompleted, "the background work");
-        }
-
-        /// <summary>
-        /// A tap on a view whose recognizer has a command: SendTapped runs the command and the
-        /// Tapped event once, as the platform does (Phone.Tap runs such a command twice).
-        /// </summary>
-        private static void TapOnce(View view)
-        {
-            Phone.Wait(() => Phone.Main(() => AncestorsAndSelf(view).All(v => v.IsEnabled)), "an enabled " + view);
-            Phone.Main(() =>
-            {
-                for (var v = view; ; v = (View)v.Parent)
-                {
-                    if (v.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
-                    {
-                        tap.SendTapped(v);
-                        return;
-                    }
-                }
-            });
-        }
-
-        private static IEnumerable<VisualElement> AncestorsAndSelf(Element element)
-        {
-            for (; element != null; element = element.Parent)
-                if (element is VisualElement visual)
-                    yield return visual;
         }
 
         private static View Day(Phone phone, DateTime date)
@@ -167,7 +140,7 @@ namespace ELBEREN.Tests.Jobs
 
         private static Phone OpenFavourites(Phone phone)
         {
-            phone.LogInWhenReady("jane.doe", "Welcome#1");
+            phone.LogIn("jane.doe", "Welcome#1");
             phone.Tap("imgProfileSVG1");
             phone.WaitFor<ProfilePage>();
             phone.Tap("FavouritesFrame");
@@ -187,18 +160,4 @@ namespace ELBEREN.Tests.Jobs
         }
     }
 
-    internal static class PhoneExtensions
-    {
-        /// <summary>
-        /// Logs in once the login button is shown and enabled, as a person waits for it (Phone.LogIn
-        /// taps it at once, and a tap on the disabled button while the page checks the server is lost).
-        /// </summary>
-        public static void LogInWhenReady(this Phone phone, string user, string password)
-        {
-            phone.WaitFor<Login>();
-            var submit = phone.Find<Button>("Submit");
-            Phone.Wait(() => Phone.Main(() => submit.IsVisible && submit.IsEnabled), "the login button");
-            phone.LogIn(user, password);
-        }
-    }
 }

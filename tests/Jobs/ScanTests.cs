@@ -18,7 +18,7 @@ namespace ELBEREN.Tests.Jobs
             var now = Seeded.LondonNow;
             var booking = server.Book(Seeded.Jane, Seeded.Thames, now.AddMinutes(5), now.AddMinutes(65), "Stand-up");
             var phone = Phone.Start(server.Url);
-            phone.LogInWhenReady("jane.doe", "Welcome#1");
+            phone.LogIn("jane.doe", "Welcome#1");
 
             phone.ScanSticker("QR-THAMES-01");
             phone.WaitFor<ScanDetail>();
@@ -48,7 +48,7 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.LogInWhenReady("jane.doe", "Welcome#1");
+            phone.LogIn("jane.doe", "Welcome#1");
 
             phone.ScanSticker("QR-NOWHERE-99");
             phone.WaitForAlert("QR-NOWHERE-99");
@@ -69,7 +69,7 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.LogInWhenReady("admin", "Admin#2024");
+            phone.LogIn("admin", "Admin#2024");
 
             phone.Tap(Phone.Main(() => phone.Find<StackLayout>("humburgerStack").Children[0]));
             phone.Tap(Phone.Main(() => ((Home)Application.Current.MainPage).Master.FindByName<View>("stkUpdateResource")));

@@ -132,6 +132,14 @@ namespace ELBEREN.Tests
             if (taps.TryGetValue(element, out var last))
                 Thread.Sleep(Math.Max(0, 1000 - (int)(DateTime.UtcNow - last).TotalMilliseconds));
             taps[element] = DateTime.UtcNow;
+            // Nor does a person tap what is disabled: they wait for it.
+            Wait(() => Main(() =>
+            {
+                for (var view = element as VisualElement; view != null; view = view.Parent as VisualElement)
+                    if (!view.IsEnabled)
+                        return false;
+                return true;
+            }), "an enabled " + element);
             Main(() =>
             {
                 switch (element)
@@ -151,7 +159,6 @@ namespace ELBEREN.Tests
                     var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                     if (tap != null)
                     {
-                        tap.Command?.Execute(tap.CommandParameter);
                         tap.SendTapped(view);
                         return;
                     }
