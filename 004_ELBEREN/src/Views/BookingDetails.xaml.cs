@@ -118,11 +118,11 @@ namespace ELBEREN.Views
                             _resourceDetailViewModel.IsClientMatterGLcodeLoaderVisible = false;
 
                         });
-                        // Priority and IsBackground are set after Start. The thread may already be
-                        // running, or may have finished, when they are applied.
-                        serviceThread.Start();
+                        // Priority and IsBackground are set before Start: a thread that has
+                        // already finished throws on them.
                         serviceThread.Priority = ThreadPriority.Normal;
                         serviceThread.IsBackground = true;
+                        serviceThread.Start();
                     }
                 }
                 // The returned values are discarded. Because DateTime is a value type, these calls
