@@ -9,7 +9,6 @@ using ELBEREN.Utilities;
 using ELBEREN.ViewModels;
 using ELBEREN.Views;
 using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace ELBEREN.Tests.Jobs
@@ -18,17 +17,16 @@ namespace ELBEREN.Tests.Jobs
     public class BookingTests
     {
         const string Jane = "7a000000-0000-4000-8000-000000000002";
-        const string Raj = "7a000000-0000-4000-8000-000000000004";
+        const string Thames = "d1000000-0000-4000-8000-000000000001";
+        const string Severn = "d1000000-0000-4000-8000-000000000002";
 
         [Fact]
         public void BookARoomWithTitleNotesAndChargeback()
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.LogIn("jane.doe", "Welcome#1");
-            phone.Search("frmBookRoom");
-            phone.TapRow<Resource>("AvailableRoomView", r => r.ResourceName == "Thames");
-            phone.WaitFor<ResourceDetails>();
+            phone.SignIn();
+            phone.OpenRoom("Thames");
             phone.Tap("btnContinue");
             phone.WaitFor<ResourceBooking>();
             phone.Type("Title", "Budget review");
@@ -50,7 +48,7 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.LogIn("jane.doe", "Welcome#1");
+            phone.SignIn();
             phone.Search("frmBookDesk", "First half");
             phone.Tap(phone.Row((Resource r) => r.ResourceName == "Desk 1.01", "DeskBtn"));
             phone.Confirm();
@@ -67,10 +65,8 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.LogIn("jane.doe", "Welcome#1");
-            phone.Search("frmBookRoom");
-            phone.TapRow<Resource>("AvailableRoomView", r => r.ResourceName == "Thames");
-            phone.WaitFor<ResourceDetails>();
+            phone.SignIn();
+            phone.OpenRoom("Thames");
             phone.Tap("btnService");
             phone.WaitFor<ResourceService>();
 
@@ -108,10 +104,8 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.LogIn("jane.doe", "Welcome#1");
-            phone.Search("frmBookRoom");
-            phone.TapRow<Resource>("AvailableRoomView", r => r.ResourceName == "Thames");
-            phone.WaitFor<ResourceDetails>();
+            phone.SignIn();
+            phone.OpenRoom("Thames");
             phone.Tap("btnAttendees");
             phone.WaitFor<AddAttendees>();
 
@@ -129,7 +123,7 @@ namespace ELBEREN.Tests.Jobs
             phone.Type("ExtEmail", "dana@example.org");
             phone.Type("ExtCompany", "Globex");
             phone.Tap("btnAddExtUser");
-            Phone.Wait(() => phone.Shown<SelectedAttendeesList>("SelectedAttendeesList").Length == 3, "three attendees");
+            Phone.Wait(() => phone.Shown<SelectedAttendeesList>("SelectedAttendeesList").Count(a => a.IsVisible) == 3, "three attendees");
             phone.Tap("btnContinue");
             phone.WaitFor<ResourceBooking>();
             phone.Type("Title", "Client visit");
@@ -143,20 +137,79 @@ namespace ELBEREN.Tests.Jobs
         }
 
         [Fact]
+        public void CancelOneResourceOfAMultiResourceBooking()
+        {
+            using var server = new BookingServerProcess();
+            var start = Booking.Day.AddHours(10);
+            var items = new[] { Thames, Severn }.Select(r => new { ResourceId = r, Start = start, Finish = start.AddHours(1), BookingItemId = Guid.NewGuid() });
+            server.Post("/api/booking", new { OwnerId = Jane, Title = "Two rooms", BookingItems = items });
+            var phone = Phone.Start(server.Url);
+            phone.SignIn();
+            phone.Tap("frmMyBooking");
+            phone.WaitFor<Views.MyBookings>();
+            phone.TapGroupedRow<ResourceItem>("BookingList", r => r.ResourceName == "Severn");
+            phone.WaitFor<BookingDetails>();
+            phone.Tap("CancelBooking");
+            phone.WaitFor<MultiBookingCancelPopup>();
+            phone.Tap("btnConfirm");
+            Phone.Wait(() => Phone.Main(() => phone.Page is BookingConfirmation && phone.Find<Button>("Home1").IsVisible), "the cancellation");
+
+            var booking = server.MyBookings(Jane).Single();
+            Assert.Equal("Thames", (string)booking["Resources"]["ResourceItems"].AsArray().Single()["ResourceName"]);
+        }
+
+        [Fact]
+        public void EditTheServicesAndTitleOfABooking()
+        {
+            using var server = new BookingServerProcess();
+            var start = Booking.Day.AddHours(10);
+            var room = Guid.NewGuid();
+            server.Post("/api/booking", new
+            {
+                OwnerId = Jane, Title = "Planning", BookingItems = new object[]
+                {
+                    new { ResourceId = Thames, Start = start, Finish = start.AddHours(1), BookingItemId = room },
+                    new { ResourceId = "ad000000-0000-4000-8000-000000000005", ParentBookingItemId = room, ResourceQuantity = 1 }
+                }
+            });
+            var phone = Phone.Start(server.Url);
+            phone.SignIn();
+            phone.Tap("frmMyBooking");
+            phone.TapGroupedRow<ResourceItem>("BookingList", r => r.ResourceName == "Thames");
+            phone.WaitFor<BookingDetails>();
+            Phone.Wait(() => Phone.Main(() => phone.Find<Button>("btnAddServices").IsVisible), "the services button");
+            phone.Tap("btnAddServices");
+            phone.WaitFor<ResourceService>();
+            phone.Press(phone.Text("+", phone.Row((ResourceAddon a) => a.AddOnName == "Flip chart" && a.IsSelected)));
+            phone.Tap(phone.Text("Coffee", phone.Row((ResourceAddon a) => a.AddOnName == "Coffee")));
+            phone.Tap("btnContinue");
+            phone.WaitFor<ResourceBooking>();
+            Assert.Equal("Planning", Phone.Main(() => phone.Find<Entry>("Title").Text));
+            phone.Type("Title", "Planning, with coffee");
+            phone.Confirm();
+
+            var booking = server.MyBookings(Jane).Single();
+            Assert.Equal("Planning, with coffee", (string)booking["Title"]);
+            var addOns = booking["AddOns"]["AddOnItems"].AsArray();
+            Assert.Equal(2, (int)addOns.Single(a => (string)a["ResourceName"] == "Flip chart")["ResourceQuantity"]);
+            Assert.Equal(1, (int)addOns.Single(a => (string)a["ResourceName"] == "Coffee")["ResourceQuantity"]);
+        }
+
+        [Fact]
         public void CancelFromTheConfirmationFreesTheRoom()
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.LogIn("raj.patel", "Welcome#1");
-            try { phone.BookRoom("Severn", "Stand-up"); } finally { Booking.Dump(); }
+            phone.SignIn();
+            phone.BookRoom("Severn", "Stand-up");
             phone.Answer(true);
             phone.Tap("Cancel");
             Phone.Wait(() => Phone.Main(() => phone.Find<Button>("Home1").IsVisible), "the cancellation");
-            Assert.Empty(server.MyBookings(Raj));
+            Assert.Empty(server.MyBookings(Jane));
 
             phone.Tap("Home1");
             phone.BookRoom("Severn", "Stand-up");
-            Assert.Single(server.MyBookings(Raj));
+            Assert.Single(server.MyBookings(Jane));
         }
     }
 
@@ -175,8 +228,20 @@ namespace ELBEREN.Tests.Jobs
             }
         }
 
+        /// <summary>
+        /// Logs Jane in once the login button shows and is enabled (it is not while the page
+        /// checks the server, and Phone.LogIn taps at once: a tap on a disabled button is lost).
+        /// </summary>
+        public static void SignIn(this Phone phone)
+        {
+            phone.WaitFor<Login>();
+            var submit = phone.Find<Button>("Submit");
+            Phone.Wait(() => Phone.Main(() => submit.IsVisible && submit.IsEnabled), "the login button");
+            phone.LogIn("jane.doe", "Welcome#1");
+        }
+
         /// <summary>From the booking options, taps the tile, picks the day and finds what is free.</summary>
-        public static AvailableResource Search(this Phone phone, string tile, string timeOption = null)
+        public static void Search(this Phone phone, string tile, string timeOption = null)
         {
             phone.WaitFor<BookingOption>();
             phone.Tap(tile);
@@ -188,20 +253,21 @@ namespace ELBEREN.Tests.Jobs
             if (timeOption != null)
                 phone.Tap(phone.Text(timeOption));
             phone.Tap("Search");
-            return phone.WaitFor<AvailableResource>();
+            phone.WaitFor<AvailableResource>();
         }
 
-        /// <summary>From the search results, opens the room, goes on to the booking form and books it with the chargeback codes.</summary>
-        public static void Dump()
-        {
-            foreach (var a in AndroidHost.Alerts) Console.WriteLine("ALERT " + a.Title + " | " + a.Message);
-        }
-
-        public static void BookRoom(this Phone phone, string room, string title)
+        /// <summary>Searches the rooms and opens the room's details.</summary>
+        public static void OpenRoom(this Phone phone, string room)
         {
             phone.Search("frmBookRoom");
             phone.TapRow<Resource>("AvailableRoomView", r => r.ResourceName == room);
             phone.WaitFor<ResourceDetails>();
+        }
+
+        /// <summary>Opens the room, goes on to the booking form and books it with the chargeback codes.</summary>
+        public static void BookRoom(this Phone phone, string room, string title)
+        {
+            phone.OpenRoom(room);
             phone.Tap("btnContinue");
             phone.WaitFor<ResourceBooking>();
             phone.Type("Title", title);
@@ -283,6 +349,20 @@ namespace ELBEREN.Tests.Jobs
             });
         }
 
+        /// <summary>Taps the first row of the named grouped list whose item matches (Phone.TapRow reads ungrouped lists).</summary>
+        public static void TapGroupedRow<T>(this Phone phone, string list, Func<T, bool> match)
+        {
+            var view = phone.Find<ListView>(list);
+            Phone.Wait(() => Phone.Main(() =>
+            {
+                var groups = view.ItemsSource?.Cast<System.Collections.IEnumerable>().Select(g => g.Cast<object>().ToList()).ToList() ?? new System.Collections.Generic.List<System.Collections.Generic.List<object>>();
+                var group = groups.FindIndex(g => g.Any(i => i is T item && match(item)));
+                if (group >= 0)
+                    view.NotifyRowTapped(group, groups[group].FindIndex(i => i is T item && match(item)), null);
+                return group >= 0;
+            }), "a row of " + list);
+        }
+
         /// <summary>Types into the view letter by letter, as a keyboard does.</summary>
         public static void TypeInto(this Phone phone, InputView view, string text)
         {
@@ -290,11 +370,10 @@ namespace ELBEREN.Tests.Jobs
                 Phone.Main(() => view.Text = text.Substring(0, i));
         }
 
-        /// <summary>The label, button or menu item on the page shown (or in the given view) with that text.</summary>
+        /// <summary>The label or button on the page shown (or in the given view) with that text.</summary>
         public static Element Text(this Phone phone, string text, Element within = null)
         {
-            return Phone.Wait(() => Phone.Main(() => Views(within ?? phone.Page).SelectMany(e => e is ViewCell c ? new Element[] { c }.Concat(c.ContextActions) : new[] { e })
-                .FirstOrDefault(e => (e is Label l ? l.Text : e is Button b ? b.Text : (e as MenuItem)?.Text)?.Trim() == text)), "the text " + text);
+            return Phone.Wait(() => Phone.Main(() => Views(within ?? phone.Page).FirstOrDefault(e => (e is Label l ? l.Text : (e as Button)?.Text)?.Trim() == text)), "the text " + text);
         }
 
         static System.Collections.Generic.IEnumerable<Element> Views(Element root)
