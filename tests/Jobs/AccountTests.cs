@@ -157,7 +157,7 @@ namespace ELBEREN.Tests.Jobs
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
             phone.LogIn("jane.doe", "Welcome#1");
-            phone.Tap(Phone.Main(() => Descendants(phone.Page).OfType<Image>().First(i => (i.Source as FileImageSource)?.File == "logout.png")));
+            phone.Tap(Phone.Main(() => Phone.Descendants(phone.Page).OfType<Image>().First(i => (i.Source as FileImageSource)?.File == "logout.png")));
             phone.LogIn("admin", "Admin#2024");
             var menu = Phone.Main(() => ((Home)Application.Current.MainPage).Master);
             phone.Tap(Phone.Main(() => menu.FindByName<StackLayout>("logout")));
@@ -191,9 +191,5 @@ namespace ELBEREN.Tests.Jobs
             phone.Tap("finishButton");
         }
 
-        private static IEnumerable<Element> Descendants(Element element)
-        {
-            return ((IElementController)element).LogicalChildren.SelectMany(c => Descendants(c).Prepend(c));
-        }
     }
 }

@@ -25,7 +25,7 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.SignIn();
+            phone.LogIn("jane.doe", "Welcome#1");
             phone.OpenRoom("Thames");
             phone.Tap("btnContinue");
             phone.WaitFor<ResourceBooking>();
@@ -48,7 +48,7 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.SignIn();
+            phone.LogIn("jane.doe", "Welcome#1");
             phone.Search("frmBookDesk", "First half");
             phone.Tap(phone.Row((Resource r) => r.ResourceName == "Desk 1.01", "DeskBtn"));
             phone.Confirm();
@@ -65,7 +65,7 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.SignIn();
+            phone.LogIn("jane.doe", "Welcome#1");
             phone.OpenRoom("Thames");
             phone.Tap("btnService");
             phone.WaitFor<ResourceService>();
@@ -73,17 +73,17 @@ namespace ELBEREN.Tests.Jobs
             var flipChart = phone.Row((ResourceAddon a) => a.AddOnName == "Flip chart");
             phone.Tap(phone.Text("Flip chart", flipChart));
             for (int i = 0; i < 3; i++)
-                phone.Press(phone.Text("+", flipChart));
+                phone.Tap(phone.Text("+", flipChart));
             phone.WaitForAlert(MessageConstants.Service_MaxQuantity);
             Assert.Equal(3, ((ResourceAddon)flipChart.BindingContext).Quantity);
-            phone.Press(phone.Text("-", flipChart));
+            phone.Tap(phone.Text("-", flipChart));
 
             var coffee = phone.Row((ResourceAddon a) => a.AddOnName == "Coffee");
             phone.Tap(phone.Text("Coffee", coffee));
             phone.Tap(((ViewCell)coffee.Parent).ContextActions.Single(m => ((FileImageSource)m.IconImageSource).File == "detail"));
             phone.WaitFor<ServiceDetail>();
             for (int i = 0; i < 5; i++)
-                phone.Press(phone.Text("+"));
+                phone.Tap(phone.Text("+"));
             phone.Type("Notes", "Oat milk");
             phone.Tap("btnBack");
             phone.WaitFor<ResourceService>();
@@ -104,7 +104,7 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.SignIn();
+            phone.LogIn("jane.doe", "Welcome#1");
             phone.OpenRoom("Thames");
             phone.Tap("btnAttendees");
             phone.WaitFor<AddAttendees>();
@@ -144,10 +144,10 @@ namespace ELBEREN.Tests.Jobs
             var items = new[] { Thames, Severn }.Select(r => new { ResourceId = r, Start = start, Finish = start.AddHours(1), BookingItemId = Guid.NewGuid() });
             server.Post("/api/booking", new { OwnerId = Jane, Title = "Two rooms", BookingItems = items });
             var phone = Phone.Start(server.Url);
-            phone.SignIn();
+            phone.LogIn("jane.doe", "Welcome#1");
             phone.Tap("frmMyBooking");
             phone.WaitFor<Views.MyBookings>();
-            phone.TapGroupedRow<ResourceItem>("BookingList", r => r.ResourceName == "Severn");
+            phone.TapRow<ResourceItem>("BookingList", r => r.ResourceName == "Severn");
             phone.WaitFor<BookingDetails>();
             phone.Tap("CancelBooking");
             phone.WaitFor<MultiBookingCancelPopup>();
@@ -173,14 +173,14 @@ namespace ELBEREN.Tests.Jobs
                 }
             });
             var phone = Phone.Start(server.Url);
-            phone.SignIn();
+            phone.LogIn("jane.doe", "Welcome#1");
             phone.Tap("frmMyBooking");
-            phone.TapGroupedRow<ResourceItem>("BookingList", r => r.ResourceName == "Thames");
+            phone.TapRow<ResourceItem>("BookingList", r => r.ResourceName == "Thames");
             phone.WaitFor<BookingDetails>();
             Phone.Wait(() => Phone.Main(() => phone.Find<Button>("btnAddServices").IsVisible), "the services button");
             phone.Tap("btnAddServices");
             phone.WaitFor<ResourceService>();
-            phone.Press(phone.Text("+", phone.Row((ResourceAddon a) => a.AddOnName == "Flip chart" && a.IsSelected)));
+            phone.Tap(phone.Text("+", phone.Row((ResourceAddon a) => a.AddOnName == "Flip chart" && a.IsSelected)));
             phone.Tap(phone.Text("Coffee", phone.Row((ResourceAddon a) => a.AddOnName == "Coffee")));
             phone.Tap("btnContinue");
             phone.WaitFor<ResourceBooking>();
@@ -200,7 +200,7 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
-            phone.SignIn();
+            phone.LogIn("jane.doe", "Welcome#1");
             phone.BookRoom("Severn", "Stand-up");
             phone.Answer(true);
             phone.Tap("Cancel");
@@ -226,18 +226,6 @@ namespace ELBEREN.Tests.Jobs
                     day = day.AddDays(1);
                 return day;
             }
-        }
-
-        /// <summary>
-        /// Logs Jane in once the login button shows and is enabled (it is not while the page
-        /// checks the server, and Phone.LogIn taps at once: a tap on a disabled button is lost).
-        /// </summary>
-        public static void SignIn(this Phone phone)
-        {
-            phone.WaitFor<Login>();
-            var submit = phone.Find<Button>("Submit");
-            Phone.Wait(() => Phone.Main(() => submit.IsVisible && submit.IsEnabled), "the login button");
-            phone.LogIn("jane.doe", "Welcome#1");
         }
 
         /// <summary>From the booking options, taps the tile, picks the day and finds what is free.</summary>
@@ -280,7 +268,7 @@ namespace ELBEREN.Tests.Jobs
             var form = (ResourceDetailViewModel)phone.WaitFor<ResourceBooking>().BindingContext;
             Phone.Wait(() => form.IsClientMatterVisible && form.IsCodeLookupVisible, "the client-matter and code fields");
             phone.TypeInto(phone.Entry("Client"), "Acme");
-            phone.Press(phone.Row((ClientMatter c) => c.MatterName == "Annual review"));
+            phone.Tap(phone.Row((ClientMatter c) => c.MatterName == "Annual review"));
             phone.TypeInto(phone.Entry("GL Code"), "FIN");
             phone.TapRow<CodeLookup>("codeLookupList", c => c.Field2 == "4100");
             phone.Tap("confirmBooking");
@@ -303,7 +291,7 @@ namespace ELBEREN.Tests.Jobs
         /// <summary>The entry on the page shown whose placeholder starts so.</summary>
         public static Entry Entry(this Phone phone, string placeholder)
         {
-            return Phone.Wait(() => Phone.Main(() => Views(phone.Page).OfType<Entry>().FirstOrDefault(e => e.Placeholder?.StartsWith(placeholder) == true)), "entry " + placeholder);
+            return Phone.Wait(() => Phone.Main(() => Phone.Descendants(phone.Page).OfType<Entry>().FirstOrDefault(e => e.Placeholder?.StartsWith(placeholder) == true)), "entry " + placeholder);
         }
 
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, ViewCell> Cells = new System.Runtime.CompilerServices.ConditionalWeakTable<object, ViewCell>();
@@ -313,7 +301,7 @@ namespace ELBEREN.Tests.Jobs
         {
             return Phone.Wait(() => Phone.Main(() =>
             {
-                foreach (var list in Views(phone.Page).OfType<ListView>().Where(l => l.IsVisible && l.ItemsSource != null))
+                foreach (var list in Phone.Descendants(phone.Page).OfType<ListView>().Where(l => l.IsVisible && l.ItemsSource != null))
                 {
                     var items = list.IsGroupingEnabled ? list.ItemsSource.Cast<System.Collections.IEnumerable>().SelectMany(g => g.Cast<object>()) : list.ItemsSource.Cast<object>();
                     var item = items.FirstOrDefault(i => i is T shown && match(shown));
@@ -327,40 +315,11 @@ namespace ELBEREN.Tests.Jobs
                             cell.BindingContext = item;
                             return cell;
                         }).View;
-                        return part == null ? row : Views(row).OfType<View>().First(v => v.StyleId == part);
+                        return part == null ? row : Phone.Descendants(row).OfType<View>().First(v => v.StyleId == part);
                     }
                 }
                 return null;
             }), "a row of " + typeof(T).Name);
-        }
-
-        /// <summary>
-        /// Taps a view whose tap recognizer runs a command: once, as a finger does (Phone.Tap runs
-        /// such a command twice, since SendTapped runs it too).
-        /// </summary>
-        public static void Press(this Phone phone, Element element)
-        {
-            Phone.Main(() =>
-            {
-                var view = (View)element;
-                while (!view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
-                    view = (View)view.Parent;
-                view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
-            });
-        }
-
-        /// <summary>Taps the first row of the named grouped list whose item matches (Phone.TapRow reads ungrouped lists).</summary>
-        public static void TapGroupedRow<T>(this Phone phone, string list, Func<T, bool> match)
-        {
-            var view = phone.Find<ListView>(list);
-            Phone.Wait(() => Phone.Main(() =>
-            {
-                var groups = view.ItemsSource?.Cast<System.Collections.IEnumerable>().Select(g => g.Cast<object>().ToList()).ToList() ?? new System.Collections.Generic.List<System.Collections.Generic.List<object>>();
-                var group = groups.FindIndex(g => g.Any(i => i is T item && match(item)));
-                if (group >= 0)
-                    view.NotifyRowTapped(group, groups[group].FindIndex(i => i is T item && match(item)), null);
-                return group >= 0;
-            }), "a row of " + list);
         }
 
         /// <summary>Types into the view letter by letter, as a keyboard does.</summary>
@@ -373,25 +332,7 @@ namespace ELBEREN.Tests.Jobs
         /// <summary>The label or button on the page shown (or in the given view) with that text.</summary>
         public static Element Text(this Phone phone, string text, Element within = null)
         {
-            return Phone.Wait(() => Phone.Main(() => Views(within ?? phone.Page).FirstOrDefault(e => (e is Label l ? l.Text : (e as Button)?.Text)?.Trim() == text)), "the text " + text);
-        }
-
-        static System.Collections.Generic.IEnumerable<Element> Views(Element root)
-        {
-            return new[] { root }.Concat(((IElementController)root).LogicalChildren.SelectMany(Views));
-        }
-
-        public static JsonNode Get(this BookingServerProcess server, string path)
-        {
-            using var client = new HttpClient();
-            return JsonNode.Parse(client.GetStringAsync(server.Url + path).Result);
-        }
-
-        public static JsonNode Post(this BookingServerProcess server, string path, object body)
-        {
-            using var client = new HttpClient();
-            var content = new StringContent(System.Text.Json.JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
-            return JsonNode.Parse(client.PostAsync(server.Url + path, content).Result.Content.ReadAsStringAsync().Result);
+            return Phone.Wait(() => Phone.Main(() => Phone.Descendants(within ?? phone.Page).FirstOrDefault(e => (e is Label l ? l.Text : (e as Button)?.Text)?.Trim() == text)), "the text " + text);
         }
 
         public static JsonArray MyBookings(this BookingServerProcess server, string userId)

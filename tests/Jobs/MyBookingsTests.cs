@@ -19,7 +19,7 @@ namespace ELBEREN.Tests.Jobs
         public void TheListGroupsTheUsersBookingsByDayAndABookingShowsItsDetails()
         {
             using var server = new BookingServerProcess();
-            var tomorrow = Seeded.LondonNow.Date.AddDays(1);
+            var tomorrow = BookingServerProcess.LondonNow.Date.AddDays(1);
             server.Book(Seeded.Jane, Seeded.Thames, tomorrow.AddHours(10), tomorrow.AddHours(11), "Planning");
             server.Book(Seeded.Jane, Seeded.Severn, tomorrow.AddDays(1).AddHours(14), tomorrow.AddDays(1).AddHours(15), "Review");
             server.Book(Seeded.Raj, Seeded.Thames, tomorrow.AddHours(12), tomorrow.AddHours(13), "Not Jane's");
@@ -32,7 +32,7 @@ namespace ELBEREN.Tests.Jobs
                 .Select(g => g.DayOfWeek + ": " + string.Join(", ", g.Select(r => r.ResourceName))).ToList()), "the bookings listed");
             Assert.Equal(new[] { $"{tomorrow:dddd}: Thames", $"{tomorrow.AddDays(1):dddd}: Severn" }, days);
 
-            phone.TapGroupedRow<ResourceItem>("BookingList", r => r.ResourceName == "Severn");
+            phone.TapRow<ResourceItem>("BookingList", r => r.ResourceName == "Severn");
             var details = phone.WaitFor<BookingDetails>();
             var shown = Phone.Main(() => ((ResourceDetailViewModel)details.BindingContext).ResourceItem);
             Assert.Equal(("Severn", "Review", "14:00", "15:00"), (shown.ResourceName, shown.BookingTitle, shown.StartTimeUpdated, shown.EndTimeUpdated));
@@ -42,7 +42,7 @@ namespace ELBEREN.Tests.Jobs
         public void TheUserChecksInWithinTheWindowOnlyOnceThenChecksOut()
         {
             using var server = new BookingServerProcess();
-            var now = Seeded.LondonNow;
+            var now = BookingServerProcess.LondonNow;
             var booking = server.Book(Seeded.Jane, Seeded.Thames, now.AddMinutes(5), now.AddMinutes(65), "Stand-up");
             server.Book(Seeded.Jane, Seeded.Severn, now.AddHours(3), now.AddHours(4), "Later");
             var phone = Phone.Start(server.Url);
@@ -50,13 +50,13 @@ namespace ELBEREN.Tests.Jobs
 
             phone.Tap("frmMyBooking");
             phone.WaitFor<MyBookings>();
-            phone.TapGroupedRow<ResourceItem>("BookingList", r => r.ResourceName == "Severn");
+            phone.TapRow<ResourceItem>("BookingList", r => r.ResourceName == "Severn");
             phone.WaitFor<BookingDetails>();
             Assert.False(Phone.Main(() => phone.Find<Button>("btnCheckIn").IsVisible), "check-in is offered three hours early");
 
             Phone.Main(() => phone.Page.Navigation.PopAsync());
             phone.WaitFor<MyBookings>();
-            phone.TapGroupedRow<ResourceItem>("BookingList", r => r.ResourceName == "Thames");
+            phone.TapRow<ResourceItem>("BookingList", r => r.ResourceName == "Thames");
             phone.WaitFor<BookingDetails>();
             Phone.Wait(() => Phone.Main(() => phone.Find<Button>("btnCheckIn").IsVisible), "the check-in button");
             phone.Tap("btnCheckIn");
@@ -67,7 +67,7 @@ namespace ELBEREN.Tests.Jobs
             phone.WaitFor<BookingOption>();
             phone.Tap("frmMyBooking");
             phone.WaitFor<MyBookings>();
-            phone.TapGroupedRow<ResourceItem>("BookingList", r => r.ResourceName == "Thames");
+            phone.TapRow<ResourceItem>("BookingList", r => r.ResourceName == "Thames");
             phone.WaitFor<BookingDetails>();
             Phone.Wait(() => Phone.Main(() => phone.Find<Button>("btnCheckOut").IsVisible), "the check-out button");
             Assert.False(Phone.Main(() => phone.Find<Button>("btnCheckIn").IsVisible), "check-in is offered twice");
@@ -86,57 +86,10 @@ namespace ELBEREN.Tests.Jobs
         public const string Thames = "d1000000-0000-4000-8000-000000000001";
         public const string Severn = "d1000000-0000-4000-8000-000000000002";
 
-        private static readonly TimeZoneInfo London = TimeZoneInfo.FindSystemTimeZoneById("Europe/London");
-
-        /// <summary>The time now at the seeded property; bookings are given in its time.</summary>
-        public static DateTime LondonNow => TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, London);
-
-        private static readonly HttpClient Client = new HttpClient();
-
-        public static JsonNode Post(this BookingServerProcess server, string path, object body)
-        {
-            var content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
-            return JsonNode.Parse(Client.PostAsync(server.Url + path, content).Result.Content.ReadAsStringAsync().Result);
-        }
-
-        /// <summary>Books the resource for the user (times at the property); gives the booking's id.</summary>
-        public static string Book(this BookingServerProcess server, string userId, string resourceId, DateTime start, DateTime finish, string title)
-        {
-            var booking = server.Post("/api/booking", new
-            {
-                OwnerId = userId,
-                Title = title,
-                BookingItems = new[] { new { ResourceId = resourceId, Start = TimeZoneInfo.ConvertTimeToUtc(start, London), Finish = TimeZoneInfo.ConvertTimeToUtc(finish, London) } }
-            });
-            return booking["BookingId"]!.GetValue<string>();
-        }
-
         /// <summary>The booking as the server now holds it: its first booked resource.</summary>
         public static JsonNode Booked(this BookingServerProcess server, string bookingId)
         {
             return server.Post("/api/Booking/MyBooking", new { bookingId })["Bookings"]![0]!["Resources"]!["ResourceItems"]![0];
-        }
-    }
-
-    internal static class Steps
-    {
-        /// <summary>
-        /// Taps the first row of the named grouped list whose item matches, a second after the list
-        /// is shown, as a person would (MyBookings drops a row tap within a second of the last).
-        /// </summary>
-        public static void TapGroupedRow<TItem>(this Phone phone, string list, Func<TItem, bool> match)
-        {
-            System.Threading.Thread.Sleep(1000);
-            var listView = phone.Find<ListView>(list);
-            Phone.Wait(() => Phone.Main(() =>
-            {
-                var groups = listView.ItemsSource?.Cast<System.Collections.IEnumerable>().Select(g => g.Cast<object>().ToList()).ToList();
-                var group = groups?.FindIndex(g => g.Any(i => i is TItem item && match(item))) ?? -1;
-                if (group < 0)
-                    return false;
-                listView.NotifyRowTapped(group, groups[group].FindIndex(i => i is TItem item && match(item)), null);
-                return true;
-            }), "a row of " + list);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace ELBEREN.Tests.Jobs
             using var server = new BookingServerProcess();
             var phone = OpenFavourites(Phone.Start(server.Url));
             phone.Type("searchResource", "Tham");
-            var list = Phone.Wait(() => Phone.Main(() => Descendants(phone.Page).OfType<ListView>().FirstOrDefault(l => l.ItemsSource?.Cast<object>().Any() == true)), "the resources found");
+            var list = Phone.Wait(() => Phone.Main(() => Phone.Descendants(phone.Page).OfType<ListView>().FirstOrDefault(l => l.ItemsSource?.Cast<object>().Any() == true)), "the resources found");
             Phone.Main(() => list.NotifyRowTapped(0, null));
             Phone.Wait(() => Favourites(phone).Contains("Thames"), "Thames among the favourites");
             phone.Tap("confirmBooking");
@@ -82,11 +82,11 @@ namespace ELBEREN.Tests.Jobs
             Phone.Main(() => to.Date = today.AddDays(3));
             phone.Tap(StatusChoice(phone, "Travelling"));
             phone.WaitFor<MultiDaySummaryPopup>();
-            Assert.Contains(Phone.Main(() => Descendants(phone.Page).OfType<Label>().Select(l => l.FormattedText?.ToString() ?? "").ToList()), t => t.Contains("Travelling"));
-            phone.Tap(Phone.Main(() => Descendants(phone.Page).OfType<Button>().Single()));
+            Assert.Contains(Phone.Main(() => Phone.Descendants(phone.Page).OfType<Label>().Select(l => l.FormattedText?.ToString() ?? "").ToList()), t => t.Contains("Travelling"));
+            phone.Tap(Phone.Main(() => Phone.Descendants(phone.Page).OfType<Button>().Single()));
             phone.WaitFor<StatusDetails>();
 
-            phone.Tap(Phone.Main(() => Descendants(phone.Page).OfType<Image>().First(i => (i.Source as FileImageSource)?.File == "navigationcross.png")));
+            phone.Tap(Phone.Main(() => Phone.Descendants(phone.Page).OfType<Image>().First(i => (i.Source as FileImageSource)?.File == "navigationcross.png")));
             phone.WaitFor<ProfilePage>();
             phone.Tap("UpdateStatusFrame");
             phone.WaitFor<StatusDetails>();
@@ -129,7 +129,7 @@ namespace ELBEREN.Tests.Jobs
         private static Color StatusColour(Phone phone, DateTime date)
         {
             var day = Day(phone, date);
-            return Phone.Main(() => Descendants(day).OfType<Frame>().Single().BackgroundColor);
+            return Phone.Main(() => Phone.Descendants(day).OfType<Frame>().Single().BackgroundColor);
         }
 
         private static View StatusChoice(Phone phone, string status)
@@ -151,13 +151,9 @@ namespace ELBEREN.Tests.Jobs
         private static string[] Favourites(Phone phone)
         {
             var favourites = phone.Find<StackLayout>("DynamicExpanderLayout");
-            return Phone.Main(() => Descendants(favourites).OfType<Label>().Select(l => l.Text).ToArray());
+            return Phone.Main(() => Phone.Descendants(favourites).OfType<Label>().Select(l => l.Text).ToArray());
         }
 
-        private static IEnumerable<Element> Descendants(Element element)
-        {
-            return ((IElementController)element).LogicalChildren.SelectMany(c => Descendants(c).Prepend(c));
-        }
     }
 
 }

@@ -15,7 +15,7 @@ namespace ELBEREN.Tests.Jobs
         public void ScanningTheStickerChecksInExtendsAndChecksOutTheUsersBookingNow()
         {
             using var server = new BookingServerProcess();
-            var now = Seeded.LondonNow;
+            var now = BookingServerProcess.LondonNow;
             var booking = server.Book(Seeded.Jane, Seeded.Thames, now.AddMinutes(5), now.AddMinutes(65), "Stand-up");
             var phone = Phone.Start(server.Url);
             phone.LogIn("jane.doe", "Welcome#1");

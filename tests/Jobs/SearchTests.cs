@@ -19,17 +19,16 @@ namespace ELBEREN.Tests.Jobs
     {
         const string Raj = "7a000000-0000-4000-8000-000000000004";
         const string Thames = "d1000000-0000-4000-8000-000000000001", Severn = "d1000000-0000-4000-8000-000000000002", Desk101 = "d1000000-0000-4000-8000-000000000011";
-        static readonly TimeZoneInfo London = TimeZoneInfo.FindSystemTimeZoneById("Europe/London");
-        static DateTime Today => TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, London).Date;
+        static DateTime Today => TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, BookingServerProcess.London).Date;
 
         [Fact]
         public void RoomDeskAndColleagueSearchesFindTheFreeResourcesAndTheColleaguesBooking()
         {
             using var server = new BookingServerProcess();
-            var now = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, London);
-            Book(server, Raj, Thames, Today.AddDays(1).AddHours(10), Today.AddDays(1).AddHours(11));
-            Book(server, Raj, Desk101, Today.AddDays(1).AddHours(8), Today.AddDays(1).AddHours(18));
-            Book(server, Raj, Severn, now.Date.AddHours(now.Hour), now.Date.AddHours(now.Hour + 3));
+            var now = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, BookingServerProcess.London);
+            server.Book(Raj, Thames, Today.AddDays(1).AddHours(10), Today.AddDays(1).AddHours(11));
+            server.Book(Raj, Desk101, Today.AddDays(1).AddHours(8), Today.AddDays(1).AddHours(18));
+            server.Book(Raj, Severn, now.Date.AddHours(now.Hour), now.Date.AddHours(now.Hour + 3));
             var phone = Phone.Start(server.Url);
             phone.LogIn("jane.doe", "Welcome#1");
 
@@ -59,7 +58,7 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             // Thames is busy from 11:30 tomorrow; with its 15-minute breakdown it is still free for 10:00-11:00.
-            Book(server, Raj, Thames, Today.AddDays(1).AddHours(11.5), Today.AddDays(1).AddHours(12.5));
+            server.Book(Raj, Thames, Today.AddDays(1).AddHours(11.5), Today.AddDays(1).AddHours(12.5));
             var phone = Phone.Start(server.Url);
             phone.LogIn("jane.doe", "Welcome#1");
             phone.Tap("frmBookRoom");
@@ -67,7 +66,7 @@ namespace ELBEREN.Tests.Jobs
             Shows(rooms, "Boardroom", "Severn", "Thames");
 
             var table = phone.Find<TableView>("filterTableView");
-            var videoYes = Phone.Wait(() => Phone.Main(() => table.Root.FirstOrDefault(s => s.Title == "Video conferencing")?.SelectMany(Descendants)
+            var videoYes = Phone.Wait(() => Phone.Main(() => table.Root.FirstOrDefault(s => s.Title == "Video conferencing")?.SelectMany(Phone.Descendants)
                 .OfType<Controls.RadioButton>().FirstOrDefault(r => r.Text == GeneralConstants.YES)), "the video conferencing filter");
             phone.Tap("filter");
             Assert.True(Phone.Main(() => phone.Find<StackLayout>("filterPanel").IsVisible));
@@ -149,14 +148,8 @@ namespace ELBEREN.Tests.Jobs
             return Phone.Main(() =>
             {
                 var row = view.ItemsSource.Cast<Resource>().ToList().FindIndex(r => r.ResourceName == name);
-                return Descendants(((ITemplatedItemsView<Cell>)view).TemplatedItems[row]).OfType<Button>().Single();
+                return Phone.Descendants(((ITemplatedItemsView<Cell>)view).TemplatedItems[row]).OfType<Button>().Single();
             });
-        }
-
-        static System.Collections.Generic.IEnumerable<Element> Descendants(Element element)
-        {
-            var children = element is ViewCell cell ? new Element[] { cell.View } : ((IElementController)element).LogicalChildren.ToArray();
-            return children.Concat(children.SelectMany(Descendants));
         }
 
         /// <summary>
@@ -215,14 +208,5 @@ namespace ELBEREN.Tests.Jobs
             return client.GetStringAsync(Phone.Main(() => view.Uri) + query).Result;
         }
 
-        /// <summary>A booking made on the server by someone else, in the property's local time.</summary>
-        static void Book(BookingServerProcess server, string user, string resource, DateTime from, DateTime to)
-        {
-            string Utc(DateTime local) => TimeZoneInfo.ConvertTimeToUtc(local, London).ToString("yyyy-MM-ddTHH:mm:ssZ");
-            var body = $"{{\"OwnerId\":\"{user}\",\"BookingItems\":[{{\"ResourceId\":\"{resource}\",\"Start\":\"{Utc(from)}\",\"Finish\":\"{Utc(to)}\"}}]}}";
-            using var client = new HttpClient();
-            var answer = client.PostAsync(server.Url + "/api/booking", new StringContent(body, Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
-            Assert.Contains("\"ErrorCode\":0", answer);
-        }
     }
 }

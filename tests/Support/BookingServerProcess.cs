@@ -6,6 +6,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 
@@ -52,6 +55,37 @@ namespace ELBEREN.Tests
         }
 
         public string Url { get; }
+
+        /// <summary>The seeded property's time zone; the tests give times of day there.</summary>
+        public static readonly TimeZoneInfo London = TimeZoneInfo.FindSystemTimeZoneById("Europe/London");
+
+        public static DateTime LondonNow => TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, London);
+
+        private static readonly HttpClient client = new HttpClient();
+
+        /// <summary>The server's JSON answer to a request of the app's, e.g. to set up or read its data.</summary>
+        public JsonNode Post(string path, object body)
+        {
+            var content = new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
+            return JsonNode.Parse(client.PostAsync(Url + path, content).Result.Content.ReadAsStringAsync().Result);
+        }
+
+        public JsonNode Get(string path)
+        {
+            return JsonNode.Parse(client.GetStringAsync(Url + path).Result);
+        }
+
+        /// <summary>Books the resource for the user from start to finish (London times); gives the booking's id.</summary>
+        public string Book(string userId, string resourceId, DateTime start, DateTime finish, string title = null)
+        {
+            var booking = Post("/api/booking", new
+            {
+                OwnerId = userId,
+                Title = title,
+                BookingItems = new[] { new { ResourceId = resourceId, Start = TimeZoneInfo.ConvertTimeToUtc(start, London), Finish = TimeZoneInfo.ConvertTimeToUtc(finish, London) } }
+            });
+            return booking["BookingId"]?.GetValue<string>() ?? throw new InvalidOperationException(booking["Message"]?.ToString());
+        }
 
         /// <summary>The first line of the server's output that matches, once it has been written.</summary>
         public Match WaitForOutput(string pattern)

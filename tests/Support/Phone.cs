@@ -167,19 +167,36 @@ namespace ELBEREN.Tests
             });
         }
 
-        /// <summary>Taps the first row of the named list whose item matches.</summary>
+        /// <summary>
+        /// Taps the first row of the named list (grouped or not) whose item matches, a second after
+        /// the last tap at the earliest, as a person would (some lists drop a quicker tap).
+        /// </summary>
         public void TapRow<TItem>(string list, Func<TItem, bool> match)
         {
             var listView = Find<ListView>(list);
+            Thread.Sleep(Math.Max(0, 1000 - (int)(DateTime.UtcNow - taps.Values.DefaultIfEmpty().Max()).TotalMilliseconds));
             Wait(() => Main(() =>
             {
-                var items = listView.ItemsSource?.Cast<object>().ToList();
-                var index = items?.FindIndex(i => i is TItem item && match(item)) ?? -1;
-                if (index < 0)
+                var groups = listView.IsGroupingEnabled
+                    ? listView.ItemsSource?.Cast<System.Collections.IEnumerable>().Select(g => g.Cast<object>().ToList()).ToList()
+                    : new[] { listView.ItemsSource?.Cast<object>().ToList() }.Where(g => g != null).ToList();
+                var group = groups?.FindIndex(g => g.Any(i => i is TItem item && match(item))) ?? -1;
+                if (group < 0)
                     return false;
-                listView.NotifyRowTapped(index, null);
+                var index = groups[group].FindIndex(i => i is TItem item && match(item));
+                if (listView.IsGroupingEnabled)
+                    listView.NotifyRowTapped(group, index, null);
+                else
+                    listView.NotifyRowTapped(index, null);
+                taps[listView] = DateTime.UtcNow;
                 return true;
             }), "a row of " + list);
+        }
+
+        /// <summary>The element and everything inside it.</summary>
+        public static System.Collections.Generic.IEnumerable<Element> Descendants(Element root)
+        {
+            return new[] { root }.Concat(((IElementController)root).LogicalChildren.SelectMany(Descendants));
         }
 
         public void Select(string picker, Func<object, bool> match)

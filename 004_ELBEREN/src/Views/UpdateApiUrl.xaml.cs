@@ -75,9 +75,8 @@ namespace ELBEREN.Views
             Update.Clicked += new SingleClick(Update_Clicked).Click;
             CheckCompatibility.Clicked += new SingleClick(CheckCompatibility_Clicked).Click;
             BindingContext = ViewModel;
-            // This subscribes to the MDM configuration message until it comes: the handler
-            // replaces this page, so it must run on the main thread and once only (an app loaded
-            // again in the same process sends the message again).
+            // This subscribes to MDM configuration messages for the page's lifetime. The handler
+            // replaces the main page, so it must run on the main thread.
             ReadMDMAppConfig();
         }
 
@@ -177,7 +176,6 @@ namespace ELBEREN.Views
             {
                 MessagingCenter.Subscribe<object,string > (this, "ReadMDMAppConfig", (sender, arg) =>
                 {
-                    MessagingCenter.Unsubscribe<object, string>(this, "ReadMDMAppConfig");
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         if (!string.IsNullOrWhiteSpace(Models.Shared.Instance.ApiUrl))
