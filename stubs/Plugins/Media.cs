@@ -1,7 +1,10 @@
 // Stands in for Plugin.Media. The camera and photo library are a device's: this one has a camera
-// that the scanner uses, but a photo taken or picked always comes back cancelled (null).
+// that the scanner uses, but a photo taken always comes back cancelled (null); a photo picked is the
+// newest file in the device's picture folder (Pictures in the app's storage folder, ELBEREN_HOME or
+// ELBEREN under the local application data), cancelled when that holds none.
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
 
@@ -77,7 +80,14 @@ namespace Plugin.Media
 
             public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options) => Task.FromResult<MediaFile>(null);
 
-            public Task<MediaFile> PickPhotoAsync() => Task.FromResult<MediaFile>(null);
+            public Task<MediaFile> PickPhotoAsync()
+            {
+                var home = Environment.GetEnvironmentVariable("ELBEREN_HOME");
+                var pictures = new DirectoryInfo(Path.Combine(string.IsNullOrEmpty(home)
+                    ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ELBEREN") : home, "Pictures"));
+                var newest = pictures.Exists ? pictures.GetFiles().OrderByDescending(f => f.LastWriteTimeUtc).FirstOrDefault() : null;
+                return Task.FromResult(newest == null ? null : new MediaFile(newest.FullName, () => File.OpenRead(newest.FullName)));
+            }
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using SearchResource = ELBEREN.Models.Admin.SearchResource;
 using ELBEREN.Utilities;
+using ELBEREN.ViewModels;
 using ELBEREN.Views;
 using Xamarin.Forms;
 using ZXing.Net.Mobile.Forms;
@@ -65,7 +67,7 @@ namespace ELBEREN.Tests.Jobs
         }
 
         [Fact]
-        public void AnAdminGivesAResourceANewScanCodeButNotOneInUse()
+        public void AnAdminGivesAResourceANewScanCodeButNotOneInUseAndANewPhoto()
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
@@ -89,6 +91,16 @@ namespace ELBEREN.Tests.Jobs
             Assert.Equal("QR-THAMES-NEW", Phone.Main(() => phone.Find<Editor>("lblScanCode").Text));
             Assert.Equal("Thames", server.ScannedResource("QR-THAMES-NEW"));
             Assert.Equal("Severn", server.ScannedResource("QR-SEVERN-02"));
+
+            var photo = new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 0xFF, 0xD9 };
+            Directory.CreateDirectory(Path.Combine(phone.Home, "Pictures"));
+            File.WriteAllBytes(Path.Combine(phone.Home, "Pictures", "thames.jpg"), photo);
+            phone.Answer(MessageConstants.Profile_ChoosePhoto);
+            phone.Tap("imgResourcePhoto");
+            var page = (AdminResourceViewModel)phone.Page.BindingContext;
+            var image = Phone.Wait(() => Phone.Main(() => page.ResourceDetail?.ImageFileUrl), "the resource's new photo");
+            using var client = new System.Net.Http.HttpClient();
+            Assert.Equal(photo, client.GetByteArrayAsync($"{server.Url}/api/Image/Resource/{image}").Result);
         }
     }
 
