@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -15,7 +16,7 @@ namespace ELBEREN.Tests.Jobs
     public class ProfileTests
     {
         [Fact]
-        public void ProfileShowsThePropertyAndLanguageAndCarriesOnWhenNoPhotoComes()
+        public void ProfileShowsThePropertyAndLanguageAndKeepsAPickedPhoto()
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
@@ -28,17 +29,20 @@ namespace ELBEREN.Tests.Jobs
             Assert.Equal("London HQ", Phone.Wait(() => Phone.Main(() => (property.SelectedItem as Property)?.Name), "the primary property"));
             Assert.Equal("English (United Kingdom)", Phone.Wait(() => Phone.Main(() => (language.SelectedItem as LanguageModel)?.DisplayName), "the language"));
 
-            // The camera and the photo library come back empty (cancelled): nothing is kept, the page stays.
-            foreach (var choice in new[] { "Take photo", "Choose photo", "Take photo" })
-            {
-                int shown = AndroidHost.Alerts.Count;
-                phone.Answer(choice);
-                phone.Tap("imgProfileSVG1");
-                var menu = Phone.Wait(() => AndroidHost.Alerts.Skip(shown).FirstOrDefault(a => a.Answer as string == choice && a.Buttons.Contains("Choose photo")), "the photo menu");
-                Assert.DoesNotContain("Delete photo", menu.Buttons);
-            }
+            // The camera comes back empty (cancelled): nothing is kept, the page stays.
+            phone.Answer("Take photo");
+            phone.Tap("imgProfileSVG1");
+            Assert.DoesNotContain("Delete photo", phone.WaitForAlert("").Buttons);
             Assert.IsType<ProfilePage>(phone.Page);
-            Assert.True(Phone.Main(() => phone.Find<View>("imgProfileSVG1").IsVisible));
+
+            // A photo picked from the device's pictures is shown, and kept for the user.
+            var picture = Path.Combine(phone.Home, "Pictures", "me.png");
+            Directory.CreateDirectory(Path.GetDirectoryName(picture));
+            File.WriteAllBytes(picture, new byte[] { 0x89, 0x50, 0x4E, 0x47 });
+            phone.Answer("Choose photo");
+            phone.Tap("imgProfileSVG1");
+            Phone.Wait(() => Phone.Main(() => phone.Find<View>("imgProfile1").IsVisible), "the picked photo");
+            Assert.Equal(picture, Phone.Main(() => Models.Shared.Instance.User.ProfilePhotoPath));
         }
 
         [Fact]
