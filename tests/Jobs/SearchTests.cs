@@ -105,7 +105,8 @@ namespace ELBEREN.Tests.Jobs
             Shift(phone, desks.ViewModel.AddDayLabel);
             Shows(desks, "Desk 1.01", "Desk 1.02", "Desk 2.01");
             Assert.Equal(desks.ViewModel.GetLongFormatDate(Today.AddDays(14)), Date());
-            phone.Tap(RowButton(phone, "AvailableDeskView", "Desk 1.01"));
+            var desk = phone.Row((Resource r) => r.ResourceName == "Desk 1.01");
+            phone.Tap(Phone.Main(() => Phone.Descendants(desk).OfType<Button>().Single()));
             phone.WaitForAlert(string.Format(MessageConstants.Available_FutureBooking_Limit, 14));
             Assert.IsType<AvailableResource>(phone.Page);
         }
@@ -139,17 +140,6 @@ namespace ELBEREN.Tests.Jobs
         static void Shift(Phone phone, string label)
         {
             phone.Tap(Phone.Main(() => phone.Find<StackLayout>("intervalStack").Children.OfType<Button>().Single(b => b.Text == label)));
-        }
-
-        /// <summary>The button of the list's row for that resource, in the row the list shows for it.</summary>
-        static Button RowButton(Phone phone, string list, string name)
-        {
-            var view = phone.Find<ListView>(list);
-            return Phone.Main(() =>
-            {
-                var row = view.ItemsSource.Cast<Resource>().ToList().FindIndex(r => r.ResourceName == name);
-                return Phone.Descendants(((ITemplatedItemsView<Cell>)view).TemplatedItems[row]).OfType<Button>().Single();
-            });
         }
 
         /// <summary>
