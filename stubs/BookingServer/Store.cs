@@ -368,6 +368,8 @@ namespace BookingServer
             {
                 store.Images[image.Key] = (Encoding.UTF8.GetBytes(image.Value), "image/svg+xml");
             }
+            // The placeholder the app asks for a resource without an image: one blank (transparent) pixel.
+            store.Images["Resource/noimage.png"] = (Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR42mNgAAIAAAUAAen63NgAAAAASUVORK5CYII="), "image/png");
             return store;
         }
 

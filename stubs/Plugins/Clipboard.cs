@@ -1,5 +1,4 @@
 // Replaces Plugin.Clipboard with a clipboard held in this process.
-using System.Threading.Tasks;
 using Plugin.Clipboard.Abstractions;
 
 namespace Plugin.Clipboard.Abstractions
@@ -7,8 +6,6 @@ namespace Plugin.Clipboard.Abstractions
     public interface IClipboard
     {
         void SetText(string text);
-
-        Task<string> GetTextAsync();
     }
 }
 
@@ -23,8 +20,6 @@ namespace Plugin.Clipboard
             private volatile string text;
 
             public void SetText(string text) => this.text = text;
-
-            public Task<string> GetTextAsync() => Task.FromResult(text);
         }
     }
 }

@@ -152,7 +152,7 @@ namespace ELBEREN.Tests.Jobs
             phone.Tap("CancelBooking");
             phone.WaitFor<MultiBookingCancelPopup>();
             phone.Tap("btnConfirm");
-            Phone.Wait(() => Phone.Main(() => phone.Page is BookingConfirmation && phone.Find<Button>("Home1").IsVisible), "the cancellation");
+            Phone.Wait(() => Phone.Main(() => phone.Page is BookingConfirmation) && phone.Shows("Home1"), "the cancellation");
 
             var booking = server.MyBookings(Jane).Single();
             Assert.Equal("Thames", (string)booking["Resources"]["ResourceItems"].AsArray().Single()["ResourceName"]);
@@ -204,7 +204,7 @@ namespace ELBEREN.Tests.Jobs
             phone.BookRoom("Severn", "Stand-up");
             phone.Answer(true);
             phone.Tap("Cancel");
-            Phone.Wait(() => Phone.Main(() => phone.Find<Button>("Home1").IsVisible), "the cancellation");
+            Phone.Wait(() => phone.Shows("Home1"), "the cancellation");
             Assert.Empty(server.MyBookings(Jane));
 
             phone.Tap("Home1");
@@ -279,6 +279,19 @@ namespace ELBEREN.Tests.Jobs
         public static string Reference(this Phone phone)
         {
             return Phone.Wait(() => Phone.Main(() => phone.Find<Label>("bookingRef").Text), "the reference number");
+        }
+
+        /// <summary>Whether the named element is shown: it and the views around it are visible.</summary>
+        public static bool Shows(this Phone phone, string name)
+        {
+            var element = phone.Find<VisualElement>(name);
+            return Phone.Main(() =>
+            {
+                for (var view = element; view != null; view = view.Parent as VisualElement)
+                    if (!view.IsVisible)
+                        return false;
+                return true;
+            });
         }
 
         /// <summary>The items a list on the page shows.</summary>

@@ -51,7 +51,9 @@ namespace ELBEREN.Tests.Jobs
             phone.Tap("frmMyBooking");
             phone.WaitFor<MyBookings>();
             phone.TapRow<ResourceItem>("BookingList", r => r.ResourceName == "Severn");
-            phone.WaitFor<BookingDetails>();
+            var details = phone.WaitFor<BookingDetails>();
+            // Read once the page has loaded the booking (its loader stops).
+            Phone.Wait(() => Phone.Main(() => !Phone.Descendants(details).OfType<ActivityIndicator>().Any(a => a.IsRunning)), "the booking's details");
             Assert.False(Phone.Main(() => phone.Find<Button>("btnCheckIn").IsVisible), "check-in is offered three hours early");
 
             Phone.Main(() => phone.Page.Navigation.PopAsync());

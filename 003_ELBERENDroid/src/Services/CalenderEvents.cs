@@ -2,7 +2,6 @@
 // appointments in memory, so a search only meets events added while the app runs.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using ELBEREN.Contracts;
 using ELBEREN.Droid.Services;
@@ -25,13 +24,13 @@ namespace ELBEREN.Droid.Services
         }
 
         /// <summary>
-        /// True when a kept appointment overlaps the given span.
+        /// True when a kept appointment has exactly the given start and end.
         /// </summary>
         public Task<bool> EventExists(DateTime startDate, DateTime expireDate)
         {
             lock (appointments)
             {
-                return Task.FromResult(appointments.Any(a => a.Start < expireDate && startDate < a.End));
+                return Task.FromResult(appointments.Contains((startDate, expireDate)));
             }
         }
     }

@@ -1865,18 +1865,6 @@ namespace ELBEREN.Resources {
             }
         }
         
-        internal static string Show_resources_available_at_my_preferred_time {
-            get {
-                return ResourceManager.GetString("Show_resources_available_at_my_preferred_time", resourceCulture);
-            }
-        }
-        
-        internal static string Show_resources_available_for_full_dayText1 {
-            get {
-                return ResourceManager.GetString("Show_resources_available_for_full_dayText1", resourceCulture);
-            }
-        }
-        
         internal static string ShowAll {
             get {
                 return ResourceManager.GetString("ShowAll", resourceCulture);
