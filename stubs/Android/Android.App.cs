@@ -57,6 +57,10 @@ namespace Android.App
         {
         }
 
+        protected internal virtual void OnPause()
+        {
+        }
+
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
         }

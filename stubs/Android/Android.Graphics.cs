@@ -1,8 +1,12 @@
 // Stands in for Android.Graphics (+Drawables), Android.Text, Android.Webkit and
 // AndroidX.Core.Content as the Android head's renderers and services use them. Nothing is drawn:
-// the objects keep the values set on them.
+// the objects keep the values set on them. A web view keeps its script interfaces, and the host
+// makes a script's calls of them (CallFromScript).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Reflection;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -217,6 +221,8 @@ namespace Android.Webkit
 
     public class WebView : ViewGroup
     {
+        private readonly Dictionary<string, Java.Lang.Object> interfaces = new Dictionary<string, Java.Lang.Object>();
+
         public WebView(Context context) : base(context)
         {
         }
@@ -230,12 +236,25 @@ namespace Android.Webkit
         {
         }
 
-        public void AddJavascriptInterface(Java.Lang.Object obj, string interfaceName)
-        {
-        }
+        public void AddJavascriptInterface(Java.Lang.Object obj, string interfaceName) => interfaces[interfaceName] = obj;
 
-        public void RemoveJavascriptInterface(string name)
+        public void RemoveJavascriptInterface(string name) => interfaces.Remove(name);
+
+        /// <summary>
+        /// Makes the call that the page's script makes, interfaceName.method(args), of an interface added
+        /// to this web view: as on Android, only its methods marked [JavascriptInterface] and exported
+        /// under that name can be called.
+        /// </summary>
+        public void CallFromScript(string interfaceName, string method, params object[] args)
         {
+            interfaces.TryGetValue(interfaceName, out var target);
+            var exported = target?.GetType().GetMethods().FirstOrDefault(m =>
+                m.GetCustomAttribute<JavascriptInterfaceAttribute>() != null && m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == method);
+            if (exported == null)
+            {
+                throw new InvalidOperationException($"Uncaught TypeError: {interfaceName}.{method} is not a function");
+            }
+            exported.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
         }
 
         public void EvaluateJavascript(string script, IValueCallback resultCallback)

@@ -1,7 +1,8 @@
 // Stands in for the part of Android and of Xamarin.Forms.Platform.Android that runs an app: starts an
 // activity on the main thread (Launch: the one the app marks as its main launcher), gives
 // Xamarin.Forms its platform services (Forms.Init), answers and records alerts, provides modal
-// navigation and drives the page lifecycle (Appearing/Disappearing) as a device's renderers would.
+// navigation, drives the page lifecycle (Appearing/Disappearing) as a device's renderers would,
+// creates the renderers of the pages it shows (Platform) and pauses the activity the user leaves.
 // Nothing is drawn.
 using System;
 using System.Collections.Concurrent;
@@ -37,6 +38,13 @@ namespace Xamarin.Forms.Platform.Android
             activity.OnCreate(null);
             activity.OnResume();
             return activity;
+        });
+
+        /// <summary>The user leaves the activity: Android pauses it (OnPause) on the main thread.</summary>
+        public static void Pause(Activity activity) => MainLoop.Current.Invoke(() =>
+        {
+            activity.OnPause();
+            return true;
         });
 
         /// <summary>
@@ -159,8 +167,8 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>
         /// The pages shown now (the top modal page or the main page, and inside each container its current
         /// page, a flyout page's flyout and detail) are compared with those shown before: the pages hidden
-        /// get SendDisappearing, the pages shown SendAppearing. A shown page has a renderer (IsPlatformEnabled)
-        /// until it leaves the navigation.
+        /// get SendDisappearing, the pages shown their renderers (Platform) and SendAppearing. A shown page
+        /// has a renderer (IsPlatformEnabled) until it leaves the navigation.
         /// </summary>
         private static void Refresh()
         {
@@ -174,6 +182,7 @@ namespace Xamarin.Forms.Platform.Android
             foreach (var page in now.Where(p => !visible.Contains(p)))
             {
                 page.IsPlatformEnabled = true;
+                Platform.CreateRendererWithContext(page, Forms.Context);
                 page.SendAppearing();
             }
             visible = now;

@@ -1,5 +1,6 @@
 // Stands in for Xamarin.Forms.Platform.Android's Forms (Init, SetFlags, Context), its
-// ExportRendererAttribute (Xamarin.Forms.Core 5.0.0.2662 has none) and FormsAppCompatActivity.
+// ExportRendererAttribute (Xamarin.Forms.Core 5.0.0.2662 has none) and FormsAppCompatActivity,
+// which sends the application it loaded to sleep when it is paused.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -41,6 +42,8 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
+        private Application application;
+
         public static int TabLayoutResource { get; set; }
         public static int ToolbarResource { get; set; }
 
@@ -51,7 +54,15 @@ namespace Xamarin.Forms.Platform.Android
             {
                 throw new ArgumentNullException(nameof(application));
             }
+            this.application = application;
             AndroidHost.Load(application);
+        }
+
+        /// <summary>The user has left: the application sleeps, which saves its Properties.</summary>
+        protected internal override void OnPause()
+        {
+            base.OnPause();
+            application?.SendSleep();
         }
     }
 }

@@ -1,8 +1,10 @@
 // Stands in for the renderer base classes of Xamarin.Forms.Platform.Android that the Android head's
-// renderers derive from, FormsWebViewClient and ColorExtensions. No renderer is created while the
-// app runs headless; SetElement gives a renderer its element and a native control that draws nothing.
+// renderers derive from, FormsWebViewClient, ColorExtensions and the Platform that creates the
+// renderers: as Android's platform does for the elements of a page it shows, the head's renderer
+// registered for an element gets it (SetElement), with a native control that draws nothing.
 using System;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using Android.Content;
 using Android.Widget;
 using AColor = Android.Graphics.Color;
@@ -21,7 +23,57 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public abstract class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup where TElement : VisualElement
+    public interface IVisualElementRenderer
+    {
+        void SetElement(VisualElement element);
+    }
+
+    public static class Platform
+    {
+        private static readonly ConditionalWeakTable<Element, IVisualElementRenderer> renderers = new ConditionalWeakTable<Element, IVisualElementRenderer>();
+
+        /// <summary>The renderer created for the element; null if it has none.</summary>
+        public static IVisualElementRenderer GetRenderer(VisualElement element) => renderers.TryGetValue(element, out var renderer) ? renderer : null;
+
+        /// <summary>
+        /// Creates the renderers of the element, of everything inside it and of what is added to it
+        /// later, once each: for an element whose type Registrar holds a renderer for.
+        /// </summary>
+        public static IVisualElementRenderer CreateRendererWithContext(VisualElement element, Context context)
+        {
+            if (!renderers.TryGetValue(element, out _))
+            {
+                element.DescendantAdded += (sender, e) => Create(e.Element, context);
+                CreateAll(element, context);
+            }
+            return GetRenderer(element);
+        }
+
+        private static void CreateAll(Element element, Context context)
+        {
+            Create(element, context);
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                CreateAll(child, context);
+            }
+        }
+
+        private static void Create(Element element, Context context)
+        {
+            if (renderers.TryGetValue(element, out _))
+            {
+                return;
+            }
+            var type = Internals.Registrar.Registered.GetHandlerType(element.GetType());
+            var renderer = element is VisualElement && type != null && typeof(IVisualElementRenderer).IsAssignableFrom(type)
+                ? (IVisualElementRenderer)(type.GetConstructor(new[] { typeof(Context) }) != null ? Activator.CreateInstance(type, context) : Activator.CreateInstance(type))
+                : null;
+            renderers.Add(element, renderer);
+            renderer?.SetElement((VisualElement)element);
+        }
+    }
+
+    public abstract class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup, IVisualElementRenderer where TElement : VisualElement
     {
         protected VisualElementRenderer(Context context) : base(context)
         {
@@ -43,6 +95,8 @@ namespace Xamarin.Forms.Platform.Android
             }
             OnElementChanged(new ElementChangedEventArgs<TElement>(oldElement, element));
         }
+
+        void IVisualElementRenderer.SetElement(VisualElement element) => SetElement((TElement)element);
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {

@@ -1,5 +1,6 @@
 // Replaces Rg.Plugins.Popup's popup navigation: a stack of popup pages over the app's page. A pushed
-// popup gets its appearing (OnAppearing, Appearing), a removed one its disappearing.
+// popup gets its renderers, as Android's platform gives a page it shows, and its appearing
+// (OnAppearing, Appearing), a removed one its disappearing.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -54,6 +55,7 @@ namespace Rg.Plugins.Popup.Services
                         throw new InvalidOperationException("The page is already in the popup stack.");
                     stack.Add(page);
                 }
+                Xamarin.Forms.Platform.Android.Platform.CreateRendererWithContext(page, Xamarin.Forms.Forms.Context);
                 page.SendAppearing();
                 return Task.CompletedTask;
             }

@@ -16,7 +16,7 @@ namespace ELBEREN.Tests.Jobs
     public class ProfileTests
     {
         [Fact]
-        public void ProfileShowsThePropertyAndLanguageAndKeepsAPickedPhoto()
+        public void ProfileShowsThePropertyAndLanguageAndKeepsAPickedPhotoAfterARestart()
         {
             using var server = new BookingServerProcess();
             var phone = Phone.Start(server.Url);
@@ -42,6 +42,14 @@ namespace ELBEREN.Tests.Jobs
             phone.Answer("Choose photo");
             phone.Tap("imgProfileSVG1");
             Phone.Wait(() => Phone.Main(() => phone.Find<View>("imgProfile1").IsVisible), "the picked photo");
+            Assert.Equal(picture, Phone.Main(() => Models.Shared.Instance.User.ProfilePhotoPath));
+
+            // Left and started again, the app still shows it.
+            var restarted = Phone.Start(server.Url, home: phone.Home);
+            restarted.LogIn("jane.doe", "Welcome#1");
+            restarted.Tap("imgProfileSVG1");
+            restarted.WaitFor<ProfilePage>();
+            Assert.True(Phone.Main(() => restarted.Find<View>("imgProfile1").IsVisible && !restarted.Find<View>("imgProfileSVG1").IsVisible));
             Assert.Equal(picture, Phone.Main(() => Models.Shared.Instance.User.ProfilePhotoPath));
         }
 

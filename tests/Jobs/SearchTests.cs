@@ -10,6 +10,7 @@ using ELBEREN.Utilities;
 using ELBEREN.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace ELBEREN.Tests.Jobs
@@ -124,8 +125,9 @@ namespace ELBEREN.Tests.Jobs
             var plan = $"&BookedDate={Today.AddDays(1):yyyy-MM-dd}&from=10:00&to=11:00";
             var desk = Regex.Match(WebPage(web, plan), @"<li>Desk 1\.02[^<]*<button data-fp=""([^""]*)""");
             Assert.True(desk.Success, "the floor plan offers Desk 1.02");
-            // The page's Book button calls invokeCSharpAction, which the web view's bridge hands to InvokeAction.
-            web.InvokeAction(WebUtility.HtmlDecode(desk.Groups[1].Value));
+            // The page's Book button calls invokeCSharpAction, which hands the desk to the web view's jsBridge.
+            var view = Phone.Main(() => ((WebViewRenderer)Platform.GetRenderer(web)).Control);
+            view.CallFromScript("jsBridge", "invokeAction", WebUtility.HtmlDecode(desk.Groups[1].Value));
 
             phone.WaitFor<ResourceDetails>();
             phone.Tap("btnContinue");

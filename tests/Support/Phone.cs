@@ -24,6 +24,7 @@ namespace ELBEREN.Tests
     /// </summary>
     public sealed class Phone
     {
+        private static Android.App.Activity started;
         private readonly int alertsBefore;
         private readonly System.Collections.Generic.Dictionary<Element, DateTime> taps = new System.Collections.Generic.Dictionary<Element, DateTime>();
 
@@ -42,6 +43,9 @@ namespace ELBEREN.Tests
         /// </summary>
         public static Phone Start(string mdmUrl = null, string home = null, string companyKey = null)
         {
+            // The user leaves the app started before.
+            if (started != null)
+                AndroidHost.Pause(started);
             home ??= Directory.CreateTempSubdirectory("elberen").FullName;
             Environment.SetEnvironmentVariable("ELBEREN_HOME", home);
             Environment.SetEnvironmentVariable("MDM_APIURL", mdmUrl);
@@ -58,7 +62,7 @@ namespace ELBEREN.Tests
                     foreach (var stale in subscriptions.Keys.Cast<Tuple<string, Type, Type>>().Where(k => !hostSignals.Contains(k.Item1)).ToList())
                         subscriptions.Remove(stale);
                 });
-            AndroidHost.Launch(typeof(MainActivity).Assembly);
+            started = AndroidHost.Launch(typeof(MainActivity).Assembly);
             return new Phone(home);
         }
 
