@@ -281,19 +281,6 @@ namespace ELBEREN.Tests.Jobs
             return Phone.Wait(() => Phone.Main(() => phone.Find<Label>("bookingRef").Text), "the reference number");
         }
 
-        /// <summary>Whether the named element is shown: it and the views around it are visible.</summary>
-        public static bool Shows(this Phone phone, string name)
-        {
-            var element = phone.Find<VisualElement>(name);
-            return Phone.Main(() =>
-            {
-                for (var view = element; view != null; view = view.Parent as VisualElement)
-                    if (!view.IsVisible)
-                        return false;
-                return true;
-            });
-        }
-
         /// <summary>The items a list on the page shows.</summary>
         public static T[] Shown<T>(this Phone phone, string list)
         {

@@ -137,13 +137,7 @@ namespace ELBEREN.Tests
                 Thread.Sleep(Math.Max(0, 1000 - (int)(DateTime.UtcNow - last).TotalMilliseconds));
             taps[element] = DateTime.UtcNow;
             // Nor does a person tap what is disabled: they wait for it.
-            Wait(() => Main(() =>
-            {
-                for (var view = element as VisualElement; view != null; view = view.Parent as VisualElement)
-                    if (!view.IsEnabled)
-                        return false;
-                return true;
-            }), "an enabled " + element);
+            Wait(() => Main(() => AndAround(element).All(view => view.IsEnabled)), "an enabled " + element);
             Main(() =>
             {
                 switch (element)
@@ -169,6 +163,20 @@ namespace ELBEREN.Tests
                 }
                 throw new InvalidOperationException($"{element} cannot be tapped");
             });
+        }
+
+        /// <summary>Whether the named element is shown: it and the views around it are visible.</summary>
+        public bool Shows(string name)
+        {
+            var element = Find<VisualElement>(name);
+            return Main(() => AndAround(element).All(view => view.IsVisible));
+        }
+
+        /// <summary>The element, if it is a view, and the views around it.</summary>
+        private static System.Collections.Generic.IEnumerable<VisualElement> AndAround(Element element)
+        {
+            for (var view = element as VisualElement; view != null; view = view.Parent as VisualElement)
+                yield return view;
         }
 
         /// <summary>
