@@ -55,7 +55,7 @@ namespace ELBEREN.Droid.Renderers.HybridWebViewFiles
             if (e.OldElement != null)
             {
                 Control.RemoveJavascriptInterface("jsBridge");
-                ((HybridWebView)Element).Cleanup();
+                ((HybridWebView)e.OldElement).Cleanup();
             }
             if (e.NewElement != null)
             {
