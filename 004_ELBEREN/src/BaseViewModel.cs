@@ -291,9 +291,9 @@ namespace ELBEREN
 
                 if (longDate.Contains(dayOfWeek))
                 {
-                    // Safe to index: the "D" pattern puts the date after the weekday name, so a
-                    // character follows it.
-                    if (longDate[dayNameLength + indexOfDayName].ToString().Equals(comaChar))
+                    // Some "D" patterns end with the weekday name, so check that a character
+                    // follows it before indexing.
+                    if (dayNameLength + indexOfDayName < longDate.Length && longDate[dayNameLength + indexOfDayName].ToString().Equals(comaChar))
                     {
                         longFormatDate = longDate.Remove(indexOfDayName, dayNameLength + 1);
                     }
