@@ -22,6 +22,7 @@ namespace ELBEREN.Behaviors
         /// tick.
         /// </summary>
         bool isStartTimer = false;
+        int timerGeneration;
         StackLayout stack { get; set; }
 
         public double PageWidth
@@ -157,8 +158,11 @@ namespace ELBEREN.Behaviors
         /// </summary>
         private void StartAnimation()
         {
+            int generation = ++timerGeneration;
             Device.StartTimer(TimeSpan.FromMilliseconds(70), () =>
             {
+                if (generation != timerGeneration)
+                    return false;
                 var container = stack;
                 container.TranslationX -= 2;
                 if (Math.Abs(container.TranslationX) > container.Width)
