@@ -53,9 +53,9 @@ namespace ELBEREN.Controls
                         // be set before ItemSource; otherwise the lookup returns null and GetValue
                         // throws.
                         var objKey = item.GetType().GetRuntimeProperty(KeyColumn);
-                        // Non-string property values become null through the cast, so such items
-                        // get a null ControlId and Text.
-                        button.ControlId = (objKey.GetValue(item, null) as string);
+                        // Key values are converted to text; a non-string title value becomes null
+                        // through the cast, so such items get a null Text.
+                        button.ControlId = objKey.GetValue(item, null)?.ToString();
 
                         var objValue = item.GetType().GetRuntimeProperty(TitleColumn);
                         button.Text = (objValue.GetValue(item, null) as string);
