@@ -33,8 +33,10 @@ namespace ELBEREN.CustomRenderers
 
         private static void CheckedValueChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var radioButton = (CustomCheckBox)bindable;
-            radioButton.Image = (bool)newValue ? (FileImageSource)"checked.png" : (FileImageSource)"checkbox.png";
+            var radioButton = bindable as CustomCheckBox;
+            if (radioButton == null)
+                return;
+            radioButton.Image = (newValue as bool?) == true ? (FileImageSource)"checked.png" : (FileImageSource)"checkbox.png";
         }
 
         public event EventHandler CheckedChanged;
