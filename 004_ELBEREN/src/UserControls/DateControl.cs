@@ -14,12 +14,12 @@ namespace ELBEREN.UserControls
         public ImageButton CalendarButton;
 
         /// <summary>
-        /// These fields hide the inherited layout properties, so assigning them through a
-        /// DateControl reference never reaches the base bindable properties.
+        /// These members forward to the inherited layout properties, so assigning them through a
+        /// DateControl reference reaches the base bindable properties.
         /// </summary>
-        public new double HeightRequest;
-        public new LayoutOptions HorizontalOptions;
-        public new LayoutOptions VerticalOptions;
+        public new double HeightRequest { get { return base.HeightRequest; } set { base.HeightRequest = value; } }
+        public new LayoutOptions HorizontalOptions { get { return base.HorizontalOptions; } set { base.HorizontalOptions = value; } }
+        public new LayoutOptions VerticalOptions { get { return base.VerticalOptions; } set { base.VerticalOptions = value; } }
 
         #region Properties
 
