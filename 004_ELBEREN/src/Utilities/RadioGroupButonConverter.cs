@@ -26,8 +26,8 @@ namespace ELBEREN.Utilities
                 return parameter;
             }
 
-            // An unchecked button throws instead of writing a value back.
-            throw new Exception("EqualityToBooleanConverter: It's false, I won't bind back.");
+            // An unchecked button skips writing a value back.
+            return Binding.DoNothing;
         }
     }
 }
