@@ -382,9 +382,10 @@ Post("/api/Resource/AvailableResourcesWithFilter", (b, ctx) =>
         && filters.All(f => Matches(r, f))).ToList();
     var holds = store.ActiveHolds.Where(h => found.Any(r => Same(r.ResourceId, h.ResourceId)) && h.From < end && begin < h.To).ToList();
     var free = found.Where(r => store.IsFree(r.ResourceId, begin.AddMinutes(-r.Setup), end.AddMinutes(r.Breakdown))).ToList();
+    int page = b.Int("Page") ?? 1, perPage = b.Int("ListItemPerPage") ?? free.Count;
     return new
     {
-        Total = free.Count, AllResources = free.Select(ResourceJson).ToList(),
+        Total = free.Count, AllResources = free.Skip((page - 1) * perPage).Take(perPage).Select(ResourceJson).ToList(),
         BlockedResourceTimings = holds.Select(h => new
         {
             h.ResourceId, BlockedFromTime = h.From, BlockedToTime = h.To, IsNew = false, h.BookingItemId, h.BusyId, h.BookingId,

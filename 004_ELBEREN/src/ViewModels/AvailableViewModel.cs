@@ -374,8 +374,8 @@ namespace ELBEREN.ViewModels
 
                 var param = new
                 {
-                    Page = 1000,
-                    ListItemPerPage = 1,
+                    Page = 1,
+                    ListItemPerPage = 1000,
                     RoleId = Models.Shared.Instance.User.RoleId,
                     BeginTime = startSearchDateTimeUTC,
                     EndTime = endSearchDateTimeUTC,
@@ -625,9 +625,8 @@ namespace ELBEREN.ViewModels
                 return 0;
             }
             // On an error the method returns 0. When the request succeeds the result is the
-            // server's ErrorCode, and a null response throws NullReferenceException here, outside
-            // the try.
-            return parameter.ErrorCode;
+            // server's ErrorCode, and a null response also returns 0.
+            return parameter?.ErrorCode ?? 0;
         }
 
         /// <summary>
