@@ -26,5 +26,14 @@ namespace ELBEREN.Tests.Jobs
             restarted.WaitFor<Login>();
             Assert.Equal("jane.doe", Phone.Main(() => restarted.Find<Entry>("userName").Text));
         }
+
+        [Fact]
+        public void AUserWhoseRoleTheServerDoesNotKnowGetsNoAdministration()
+        {
+            using var server = new BookingServerProcess();
+            var phone = Phone.Start(server.Url);
+            phone.LogIn("lee.chen", "Welcome#1");
+            Assert.False(Phone.Main(() => phone.Find<StackLayout>("humburgerStack").IsVisible));
+        }
     }
 }

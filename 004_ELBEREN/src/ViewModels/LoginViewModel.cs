@@ -371,7 +371,6 @@ namespace ELBEREN.ViewModels
 
                 if (user != null && user.IsAuthenticated)
                 {
-                    user.IsAdmin = true;
                     Shared.Instance.User = user;
                     var timezone = await GetUserTimeZone();
                     IsValidUser = true;
@@ -474,7 +473,7 @@ namespace ELBEREN.ViewModels
 
                 if (roleUserGroup != null)
                 {
-                    if (roleUserGroup != null && roleUserGroup.Count > 0)
+                    if (roleUserGroup != null)
                     {
                         IEnumerable<FunctionalityUserGroup> functionalityUserGroupIEnum = roleUserGroup.SelectMany(s => s.FunctionalityUserGroupList);
 
@@ -499,10 +498,15 @@ namespace ELBEREN.ViewModels
                         Shared.Instance.User.CanOverrideCancelBooking = functionalityUserGroupIEnum.Any(s => s.FunctionalityId.ToLower() == "1C296959-FBEE-4CB6-A837-9005B7E4008C".ToLower());
                     }
                 }
+                else
+                {
+                    return false;
+                }
             }
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                return false;
             }
             return true;
         }
