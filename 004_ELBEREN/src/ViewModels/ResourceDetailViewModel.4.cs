@@ -57,8 +57,7 @@ namespace ELBEREN.ViewModels
         /// <summary>
         /// Runs the available-resource search with the shared criteria, after loading BRE settings,
         /// and returns the entry for the floor plan's resource. If no resource matches, or the
-        /// search fails, the list is empty and indexing it throws to the caller, because it happens
-        /// outside the try.
+        /// search fails, the list is empty and null is returned.
         /// </summary>
         public async Task<Resource> SetSearchCriteria()
         {
@@ -82,7 +81,7 @@ namespace ELBEREN.ViewModels
             {
                 Crashes.TrackError(ex);
             }
-            return  selectedResource[0];
+            return  selectedResource.FirstOrDefault();
         }
 
         /// <summary>
