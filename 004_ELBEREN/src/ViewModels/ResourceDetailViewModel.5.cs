@@ -87,6 +87,7 @@ namespace ELBEREN.ViewModels
                 IsClientMatterGLcodeLoaderVisible = true;
                 if (string.IsNullOrWhiteSpace(bookingType))
                 {
+                    IsClientMatterGLcodeLoaderVisible = false;
                     return;
                 }
                 List<Guid> listResourceTypeIds = new List<Guid>();
