@@ -224,6 +224,7 @@ namespace ELBEREN.ViewModels
                         }
                     }
                 }
+                CodeLookupLoadedCount = CodeLookupMasterShowedList?.Count ?? 0;
             }
             catch (Exception exception)
             {
@@ -424,6 +425,7 @@ namespace ELBEREN.ViewModels
                     // Field4, and '1' includes that field. Indexing assumes at least four
                     // characters. An exception here is caught below.
                     char[] mergedFields = CodeLookupConfigurationData.MergeFields.ToCharArray();
+                    CodeLookupText = string.Empty;
 
                     if (CodeLookupConfigurationData != null && mergedFields[0].Equals('1'))
                     {
@@ -432,20 +434,20 @@ namespace ELBEREN.ViewModels
                     }
                     if (CodeLookupConfigurationData != null && mergedFields[1].Equals('1'))
                     {
-                        // Fields 2 to 4 are appended after FieldSeparator to whatever
-                        // CodeLookupText already holds. For example, with "1100", separator "-",
+                        // Fields 2 to 4 are appended to whatever CodeLookupText already holds,
+                        // after FieldSeparator when it is non-empty. For example, with "1100", separator "-",
                         // Field1 "10" and Field2 "A", the text is "10-A".
-                        CodeLookupText = CodeLookupText + CodeLookupConfigurationData.FieldSeparator + arg.Field2;
+                        CodeLookupText = string.IsNullOrEmpty(CodeLookupText) ? arg.Field2 : CodeLookupText + CodeLookupConfigurationData.FieldSeparator + arg.Field2;
                         IsCodeLookupTextSearchable = false;
                     }
                     if (CodeLookupConfigurationData != null && mergedFields[2].Equals('1'))
                     {
-                        CodeLookupText = CodeLookupText + CodeLookupConfigurationData.FieldSeparator + arg.Field3;
+                        CodeLookupText = string.IsNullOrEmpty(CodeLookupText) ? arg.Field3 : CodeLookupText + CodeLookupConfigurationData.FieldSeparator + arg.Field3;
                         IsCodeLookupTextSearchable = false;
                     }
                     if (CodeLookupConfigurationData != null && mergedFields[3].Equals('1'))
                     {
-                        CodeLookupText = CodeLookupText + CodeLookupConfigurationData.FieldSeparator + arg.Field4;
+                        CodeLookupText = string.IsNullOrEmpty(CodeLookupText) ? arg.Field4 : CodeLookupText + CodeLookupConfigurationData.FieldSeparator + arg.Field4;
                         IsCodeLookupTextSearchable = false;
                     }
 
