@@ -127,18 +127,15 @@ namespace ELBEREN.ViewModels
             List<PrimaryPropertyDetails> propertyResult = new List<PrimaryPropertyDetails>();
             try
             {
-                // A failed request leaves propertyResult empty, so indexing [0] after the catch
-                // throws out of this method rather than being logged.
+                // A failed request leaves propertyResult empty, and the method then returns null.
                 propertyResult = await _client.GetJsonAsync<List<PrimaryPropertyDetails>>(String.Format((string.Concat("/api/PropertyInfo/" + PropertyID)))).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
-            // IsBusy is cleared before the indexing, so it stays false even when the return
-            // throws.
             IsBusy = false;
-            return propertyResult[0].TimeZoneGMT;
+            return propertyResult?.FirstOrDefault()?.TimeZoneGMT;
         }
         public async Task<ResourceItem> GetResourceDetail(string resourceID)
         {
@@ -204,7 +201,7 @@ namespace ELBEREN.ViewModels
               }
               }
 
-                // IsBusy is cleared only on success; after an exception it stays true.
+                // IsBusy is cleared on success here and after the catch on failure.
                 IsBusy = false;
                 
             }
@@ -212,6 +209,7 @@ namespace ELBEREN.ViewModels
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
+            IsBusy = false;
             return resource;
         }
 
@@ -490,7 +488,7 @@ namespace ELBEREN.ViewModels
                         resourceId
                     },
                     ResourceTypeIds = new List<object> {
-                        Shared.Instance.User.AppUserId
+                        Shared.Instance.ResourceTypeId
                     }
                 };
                 var scanResponse = await _client.PostJsonAsync<object, ValidateTimeFrameRestrictionModel>("/api/Resource/ValidateTimeFrameRestriction",
