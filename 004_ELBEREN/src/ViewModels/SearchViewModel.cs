@@ -152,6 +152,10 @@ namespace ELBEREN.ViewModels
                     // On newer servers the start rounds up to the next whole hour and wraps past
                     // midnight. For example, 23:10 gives 00:00-01:00 and 23:00 gives 23:00-00:00.
                     var (startTime, endTime) = GetClosestPossibleTime(localdatetime);
+                    if (startTime < localdatetime.TimeOfDay)
+                    {
+                        localdatetime = localdatetime.AddDays(1);
+                    }
                     StartTime = startTime;
                     EndTime = endTime;
                 }
@@ -465,6 +469,7 @@ namespace ELBEREN.ViewModels
             {
                 Crashes.TrackError(e);
             }
+            IsBusy = false;
             return neighborhoodList;
         }
 
@@ -536,7 +541,7 @@ namespace ELBEREN.ViewModels
                                        new
                                        {
                                            StartDate = DependencyService.Get<IDeviceInfoService>().ConvertUserSpecificDateToUTC(DateTime.SpecifyKind(StartDate.Add(StartTime), DateTimeKind.Unspecified), Shared.Instance.UserSpecificTimeZoneInfo),
-                                           EndDate = DependencyService.Get<IDeviceInfoService>().ConvertUserSpecificDateToUTC(DateTime.SpecifyKind(StartDate.Add(EndTime), DateTimeKind.Unspecified), Shared.Instance.UserSpecificTimeZoneInfo),
+                                           EndDate = DependencyService.Get<IDeviceInfoService>().ConvertUserSpecificDateToUTC(DateTime.SpecifyKind(StartDate.Add(EndTime < StartTime ? EndTime.Add(TimeSpan.FromDays(1)) : EndTime), DateTimeKind.Unspecified), Shared.Instance.UserSpecificTimeZoneInfo),
                                            UserId = userId,
                                            PropertyId = SelectedPropertyId
                                        }).ConfigureAwait(false);
