@@ -12,6 +12,7 @@ using Microsoft.AppCenter.Crashes;
 using System.ComponentModel;
 using System;
 using System.Collections.ObjectModel;
+using System.Runtime.CompilerServices;
 
 namespace ELBEREN.ViewModels
 {
@@ -96,6 +97,9 @@ namespace ELBEREN.ViewModels
         public Command SearchCommand { get; set; }
 
         public ObservableCollection<AddonGroupedViewModel> _addons { get; set; }
+
+        // Cached add-ons that currently carry the weekend cut-off hours.
+        private static readonly ConditionalWeakTable<ResourceAddon, object> WeekendAdjustedAddons = new ConditionalWeakTable<ResourceAddon, object>();
         private string GetResourceServicePageTitle()
         {
             // LanguagePreference is lower-cased here, so the case labels must stay lower-case to
@@ -399,13 +403,26 @@ namespace ELBEREN.ViewModels
                             AddonGroupedViewModel g = new AddonGroupedViewModel() { CategoryId = category.AddOnCategoryId, Category = category.AddOnCategoryName, SubCategoryId = subCat.SubCategoryId, SubCategory = subCat.SubCategory };
                             foreach (ResourceAddon item in subCat.AllowedAddons)
                             {
-                                // Cached items are the same objects on every call, so this
-                                // addition repeats each time the list is rebuilt from the cache.
+                                // Cached items are the same objects on every call, so the
+                                // weekend hours are tracked per item and applied only once.
                                 item.CategoryId = category.AddOnCategoryId;
                                 item.SubCategoryId = subCat.SubCategoryId;
 
                                 if (item.AddHoursForWeekend == true)
-                                    item.CutOffPeriod = item.CutOffPeriod + weekendDayHours;
+                                {
+                                    object marker;
+                                    bool adjusted = WeekendAdjustedAddons.TryGetValue(item, out marker);
+                                    if (weekendDayHours > 0 && !adjusted)
+                                    {
+                                        item.CutOffPeriod = item.CutOffPeriod + weekendDayHours;
+                                        WeekendAdjustedAddons.Add(item, new object());
+                                    }
+                                    else if (weekendDayHours == 0 && adjusted)
+                                    {
+                                        item.CutOffPeriod = item.CutOffPeriod - 48;
+                                        WeekendAdjustedAddons.Remove(item);
+                                    }
+                                }
                                 g.Add(item);
                             }
                             all.Add(g);
@@ -464,7 +481,20 @@ namespace ELBEREN.ViewModels
                                 item.SubCategoryId = subCat.SubCategoryId;
 
                                 if (item.AddHoursForWeekend == true)
-                                    item.CutOffPeriod = item.CutOffPeriod + weekendDayHours;
+                                {
+                                    object marker;
+                                    bool adjusted = WeekendAdjustedAddons.TryGetValue(item, out marker);
+                                    if (weekendDayHours > 0 && !adjusted)
+                                    {
+                                        item.CutOffPeriod = item.CutOffPeriod + weekendDayHours;
+                                        WeekendAdjustedAddons.Add(item, new object());
+                                    }
+                                    else if (weekendDayHours == 0 && adjusted)
+                                    {
+                                        item.CutOffPeriod = item.CutOffPeriod - 48;
+                                        WeekendAdjustedAddons.Remove(item);
+                                    }
+                                }
                                 if (resourceItem.AddOns != null && resourceItem.AddOns.Count > 0)
                                 {
                                     foreach (AddOn addons in resourceItem.AddOns)
