@@ -36,6 +36,8 @@ namespace ELBEREN.ViewModels
 
         Thread serviceThread2;
 
+        int loadVersion;
+
         #endregion
 
         #region Props
@@ -596,6 +598,8 @@ namespace ELBEREN.ViewModels
         {
             try
             {
+                int version = Interlocked.Increment(ref loadVersion);
+
                 // Formatting and then parsing with the invariant culture gives a date at midnight,
                 // so the request carries no time of day. CurrentWeekStartDate is always a Monday
                 // here.
@@ -615,12 +619,22 @@ namespace ELBEREN.ViewModels
                    
                 if (weeklyAvailabilityObject != null)
                 {
-                   // The week is built on a separate background thread. This method returns as
+                   // The week is built on the main thread, posted from a separate background
+                   // thread. A result from an older request is dropped. This method returns as
                    // soon as the thread is started, so callers that await it do not wait for the
                    // list to be filled. IsBackground means the thread does not keep the process
                    // alive.
                    serviceThread2 = new Thread(() =>
                    {
+                       Device.BeginInvokeOnMainThread(() =>
+                       {
+                       try
+                       {
+                       if (version != Volatile.Read(ref loadVersion))
+                       {
+                           return;
+                       }
+
                        UserName = GetFirstCharUpperinSentence(weeklyAvailabilityObject.AppUserDisplayName);
 
                        string[] nameArray = UserName.Split(" ");
@@ -677,6 +691,14 @@ namespace ELBEREN.ViewModels
                        {
                             LoadTeamMemberAvailabilityMethod();
                        }
+                       }
+                       catch (Exception ex)
+                       {
+                           IsLoaderVisible = false;
+
+                           Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                       }
+                       });
                     });
 
                     serviceThread2.Priority = ThreadPriority.Highest;
@@ -839,8 +861,7 @@ namespace ELBEREN.ViewModels
                     }
                 }
 
-                // The loader is hidden on the main thread because this method runs on the
-                // background thread started in LoadUserWeeklyAvailability.
+                // The loader is hidden on the main thread.
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     IsLoaderVisible = false;
