@@ -164,12 +164,12 @@ namespace ELBEREN.Views
                 // The check uses >=, so with MaxParticipantCount "5" and 5 attendees already
                 // selected, a sixth is blocked; a non-numeric count throws in Convert.ToInt32 and
                 // lands in the catch below.
-                if(ViewModel != null && Shared.Instance.BRESetting.NotMoreThanCovers && !string.IsNullOrWhiteSpace(Shared.Instance.MaxParticipantCount) && ViewModel.SelectedAttendees.Count >= Convert.ToInt32(Shared.Instance.MaxParticipantCount))
+                if(ViewModel != null && Shared.Instance.BRESetting.NotMoreThanCovers && !string.IsNullOrWhiteSpace(Shared.Instance.MaxParticipantCount) && (ViewModel.SelectedAttendees?.Count ?? 0) >= Convert.ToInt32(Shared.Instance.MaxParticipantCount))
                 {
                     await DisplayAlert(MessageConstants.Alert_Heading, string.Format(GeneralConstants.ATTENDEESHOULDNOTEXISTMESSAGE, Shared.Instance.MaxParticipantCount), MessageConstants.Alert_Ok);
                     return;
                 }
-                else if(ViewModel != null && !Shared.Instance.BRESetting.NotMoreThanCovers && Shared.Instance.BRESetting.WarnIfMoreThanCovers && !string.IsNullOrWhiteSpace(Shared.Instance.MaxParticipantCount) && ViewModel.SelectedAttendees.Count >= Convert.ToInt32(Shared.Instance.MaxParticipantCount))
+                else if(ViewModel != null && !Shared.Instance.BRESetting.NotMoreThanCovers && Shared.Instance.BRESetting.WarnIfMoreThanCovers && !string.IsNullOrWhiteSpace(Shared.Instance.MaxParticipantCount) && (ViewModel.SelectedAttendees?.Count ?? 0) >= Convert.ToInt32(Shared.Instance.MaxParticipantCount))
                 {
                     // Warning mode lets the user override the limit: OK adds the visitor anyway,
                     // Cancel leaves the form untouched with its entered values kept.
