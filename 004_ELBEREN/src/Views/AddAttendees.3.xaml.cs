@@ -127,6 +127,7 @@ namespace ELBEREN.Views
             }
             catch(Exception e)
             {
+                throw;
 
             }
 
