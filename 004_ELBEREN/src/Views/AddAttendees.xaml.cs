@@ -18,6 +18,7 @@ namespace ELBEREN.Views
         private bool IsItemSeletedFromList { get; set; }
         private string SelecteduserName { get; set;}
         private string lastSearchedText { get; set; }
+        private string lastSearchedExtText { get; set; }
         ResourceDetailViewModel ResourceDetailViewModel;
         public string btnRemoveText { get { return GeneralConstants.RemoveText; } }
         List<SearchUser> userLists;
@@ -187,9 +188,9 @@ namespace ELBEREN.Views
                 ExtUserAddLayout.IsVisible = false;
                 string keyword = searchExtColleague.Text;
 
-                if (keyword != null && keyword.Length >= 3 && IsItemSeletedFromList == false && keyword != SelecteduserName && lastSearchedText != keyword)
+                if (keyword != null && keyword.Length >= 3 && IsItemSeletedFromList == false && keyword != SelecteduserName && lastSearchedExtText != keyword)
                 {
-                    lastSearchedText = keyword;
+                    lastSearchedExtText = keyword;
                     SelecteduserName = "";
                     extUserLists = await ViewModel.SearchExternalUsers(keyword);
                     // With no visitor matches the list is hidden and the manual add layout shown,
@@ -315,6 +316,8 @@ namespace ELBEREN.Views
                 IsItemSeletedFromList = true;
                 SelecteduserName = "";
                 SelecteduserName = "";
+                lastSearchedText = null;
+                lastSearchedExtText = null;
                 // Closes the search panel after every outcome, whether the attendee was added,
                 // refused or a duplicate.
                 OnCancelColleagueSearch();
@@ -394,6 +397,8 @@ namespace ELBEREN.Views
                 IsItemSeletedFromList = true;
                 SelecteduserName = "";
                 SelecteduserName = "";
+                lastSearchedText = null;
+                lastSearchedExtText = null;
                 OnCancelColleagueSearch();
             }
             catch (Exception ex)
