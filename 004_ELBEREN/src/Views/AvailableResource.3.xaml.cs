@@ -70,12 +70,12 @@ namespace ELBEREN.Views
                     localBusinessStartTime = localBusinessStartTime + ' ' + localBusinessStartTimeAMOrPM;
                     localBusinessEndTime = localBusinessEndTime + ' ' + localBusinessEndTimeAMOrPM;
                     // Handles a window that wraps past midnight, such as 22:00 to 06:00. A search
-                    // starting after the window start is checked against 22:00 to 24:00. Otherwise
+                    // starting at or after the window start is checked against 22:00 to 24:00. Otherwise
                     // it is checked against 00:00 to 06:00. This adjustment runs after the display
                     // strings are built, so messages still show the configured times.
                     if (EndTime < StartTime)
                     {
-                        if (Shared.Instance.SearchCriteria.StartTime > StartTime)
+                        if (Shared.Instance.SearchCriteria.StartTime >= StartTime)
                         {
                             EndTime = TimeSpan.FromHours(24);
                         }
