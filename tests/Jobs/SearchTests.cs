@@ -93,11 +93,16 @@ namespace ELBEREN.Tests.Jobs
             var desks = Search(phone, Today.AddDays(1));
             Shows(desks, "Desk 1.01", "Desk 1.02", "Desk 2.01");
             string Date() => Phone.Main(() => phone.Find<Label>("BookingDateLongFormat").Text);
+            // Today's full day (08:00-18:00) can be chosen until it has ended.
+            var dayLeft = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, BookingServerProcess.London).TimeOfDay <= TimeSpan.FromHours(18);
             Shift(phone, desks.ViewModel.RemoveDayLabel);
-            Phone.Wait(() => Date() == desks.ViewModel.GetLongFormatDate(Today), "today's date");
-            Shift(phone, desks.ViewModel.RemoveDayLabel);
+            if (dayLeft)
+            {
+                Phone.Wait(() => Date() == desks.ViewModel.GetLongFormatDate(Today), "today's date");
+                Shift(phone, desks.ViewModel.RemoveDayLabel);
+            }
             phone.WaitForAlert(MessageConstants.Available_InValidDateTime);
-            Assert.Equal(desks.ViewModel.GetLongFormatDate(Today), Date());
+            Assert.Equal(desks.ViewModel.GetLongFormatDate(dayLeft ? Today : Today.AddDays(1)), Date());
 
             // Desks may be booked less than 14 days ahead: the day after the last one is shown, but not booked.
             Phone.Main(() => desks.Navigation.PopAsync());

@@ -191,9 +191,9 @@ namespace ELBEREN.Views
 
                     if (!Shared.Instance.IsHourextend)
                     {
-                        // Without hour extension, only the date is compared to now. The time test
-                        // passes when now is at or after the start, or at or before the end.
-                        if (startDateTime.Date >= datetime.Date && (datetime.TimeOfDay >= startDateTime.TimeOfDay || datetime.TimeOfDay <= endDateTime.TimeOfDay))
+                        // Without hour extension, a later day always passes. On the current day the
+                        // time test passes when now is at or before the end.
+                        if (startDateTime.Date >= datetime.Date && (startDateTime.Date > datetime.Date || datetime.TimeOfDay <= endDateTime.TimeOfDay))
                         {
                             // The search criteria are changed only after the new window passes the
                             // check. A rejected shift shows an alert and leaves the current window
