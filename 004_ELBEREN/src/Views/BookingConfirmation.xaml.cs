@@ -284,8 +284,8 @@ namespace ELBEREN.Views
                                 bookingCancelationTime = Convert.ToInt16(allowBookingCancellationTimeSetting.Value);
                             }
 
-                            // Only this branch marshals to the main thread; the other visibility
-                            // assignments run on the background task that called this method.
+                            // Visibility is set on the main thread, as this method runs on a
+                            // background task.
                             Device.BeginInvokeOnMainThread(() => {
                                 if (bookingCancelationTime > 0)
                                 {
@@ -307,21 +307,21 @@ namespace ELBEREN.Views
                         }
                         else
                         {
-                            viewModel.IsCancelBookingBtnVisible = false;
+                            Device.BeginInvokeOnMainThread(() => viewModel.IsCancelBookingBtnVisible = false);
                         }
 
                     }
                     else
                     {
                         // With no cancellation settings at all, cancelling is always offered.
-                        viewModel.IsCancelBookingBtnVisible = true;
+                        Device.BeginInvokeOnMainThread(() => viewModel.IsCancelBookingBtnVisible = true);
                     }
                 }
                 else
                 {
                     // Users who may override cancellation see the button whatever the settings
                     // say.
-                    viewModel.IsCancelBookingBtnVisible = true;
+                    Device.BeginInvokeOnMainThread(() => viewModel.IsCancelBookingBtnVisible = true);
                 }
             }
             catch (Exception ex)
