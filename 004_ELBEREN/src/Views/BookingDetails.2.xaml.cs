@@ -63,7 +63,7 @@ namespace ELBEREN.Views
                 // ForcheckingPastEndDateTime is compared; on older versions, EndDateTime is. The
                 // settings call runs only when the booking has already ended, because &&
                 // short-circuits.
-                if ((new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100) ? _resourceDetailViewModel.ResourceItem.ForcheckingPastEndDateTime <= currentDateTime : _resourceDetailViewModel.ResourceItem.EndDateTime <= currentDateTime) &&
+                if ((!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion) && new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100) ? _resourceDetailViewModel.ResourceItem.ForcheckingPastEndDateTime <= currentDateTime : _resourceDetailViewModel.ResourceItem.EndDateTime <= currentDateTime) &&
                     !await _resourceDetailViewModel.GetCancellationSettings(_resourceDetailViewModel.ResourceItem.PropertyId))
                 {
                     await DisplayAlert(MessageConstants.Alert_Heading, MessageConstants.PastBooking_Cancellation, MessageConstants.Alert_Ok);
@@ -128,6 +128,7 @@ namespace ELBEREN.Views
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                _resourceDetailViewModel.IsBusy = false;
             }
         }
 
@@ -453,13 +454,14 @@ namespace ELBEREN.Views
         {
             try
             {
-                // Busy is set here and is not cleared in this handler, including on error.
+                // Busy is set here and is cleared in this handler only on error.
                 _resourceDetailViewModel.IsBusy = true;
                 await SetSearchCriteria(_resourceDetailViewModel.ResourceItem);
             }
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                _resourceDetailViewModel.IsBusy = false;
             }
         }
 
@@ -490,7 +492,7 @@ namespace ELBEREN.Views
             // The floor plan button is offered only for bookings that have not yet ended, and only
             // when Currentversion is at least Basicversion. The end-time field is chosen by the
             // same V9100 rule used on cancel.
-            if (!(new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100) ? _resourceDetailViewModel.ResourceItem.ForcheckingPastEndDateTime <= currentDateTime : _resourceDetailViewModel.ResourceItem.EndDateTime <= currentDateTime)
+            if (!(!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion) && new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100) ? _resourceDetailViewModel.ResourceItem.ForcheckingPastEndDateTime <= currentDateTime : _resourceDetailViewModel.ResourceItem.EndDateTime <= currentDateTime)
                 && Currentversion >= Basicversion)
             {
 
