@@ -10,11 +10,21 @@ namespace ELBEREN.Views
 {
     public partial class BookingDetails : ContentPage
     {
+        private int blinkGeneration;
+        private bool blinkHandlersAttached;
+
         private async void BlinkingTime()
         {
-            // The loop has no exit condition, so the icons keep toggling for as long as this
-            // method runs.
-            while (true)
+            int generation = ++blinkGeneration;
+            if (!blinkHandlersAttached)
+            {
+                blinkHandlersAttached = true;
+                Disappearing += (s, e) => blinkGeneration++;
+                Appearing += (s, e) => BlinkingTime();
+            }
+            // The loop runs until the page disappears or a newer call takes over, and the
+            // icons keep toggling for as long as this method runs.
+            while (generation == blinkGeneration)
             {
                 await Task.Delay(500);
                 // Any color other than red turns red on the first tick, then alternates with
