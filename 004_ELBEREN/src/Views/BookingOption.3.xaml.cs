@@ -160,6 +160,7 @@ namespace ELBEREN.Views
                     Grid.SetRow(frmBookDesk, 0);
                     Grid.SetColumn(frmBookDesk, 0);
                     frmFloorPlanColleague.IsVisible = false;
+                    frmFloorPlan.IsVisible = false;
                     Grid.SetColumnSpan(frmBookDesk, 2);
                     ButtonGrid.RowDefinitions[1].Height = new GridLength(0);
                     CheckScanButtonFlag();
@@ -170,6 +171,7 @@ namespace ELBEREN.Views
                     Grid.SetColumn(frmBookRoom, 0);
                     Grid.SetColumnSpan(frmBookRoom, 2);
                     frmFloorPlanColleague.IsVisible = false;
+                    frmFloorPlan.IsVisible = false;
                     ButtonGrid.RowDefinitions[1].Height = new GridLength(0);
                     CheckScanButtonFlag();
                 }
