@@ -39,7 +39,7 @@ namespace ELBEREN.Views
 
             // The subscription takes messages from any string sender, because the source filter is
             // null; the payload is the full list of favourite resources to show.
-            MessagingCenter.Subscribe<string, ObservableCollection<ResourceInfobasedonId>>(string.Empty, "GenerateDynamicExpander", (sender, args) =>
+            MessagingCenter.Subscribe<string, ObservableCollection<ResourceInfobasedonId>>(this, "GenerateDynamicExpander", (sender, args) =>
 
             {
                 try
