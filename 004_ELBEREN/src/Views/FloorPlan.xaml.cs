@@ -147,7 +147,17 @@ namespace ELBEREN.Views
                 // This runs on a worker thread, so the page push inside SetSearchCriteria is
                 // marshalled back through BeginInvokeOnMainThread. The callback returns without
                 // waiting for it.
-                _ = Task.Run(async () => { await SetSearchCriteria(); });
+                _ = Task.Run(async () =>
+                {
+                    try
+                    {
+                        await SetSearchCriteria();
+                    }
+                    catch (Exception)
+                    {
+                        Device.BeginInvokeOnMainThread(() => { ViewModel.IsBusy = false; });
+                    }
+                });
             });
 
             hybridWebView.Navigated += Webview_Navigated;
@@ -328,7 +338,7 @@ namespace ELBEREN.Views
                         {
                             Version newAppVersion = new Version(Shared.Instance.WebAppVersion);
                             Version v91 = new Version(GeneralConstants.AppVersion_V9100);
-                            if (newAppVersion >= v91)
+                            if (newAppVersion >= v91 && selectedProperty != null)
                             {
                                 // selectedProperty is set only when the 9.1 path found a property.
                                 // It is copied to shared state here, together with its resolved
