@@ -183,7 +183,7 @@ namespace ELBEREN.Views
             {
                 bool serverStatus = await ViewModel.CheckServerStatus(string.Empty);
 
-                Device.BeginInvokeOnMainThread(async () =>
+                await Device.InvokeOnMainThreadAsync(async () =>
                 {
                     if (serverStatus)
                     {
