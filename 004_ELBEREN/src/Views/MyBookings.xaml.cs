@@ -144,9 +144,9 @@ namespace ELBEREN.Views
             try
             {
 
-                // This runs only when data is loaded and more groups exist than are currently
+                // This runs only when data is loaded and more bookings exist than are currently
                 // shown.
-                if (viewModel != null && viewModel.GroupedResources != null && viewModel.GroupedResources.Any() && viewModel.BookingLists != null && viewModel.BookingLists.Any() && viewModel.GroupedResources.Count > viewModel.GroupedResourcesTemp.Count)
+                if (viewModel != null && viewModel.GroupedResources != null && viewModel.GroupedResources.Any() && viewModel.BookingLists != null && viewModel.BookingLists.Any() && viewModel.BookingLists.Count() > viewModel.LoadonDemandCount)
                 {
                     // This takes the next page of ten, starting after what is already shown. With
                     // LoadonDemandCount at 20, it yields items 21 to 30. The query is enumerated
@@ -183,7 +183,7 @@ namespace ELBEREN.Views
                     // The offset advances by the page size even when fewer than ten items
                     // remained.
                     viewModel.LoadonDemandCount = viewModel.LoadonDemandCount + 10;
-                    if (viewModel.GroupedResources.Count > viewModel.LoadonDemandCount)
+                    if (viewModel.BookingLists.Count() > viewModel.LoadonDemandCount)
                     {
                         viewModel.IsLoadmore = true;
                     }
