@@ -59,9 +59,9 @@ namespace ELBEREN.Views
             btnContinue.Clicked += new SingleClick((sender, e) => Continue_Clicked(sender, e)).Click;
             btnAttendees.Clicked += new SingleClick((sender, e) => Attendees_Clicked(sender, e)).Click;
 
-            // The Version constructor throws on a null or badly formed string. Nothing here
-            // catches it, so the page cannot be built when WebAppVersion is empty.
-            Currentversion = new System.Version(ELBEREN.Models.Shared.Instance.WebAppVersion);
+            // The Version constructor throws on a null or badly formed string, so an empty
+            // WebAppVersion is treated as version 0.0.
+            Currentversion = string.IsNullOrWhiteSpace(ELBEREN.Models.Shared.Instance.WebAppVersion) ? new System.Version() : new System.Version(ELBEREN.Models.Shared.Instance.WebAppVersion);
             BaseVersion6740 = new System.Version(GeneralConstants.WebAppVersion6740);
 
             // Web apps older than the base version get no attendees button, so attendee adding is
@@ -365,8 +365,8 @@ namespace ELBEREN.Views
         }
 
         /// <summary>
-        /// The page is rebound to the view model here, so BindingContext is no longer a Resource
-        /// after this call.
+        /// The page is rebound to the view model here while the booking runs, and back to the
+        /// resource once it ends without leaving this page.
         /// </summary>
         public void DeskBooking(Resource resourceDetail)
         {
@@ -405,6 +405,7 @@ namespace ELBEREN.Views
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                BindingContext = resourceDetail;
             }
         }
 
@@ -437,6 +438,7 @@ namespace ELBEREN.Views
                 Crashes.TrackError(ex);
             }
             ViewModel.IsBusy = false;
+            BindingContext = ViewModel.Resource;
         }
 
         /// <summary>
