@@ -50,20 +50,19 @@ namespace ELBEREN.Views
                         // 08:45 and an add-on setup at 08:30 add 15 minutes.
                         if (earliestSetup < setupTimeStart)
                         {
-                            // If Setup is null, += leaves it null, and the user still sees the
-                            // warning.
-                            viewModel.Resource.Setup += (int)(setupTimeStart.TotalMinutes - earliestSetup.TotalMinutes);
+                            // If Setup is null, it counts as zero before the gap is added.
+                            viewModel.Resource.Setup = (viewModel.Resource.Setup ?? 0) + (int)(setupTimeStart.TotalMinutes - earliestSetup.TotalMinutes);
                             warningAlert = true;
                         }
-                        // This takes the Min of the add-on breakdown ends, so only the
-                        // earliest-ending add-on is compared with the resource breakdown end.
-                        var earliestBreak = selectedAddons.Min(a => a.EndTime.Add(new TimeSpan(0, a.Breakdown ?? 0, 0)));
+                        // This takes the Max of the add-on breakdown ends, so the latest-ending
+                        // add-on is compared with the resource breakdown end.
+                        var latestBreak = selectedAddons.Max(a => a.EndTime.Add(new TimeSpan(0, a.Breakdown ?? 0, 0)));
                         // Here an add-on that finishes after the resource breakdown end widens
-                        // Breakdown by the difference in minutes. The cast to int drops any
-                        // fractional minute.
-                        if (earliestBreak > breakTimeEnd)
+                        // Breakdown (null counting as zero) by the difference in minutes. The cast
+                        // to int drops any fractional minute.
+                        if (latestBreak > breakTimeEnd)
                         {
-                            viewModel.Resource.Breakdown += (int)(earliestBreak.TotalMinutes - breakTimeEnd.TotalMinutes);
+                            viewModel.Resource.Breakdown = (viewModel.Resource.Breakdown ?? 0) + (int)(latestBreak.TotalMinutes - breakTimeEnd.TotalMinutes);
                             warningAlert = true;
                         }
                         // A single warning covers either widening. It is shown before the stock
