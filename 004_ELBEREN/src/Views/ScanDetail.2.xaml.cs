@@ -144,9 +144,8 @@ namespace ELBEREN.Views
                 if (response.FinishTime != null)
                 {
                     resourceItem.EndTime = DependencyService.Get<IDeviceInfoService>().ConvertUTCToUserSpecificDate(response.FinishTime.Value, Shared.Instance.UserSpecificTimeZoneInfo).TimeOfDay;
-                    if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
+                    if (Version.TryParse(Shared.Instance.WebAppVersion, out Version webAppVersion))
                     {
-                        Version webAppVersion = new Version(Shared.Instance.WebAppVersion);
                         Version AppVersion_V92_0 = new Version(GeneralConstants.AppVersion_V9100);
 
                         // ReverseEndTime, the end time in the selected property's zone, is filled
@@ -166,9 +165,8 @@ namespace ELBEREN.Views
                 resourceItem.ImageFileUrl = response.ResourceLite.ImageFileUrl;
                 resourceItem.IsRequireAuth = response.ResourceLite.IsRequireAuth;
                 // The feature icons are copied into new objects so the item does not share
-                // instances with the response. A null FeatureIcons list throws here and leaves the
-                // remaining fields unset.
-                resourceItem.FeatureIcons = response.ResourceLite.FeatureIcons.Select(s => new FeatureIcon { FeatureIconName = s.FeatureIconName, ImageFileUrl = s.ImageFileUrl, ToolTip = s.ToolTip, ResourceFeatureMaterialIconName = s.ResourceFeatureMaterialIconName }).ToList();
+                // instances with the response. A null FeatureIcons list leaves the item's list null.
+                resourceItem.FeatureIcons = response.ResourceLite.FeatureIcons?.Select(s => new FeatureIcon { FeatureIconName = s.FeatureIconName, ImageFileUrl = s.ImageFileUrl, ToolTip = s.ToolTip, ResourceFeatureMaterialIconName = s.ResourceFeatureMaterialIconName }).ToList();
                 resourceItem.BookingitemId = response.BookingItemId;
                 resourceItem.ResourceAvailableForNextMinutes = response.ResourceAvailableForNextMinutes;
                 resourceItem.AvailableUptoDateTime = DependencyService.Get<IDeviceInfoService>().ConvertUTCToUserSpecificDate(response.AvailableUptoDateTime, Shared.Instance.UserSpecificTimeZoneInfo);
