@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using ELBEREN.ViewModels;
 using Xamarin.Forms;
@@ -16,13 +17,31 @@ namespace ELBEREN.Views
     {
         /// <summary>
         /// Fire-and-forget toggle: async void, so exceptions escape to the synchronization context
-        /// rather than to the caller, and the loop never ends on its own.
+        /// rather than to the caller, and the loop runs only while the page is shown.
         /// </summary>
+        CancellationTokenSource alarmCts;
+        bool alarmStarted;
+
         async void start_alarm()
         { //swap colors every 500ms
-            while (true)
+            if (!alarmStarted)
             {
-                await Task.Delay(500);
+                alarmStarted = true;
+                Disappearing += (s, e) => alarmCts?.Cancel();
+                Appearing += (s, e) => start_alarm();
+            }
+            alarmCts?.Cancel();
+            var cts = alarmCts = new CancellationTokenSource();
+            while (!cts.IsCancellationRequested)
+            {
+                try
+                {
+                    await Task.Delay(500, cts.Token);
+                }
+                catch (OperationCanceledException)
+                {
+                    return;
+                }
                 // Each icon toggles against its own current color, so two icons starting in
                 // different colors blink out of phase.
                 scheduleMtrlIcon.TextColor = scheduleMtrlIcon.TextColor == Color.Red ? Color.Transparent : Color.Red;
