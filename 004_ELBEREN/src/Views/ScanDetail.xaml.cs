@@ -62,7 +62,7 @@ namespace ELBEREN.Views
                     {
                         // Shared.Instance.TimeZone is treated as a Windows zone ID and converted
                         // to IANA before lookup. An ID with no IANA mapping throws here and lands
-                        // in the empty catch, which leaves the page partly set up.
+                        // in the catch below, which logs it and leaves the page partly set up.
                         TimeZoneInfo localZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(Shared.Instance.TimeZone));
                         Shared.Instance.SelectedPropertyTimeZone = localZone;
                     }
@@ -201,8 +201,10 @@ namespace ELBEREN.Views
                 }
                 this.BindingContext = scanViewModel;
             }
-            catch (Exception)
+            catch (Exception Ex)
             {
+                Crashes.TrackError(Ex);
+                DisplayAlert(MessageConstants.Error_Heading, MessageConstants.API_Internal_Error, MessageConstants.Alert_Ok);
             }
         }
 
