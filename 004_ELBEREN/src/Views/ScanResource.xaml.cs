@@ -39,14 +39,18 @@ namespace ELBEREN.Views
                 NavigationPage.SetHasNavigationBar(this, false);
                 // The page and back button colours come from an application property that must
                 // already hold a hex colour string. A missing key or bad value throws here, and
-                // the empty catch below hides the failure. Any later step, including scanner
-                // setup, is then skipped.
+                // the catch below reports the failure and still sets up the scanner.
                 this.ScancodeLayout.BackgroundColor = Color.FromHex(Application.Current.Properties["ClientBackGroundColor"].ToString());
                 this.Back.BackgroundColor = Color.FromHex(Application.Current.Properties["ClientBackGroundColor"].ToString());
                 IntilizeScanner();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Crashes.TrackError(ex);
+                if (zxing == null && this.cameraSection != null)
+                {
+                    IntilizeScanner();
+                }
             }
         }
 
@@ -150,9 +154,8 @@ namespace ELBEREN.Views
                         // This flag is set for every scan result, including failed or unrecognised
                         // ones, before the response type is checked.
                         Shared.Instance.AvailableResourceSelected = true;
-                        // A null response, or one typed Blank, matches no branch. In that case the
-                        // loader stays visible and analysis stays off, and nothing but a later
-                        // OnAppearing restarts scanning.
+                        // A null response, or one typed Blank, is shown as an internal error,
+                        // then the loader is hidden and scanning resumes.
                         if (scanApiResult != null && scanApiResult.BookingResponseType != (int)ScanBarCodeBookingResponseTypeEnum.Blank)
                         {
                             switch ((ScanBarCodeBookingResponseTypeEnum)scanApiResult.BookingResponseType)
@@ -235,6 +238,12 @@ namespace ELBEREN.Views
                                     }
                             }
                         }
+                        else
+                        {
+                            await DisplayAlert(MessageConstants.Error_Heading, MessageConstants.API_Internal_Error + " (Scan Code :" + result.Text + ")", MessageConstants.Alert_Ok);
+                            this.scanActivityLoader.IsVisible = false;
+                            this.OnAppearing();
+                        }
                     });
 
                 // The flash button is only offered when the scanner view reports a torch. Each
@@ -258,8 +267,8 @@ namespace ELBEREN.Views
             catch (Exception ex)
             {
                 // Setup failures are reported to AppCenter and swallowed. The page then shows no
-                // camera view. OnAppearing would dereference a null scanner if construction
-                // stopped before it was created.
+                // camera view. OnAppearing skips the scanner if construction stopped before it
+                // was created.
                 Crashes.TrackError(ex);
                 this.scanActivityLoader.IsVisible = false;
             }
@@ -281,8 +290,11 @@ namespace ELBEREN.Views
             // Turning analysis and scanning back on is what resumes the camera. The alert branches
             // of the scan handler call this directly after the user dismisses the message, not
             // only when the page reappears.
-            zxing.IsAnalyzing = true;
-            zxing.IsScanning = true;
+            if (zxing != null)
+            {
+                zxing.IsAnalyzing = true;
+                zxing.IsScanning = true;
+            }
             // The layout starts hidden in XAML. It only becomes visible here, so the page stays
             // blank until it first appears.
             this.ScancodeLayout.IsVisible = true;
