@@ -49,15 +49,18 @@ namespace ELBEREN.Views
                 // Each row holds a display name in column 0 and its NeighbourhoodId as text in
                 // column 1. The rows follow the sorted name order.
                 string[,] Customcity = new string[filterNeighborhoodByArea.Count, 2];
+                bool[] usedNeighborhood = new bool[filterNeighborhoodByArea.Count];
                 for (int i = 0; i < sortedArray.Length; i++)
                 {
                     for (int j = 0; j < filterNeighborhoodByArea.Count; j++)
                     {
-                        // Rows are matched back to items by DisplayName alone.
-                        if (sortedArray[i] == filterNeighborhoodByArea[j].DisplayName)
+                        // Rows are matched back to items not yet used, by DisplayName.
+                        if (!usedNeighborhood[j] && sortedArray[i] == filterNeighborhoodByArea[j].DisplayName)
                         {
                             Customcity[i, 0] = filterNeighborhoodByArea[j].DisplayName;
                             Customcity[i, 1] = filterNeighborhoodByArea[j].NeighbourhoodId.ToString();
+                            usedNeighborhood[j] = true;
+                            break;
                         }
                     }
                 }
@@ -242,6 +245,7 @@ namespace ELBEREN.Views
             {
                 Crashes.TrackError(ex);
             }
+            ViewModel.IsBusy = false;
         }
 
         /// <summary>
