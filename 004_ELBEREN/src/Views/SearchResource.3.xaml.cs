@@ -362,6 +362,7 @@ namespace ELBEREN.Views
                 searchColleague.Text = selecteduser.DisplayName;
                 IsItemSeletedFromList = true;
                 SelecteduserName = searchColleague.Text;
+                lblCancelColleagueSearch.Text = MessageConstants.Alert_Cancel;
                 // This closes the panel. The label is not "Remove" at this point, so the chosen
                 // name is kept.
                 OnCancelColleagueSearch();
