@@ -141,6 +141,12 @@ namespace ELBEREN.Views
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                ViewModel.IsBusy = false;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    alertmsgText.Text = ViewModel.APIAlertMsgTxt;
+                });
+                ViewModel.AlertDisply = true;
             }
         } 
     }
