@@ -91,8 +91,11 @@ namespace ELBEREN.Views
                     UpdateApiLayout.IsVisible = false;
                     NavigationPage.SetHasNavigationBar(this, false);
                     InitializeScanner();
-                    zxing.IsAnalyzing = true;
-                    zxing.IsScanning = true;
+                    if (zxing != null)
+                    {
+                        zxing.IsAnalyzing = true;
+                        zxing.IsScanning = true;
+                    }
                     if (Device.RuntimePlatform == "iOS")
                         Back.Margin = 5;
                     ScancodeLayout.IsVisible = true;
@@ -349,6 +352,7 @@ namespace ELBEREN.Views
                         // Order matters here. The URL is set and the token and cached settings are
                         // cleared before GetMobileSettings, so the settings are fetched from the
                         // new server without the old session. Reset and logout come last.
+                        Models.Shared.Instance.CompanyKey = ViewModel.CompanyKey;
                         Models.Shared.Instance.ApiUrl = baseURl;
                         Models.Shared.Instance.Token = "";
                         Models.Shared.Instance.AppSettingsList = null;
@@ -396,6 +400,7 @@ namespace ELBEREN.Views
 
                     if (await DisplayAlert(MessageConstants.Alert_Heading, MessageConstants.Admin_ApiChangeAlert1 + Environment.NewLine + MessageConstants.Admin_ApiChangeAlert2, GeneralConstants.YES, GeneralConstants.NO))
                     {
+                        Models.Shared.Instance.CompanyKey = ViewModel.CompanyKey;
                         Models.Shared.Instance.ApiUrl = baseURl;
                         Models.Shared.Instance.Token = "";
                         Models.Shared.Instance.AppSettingsList = null;
