@@ -1,4 +1,4 @@
-// Parts of the BookingOption pieces (.2, .3) written for another version of the app: map groups,
+// Parts of the BookingOption pieces (Layout, TileArrangement) written for another version of the app: map groups,
 // places and kiosks (App.placeObj, Config, PushType, HomeMap, ColleagueMap, DashboardMap, ScannerPage,
 // BookingServices), which no file of this app defines. Nothing here is called; kept out of the build.
 using FFImageLoading.Svg.Forms;

@@ -1,4 +1,4 @@
-// Left out of the build: the part of ScanDetail.3 that drives the page through IScanToBook/ScanToBook,
+// Left out of the build: the part of ScanDetail.Layout that drives the page through IScanToBook/ScanToBook,
 // which belong to another version of the app and that no file here defines.
 using System;
 using Xamarin.Forms;
