@@ -277,11 +277,11 @@ namespace ELBEREN.Views
                 {
                     _listofError.Add(MessageConstants.Booking_EnterTitle);
                 }
-                if (!string.IsNullOrWhiteSpace(this.Title.Text) && this.Title.Text.Length > 300)
+                if (!string.IsNullOrWhiteSpace(this.Title.Text) && this.Title.Text.Length > ResourceDetailViewModel.MaxTitleLength)
                 {
                     _listofError.Add(MessageConstants.Booking_MaxLengthTitle);
                 }
-                if (!string.IsNullOrWhiteSpace(this.Notes.Text) && this.Notes.Text.Length > 4000)
+                if (!string.IsNullOrWhiteSpace(this.Notes.Text) && this.Notes.Text.Length > ResourceDetailViewModel.MaxNotesLength)
                 {
                     _listofError.Add(MessageConstants.Booking_MaxLengthNotes);
                 }

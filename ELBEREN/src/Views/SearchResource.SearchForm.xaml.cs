@@ -379,7 +379,7 @@ namespace ELBEREN.Views
                 string selectedOption = rdTimeOptions.SelectedId;
                 switch (selectedOption)
                 {
-                    case "Full Day":
+                    case SearchViewModel.FullDayKey:
                         // Full Day spans from the first-half start to the second-half end.
                         var fulldayStartTime = AppSettingHelper.GetSettingValueBySpaceTypePropertyType(Shared.Instance.SpaceTypeId, ViewModel.SelectedPropertyId, "Mobile_dtFirstHalfStartTime");
                         var FulldayEndTime = AppSettingHelper.GetSettingValueBySpaceTypePropertyType(Shared.Instance.SpaceTypeId, ViewModel.SelectedPropertyId, "Mobile_dtSeondHalfEndTime");
@@ -396,7 +396,7 @@ namespace ELBEREN.Views
                         }
                         break;
 
-                    case "First Half":
+                    case SearchViewModel.FirstHalfKey:
                         var firstHalfStartTime = AppSettingHelper.GetSettingValueBySpaceTypePropertyType(Shared.Instance.SpaceTypeId, ViewModel.SelectedPropertyId, "Mobile_dtFirstHalfStartTime");
                         var firstHalfEndTime = AppSettingHelper.GetSettingValueBySpaceTypePropertyType(Shared.Instance.SpaceTypeId, ViewModel.SelectedPropertyId, "Mobile_dtFirstHalfEndTime");
                         if (!string.IsNullOrEmpty(firstHalfStartTime) && !string.IsNullOrEmpty(firstHalfEndTime))
@@ -408,7 +408,7 @@ namespace ELBEREN.Views
                         }
                         break;
 
-                    case "Second Half":
+                    case SearchViewModel.SecondHalfKey:
                         var secondHalfStartTime = AppSettingHelper.GetSettingValueBySpaceTypePropertyType(Shared.Instance.SpaceTypeId, ViewModel.SelectedPropertyId, "Mobile_dtSeondHalfStartTime");
                         var secondHalfEndTime = AppSettingHelper.GetSettingValueBySpaceTypePropertyType(Shared.Instance.SpaceTypeId, ViewModel.SelectedPropertyId, "Mobile_dtSeondHalfEndTime");
                         if (!string.IsNullOrEmpty(secondHalfStartTime) && !string.IsNullOrEmpty(secondHalfEndTime))
@@ -526,16 +526,16 @@ namespace ELBEREN.Views
 
                 // The default falls back to Full Day when no default is configured. This happens
                 // even if Full Day is hidden by the visibility settings below.
-                rdTimeOptions.DefaultCheckedKey = !string.IsNullOrWhiteSpace(defaultOptionSelected) ? defaultOptionSelected : "Full Day";
+                rdTimeOptions.DefaultCheckedKey = !string.IsNullOrWhiteSpace(defaultOptionSelected) ? defaultOptionSelected : SearchViewModel.FullDayKey;
                 ViewModel.TimeOptions = new List<KeyValuePair<string, string>>();
                 // Each option appears only when its setting is "true", in any letter case. All
                 // three can be hidden, leaving an empty list.
                 if (!string.IsNullOrWhiteSpace(isVisibleFullDay) && isVisibleFullDay.ToLower().Equals("true"))
-                { ViewModel.TimeOptions.Add(new KeyValuePair<string, string>("Full Day", GeneralConstants.FULL_DAY)); }
+                { ViewModel.TimeOptions.Add(new KeyValuePair<string, string>(SearchViewModel.FullDayKey, GeneralConstants.FULL_DAY)); }
                 if (!string.IsNullOrWhiteSpace(isVisibleAM) && isVisibleAM.ToLower().Equals("true"))
-                { ViewModel.TimeOptions.Add(new KeyValuePair<string, string>("First Half", GeneralConstants.FIRST_HALF)); }
+                { ViewModel.TimeOptions.Add(new KeyValuePair<string, string>(SearchViewModel.FirstHalfKey, GeneralConstants.FIRST_HALF)); }
                 if (!string.IsNullOrWhiteSpace(isVisiblePM) && isVisiblePM.ToLower().Equals("true"))
-                { ViewModel.TimeOptions.Add(new KeyValuePair<string, string>("Second Half", GeneralConstants.SECOND_HALF)); }
+                { ViewModel.TimeOptions.Add(new KeyValuePair<string, string>(SearchViewModel.SecondHalfKey, GeneralConstants.SECOND_HALF)); }
 
                 rdTimeOptions.ItemSource = ViewModel.TimeOptions;
                 // The handler is called directly so that the default option's times are applied
@@ -546,7 +546,7 @@ namespace ELBEREN.Views
             {
                 // Older web apps keep the options already in the view model, with Full Day as the
                 // default.
-                rdTimeOptions.DefaultCheckedKey = "Full Day";
+                rdTimeOptions.DefaultCheckedKey = SearchViewModel.FullDayKey;
                 rdTimeOptions.ItemSource = ViewModel.TimeOptions;
                 rdTimeOptions_CheckedStatusChanged(null, null);
             }
