@@ -12,7 +12,7 @@ namespace ELBEREN.Common.Mobile
         private static readonly string _DES = "DES_PASSWORD_PLACEHOLDER";
 
         //DES Encryption/Decryption
-        private static string DESEncrypt(string id)
+        private static string DESEncrypt(string input)
         {
             //Get key from DES_EncryptionPassword
             var DES_EncryptionPassword =
@@ -25,11 +25,11 @@ namespace ELBEREN.Common.Mobile
 
             //DES Encryption
             var DESProvider = new DESCryptoServiceProvider();
-            var inputByteArray = Encoding.UTF8.GetBytes(id);
+            var inputByteArray = Encoding.UTF8.GetBytes(input);
             var ms = new MemoryStream();
-            var s = new CryptoStream(ms, DESProvider.CreateEncryptor(CryptoKey, CryptoIV), CryptoStreamMode.Write);
-            s.Write(inputByteArray, 0, inputByteArray.Length);
-            s.FlushFinalBlock();
+            var cryptoStream = new CryptoStream(ms, DESProvider.CreateEncryptor(CryptoKey, CryptoIV), CryptoStreamMode.Write);
+            cryptoStream.Write(inputByteArray, 0, inputByteArray.Length);
+            cryptoStream.FlushFinalBlock();
 
             // Return Base64 String
             return Convert.ToBase64String(ms.ToArray());

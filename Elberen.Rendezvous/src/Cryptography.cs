@@ -17,7 +17,7 @@ namespace Elberen.Rendezvous
         private static readonly Encoding StringEncoding = Encoding.UTF8;
         private static readonly RandomNumberGenerator Random = RandomNumberGenerator.Create();
 
-		public static string EncryptText_Old(string id)
+		public static string EncryptText_Old(string plainText)
         {
             try
             {
@@ -30,7 +30,7 @@ namespace Elberen.Rendezvous
                 using (Aes aes = CreateAes())
                 using (ICryptoTransform encryptor = aes.CreateEncryptor(messagePasswordBytes, messageEncryptionIv))
                 {
-                    byte[] plaintext = StringEncoding.GetBytes(id);
+                    byte[] plaintext = StringEncoding.GetBytes(plainText);
                     messageCiphertext = encryptor.TransformFinalBlock(plaintext, 0, plaintext.Length);
                 }
 
@@ -56,11 +56,11 @@ namespace Elberen.Rendezvous
 
             return string.Empty;
         }
-		public static string DecryptText_Old(string id)
+		public static string DecryptText_Old(string cipherText)
         {
             try
             {
-                byte[] encryptedMessage = Convert.FromBase64String(id);
+                byte[] encryptedMessage = Convert.FromBase64String(cipherText);
 
                 if (encryptedMessage is null || encryptedMessage.Length < MinimumEncryptedMessageByteSize)
                 {
@@ -83,13 +83,13 @@ namespace Elberen.Rendezvous
                     int signatureOffset = encryptedMessage.Length - SignatureByteSize;
                     byte[] calculatedSignature = hmac.ComputeHash(encryptedMessage, 0, signatureOffset);
 
-                    int flag = 0;
+                    int difference = 0;
                     for (int i = 0; i < signature.Length; i++)
                     {
-                        flag |= signature[i] ^ calculatedSignature[i];
+                        difference |= signature[i] ^ calculatedSignature[i];
                     }
 
-                    if (flag != 0)
+                    if (difference != 0)
                     {
                         throw new CryptographicException("Invalid signature");
                     }
@@ -114,9 +114,9 @@ namespace Elberen.Rendezvous
         {
             var passwordBytes = StringEncoding.GetBytes(password);
 
-            using (Rfc2898DeriveBytes hmac = new Rfc2898DeriveBytes(passwordBytes, passwordSalt, PasswordIterationCount, HashAlgorithmName.SHA256))
+            using (Rfc2898DeriveBytes keyDerivation = new Rfc2898DeriveBytes(passwordBytes, passwordSalt, PasswordIterationCount, HashAlgorithmName.SHA256))
             {
-                return hmac.GetBytes(PasswordByteSize);
+                return keyDerivation.GetBytes(PasswordByteSize);
             }
         }
         private static byte[] GenerateRandomBytes(int numberOfBytes)
@@ -194,7 +194,7 @@ namespace Elberen.Rendezvous
                 byte[] aesKey = new byte[32];
                 Buffer.BlockCopy(keyBytes, 0, aesKey, 0, Math.Min(keyBytes.Length, aesKey.Length));
 
-                byte[] iv = new byte[16]; 
+                byte[] iv = new byte[AesBlockByteSize]; 
                 Buffer.BlockCopy(cipherBytes, 0, iv, 0, iv.Length);
 
                 int encryptedLength = cipherBytes.Length - iv.Length;
