@@ -209,10 +209,10 @@ namespace ELBEREN.Droid
                      $"{exception.ToString()}";
 
                 var st = new System.Diagnostics.StackTrace(exception);
-                System.Reflection.Assembly a = System.Reflection.Assembly.GetExecutingAssembly();
+                System.Reflection.Assembly executingAssembly = System.Reflection.Assembly.GetExecutingAssembly();
                 string pathmethod = "UnHandled Exception";
-                string path = $"ANDROID-Mobile=>Assembly:{a},Method:{pathmethod},";
-                var id = await CommonServiceLocator.ServiceLocator.Current.GetInstance<ELBEREN.Services.IApiHelper>().PostExceptionAsync<bool>(path, timestamp, exception.StackTrace);
+                string path = $"ANDROID-Mobile=>Assembly:{executingAssembly},Method:{pathmethod},";
+                var isReported = await CommonServiceLocator.ServiceLocator.Current.GetInstance<ELBEREN.Services.IApiHelper>().PostExceptionAsync<bool>(path, timestamp, exception.StackTrace);
             }
             catch (Exception ex)
             {

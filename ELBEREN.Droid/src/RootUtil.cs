@@ -10,10 +10,10 @@ namespace ELBEREN.Droid
 	{
         public static bool IsDeviceRooted()
         {
-            return checkRootMethod1() || checkRootMethod2() || checkRootMethod3();
+            return HasTestKeysTag() || HasSuFiles() || IsSuOnPath();
         }
 
-        private static bool checkRootMethod1()
+        private static bool HasTestKeysTag()
         {
             try
             {
@@ -29,7 +29,7 @@ namespace ELBEREN.Droid
            
         }
 
-        private static bool checkRootMethod2()
+        private static bool HasSuFiles()
         {
             try
             {
@@ -50,14 +50,14 @@ namespace ELBEREN.Droid
         /// <summary>
         /// Rooted if "which su" prints a path. Launch failures count as not rooted.
         /// </summary>
-        private static bool checkRootMethod3()
+        private static bool IsSuOnPath()
         {
             Java.Lang.Process process = null;
             try
             {
                 process = Java.Lang.Runtime.GetRuntime().Exec(new string[] { "/system/xbin/which", "su" });
-                BufferedReader in1 = new BufferedReader(new InputStreamReader(process.InputStream));
-                if (in1.ReadLine() != null) return true;
+                BufferedReader reader = new BufferedReader(new InputStreamReader(process.InputStream));
+                if (reader.ReadLine() != null) return true;
                 return false;
             }
             catch (Exception ex)

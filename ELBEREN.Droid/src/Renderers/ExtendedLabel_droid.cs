@@ -36,9 +36,9 @@ namespace ELBEREN.Droid.Renderers
                     }
                 }
             }
-            catch (Exception ax)
+            catch (Exception ex)
             {
-                Crashes.TrackError(ax);
+                Crashes.TrackError(ex);
             }
         }
     }

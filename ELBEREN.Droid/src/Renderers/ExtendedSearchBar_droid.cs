@@ -4,7 +4,7 @@ using ELBEREN.CustomRenderers;
 using ELBEREN.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using AControl = Android.Graphics.Color;
+using AColor = Android.Graphics.Color;
 
 [assembly: ExportRenderer(typeof(ExtendedSearchBar), typeof(ExtendedSearchBar_droid))]
 
@@ -31,7 +31,7 @@ namespace ELBEREN.Droid.Renderers
                     // The plate id is looked up by name at run time; if it is absent the following
                     // call throws and the error is only reported.
                     var PlateId = this.Resources.GetIdentifier("android:id/search_plate", null, null);
-                    Control.FindViewById(PlateId).SetBackgroundColor(AControl.Transparent);
+                    Control.FindViewById(PlateId).SetBackgroundColor(AColor.Transparent);
                 }
             }
             catch (Exception ex)

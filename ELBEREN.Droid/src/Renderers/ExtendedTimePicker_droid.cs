@@ -35,9 +35,9 @@ namespace ELBEREN.Droid.Renderers
                     Control.TextSize = (float)Device.GetNamedSize(NamedSize.Medium, typeof(TimePicker));
                 }
             }
-            catch (Exception ax)
+            catch (Exception ex)
             {
-                Crashes.TrackError(ax);
+                Crashes.TrackError(ex);
             }
         }
     }

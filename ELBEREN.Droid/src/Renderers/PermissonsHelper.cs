@@ -29,10 +29,10 @@ namespace ELBEREN.Droid.Renderers
             _onFinished = callback;
             try
             {
-                var readStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
+                var cameraStatus = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
                 // Asks the user only when access is not already granted, avoiding a needless
                 // prompt.
-                if (readStatus != PermissionStatus.Granted)
+                if (cameraStatus != PermissionStatus.Granted)
                 {
                     var status = await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera);
                     if (status[Permission.Camera] != PermissionStatus.Granted)
@@ -72,10 +72,10 @@ namespace ELBEREN.Droid.Renderers
 
                 _onFinished.Invoke(true);
             }
-            catch (Exception ax)
+            catch (Exception ex)
             {
                 _onFinished.Invoke(false);
-                Crashes.TrackError(ax);
+                Crashes.TrackError(ex);
             }
         }
 
