@@ -258,10 +258,10 @@ namespace ELBEREN
         {
             if (!string.IsNullOrWhiteSpace(Models.Shared.Instance.User.LanguagePreference))
             {
-                if (Translator.GetLanguages().TryGetValue(Models.Shared.Instance.User.LanguagePreference, out string lcid))
+                if (Translator.GetLanguages().TryGetValue(Models.Shared.Instance.User.LanguagePreference, out string floorPlanLanguage))
                 {
-                    Console.WriteLine(lcid);
-                    return lcid;
+                    Console.WriteLine(floorPlanLanguage);
+                    return floorPlanLanguage;
                 }
                 return "en";
             }

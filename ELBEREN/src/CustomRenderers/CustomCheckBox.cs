@@ -43,8 +43,8 @@ namespace ELBEREN.CustomRenderers
         /// </summary>
         private static void CheckedValueChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var radioButton = (CustomCheckBox)bindable;
-            radioButton.Image = (bool)newValue ? (FileImageSource)"checked.png" : (FileImageSource)"checkbox.png";
+            var checkBox = (CustomCheckBox)bindable;
+            checkBox.Image = (bool)newValue ? (FileImageSource)"checked.png" : (FileImageSource)"checkbox.png";
         }
 
         public event EventHandler CheckedChanged;

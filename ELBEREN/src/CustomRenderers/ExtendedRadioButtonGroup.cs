@@ -33,10 +33,10 @@ namespace ELBEREN.CustomRenderers
 
         private static void CheckedValueChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var radioButton = bindable as CustomCheckBox;
-            if (radioButton == null)
+            var checkBox = bindable as CustomCheckBox;
+            if (checkBox == null)
                 return;
-            radioButton.Image = (newValue as bool?) == true ? (FileImageSource)"checked.png" : (FileImageSource)"checkbox.png";
+            checkBox.Image = (newValue as bool?) == true ? (FileImageSource)"checked.png" : (FileImageSource)"checkbox.png";
         }
 
         public event EventHandler CheckedChanged;

@@ -409,17 +409,17 @@ namespace ELBEREN.ViewModels
                         // ends inside it, or spans the whole window. For a 09:00:01 to 09:59:59
                         // window, a block from 08:00 to 09:30 matches the second test, and a block
                         // from 08:00 to 11:00 matches the third.
-                        var availableResources = blockedResources.Where(br =>
+                        var blockedResourceIds = blockedResources.Where(br =>
                         (br.BlockedFromTime >= startSearchDateTimeUTC && br.BlockedFromTime < endSearchDateTimeUTC) ||
                         (br.BlockedToTime > startSearchDateTimeUTC && br.BlockedToTime <= endSearchDateTimeUTC) ||
                         (br.BlockedFromTime < startSearchDateTimeUTC && br.BlockedToTime > endSearchDateTimeUTC)).Select(r => r.ResourceId);
 
                         if (data.AllResources != null && data.AllResources.Count > 0)
                         {
-                            // availableResources is a deferred query, so it runs again for each
+                            // blockedResourceIds is a deferred query, so it runs again for each
                             // resource checked here. A resource counts as blocked when any of its
                             // timings overlaps.
-                            resources = data.AllResources.Where(r => !availableResources.Contains(r.ResourceId)).ToList();
+                            resources = data.AllResources.Where(r => !blockedResourceIds.Contains(r.ResourceId)).ToList();
                         }
                     }
                     else
@@ -435,9 +435,9 @@ namespace ELBEREN.ViewModels
                     if (AvailableResources != null && AvailableResources.Count > 0)
                     {
                         AvailableResources.AddRange(resources);
-                        var sorted = new List<Resource>(AvailableResources);
+                        var combinedResources = new List<Resource>(AvailableResources);
                         AvailableResources = null;
-                        AvailableResources = sorted;
+                        AvailableResources = combinedResources;
                     }
                     else
                     {
@@ -484,21 +484,21 @@ namespace ELBEREN.ViewModels
                     // ResourceName is empty, FirstOrDefault yields '\0', which is not a digit, so
                     // the name sorts with the letter group. If ResourceName is null, this throws
                     // and the catch below logs it.
-                    var response1 = AvailableResources.OrderBy(x => x.IsFavouriteIconVisible ? 0 : 1).ThenBy(x => char.IsDigit(x.ResourceName.FirstOrDefault()) ? 1 : 0).ThenBy(x => x.ResourceName, StringComparer.OrdinalIgnoreCase).ToList();
+                    var sortedResources = AvailableResources.OrderBy(x => x.IsFavouriteIconVisible ? 0 : 1).ThenBy(x => char.IsDigit(x.ResourceName.FirstOrDefault()) ? 1 : 0).ThenBy(x => x.ResourceName, StringComparer.OrdinalIgnoreCase).ToList();
 
-                    AvailableResources = response1;
+                    AvailableResources = sortedResources;
                     // Only the first 10 sorted items are bound. LoadonDemandCount and IsLoadmore
                     // below go with this page size, so the three values must change together.
-                    AvailableResourcesTemp = new ObservableCollection<Resource>(response1.Take(10));
+                    AvailableResourcesTemp = new ObservableCollection<Resource>(sortedResources.Take(10));
                 }
                 else
                 {
                     var resourceWithStringNumber = AvailableResources.OrderBy(x => char.IsDigit(x.ResourceName.FirstOrDefault()) ? 1 : 0).ThenBy(x => x.ResourceName, StringComparer.OrdinalIgnoreCase).ToList().Take(10).ToList();
                     AvailableResourcesTemp = new ObservableCollection<Resource>(resourceWithStringNumber);
 
-                    var response1 = AvailableResources.OrderBy(x => char.IsDigit(x.ResourceName.FirstOrDefault()) ? 1 : 0).ThenBy(x => x.ResourceName, StringComparer.OrdinalIgnoreCase).ToList();
+                    var sortedResources = AvailableResources.OrderBy(x => char.IsDigit(x.ResourceName.FirstOrDefault()) ? 1 : 0).ThenBy(x => x.ResourceName, StringComparer.OrdinalIgnoreCase).ToList();
 
-                    AvailableResources = response1;
+                    AvailableResources = sortedResources;
                 }
 
                 LoadonDemandCount = 10;
@@ -599,7 +599,7 @@ namespace ELBEREN.ViewModels
         /// </summary>
         public async Task<Int32> GetDigitalCouponValidations(string resourceId)
         {
-            var parameter = new DCFunctionalityCheck();
+            var couponCheck = new DCFunctionalityCheck();
 
             try
             {
@@ -617,7 +617,7 @@ namespace ELBEREN.ViewModels
                     RequestedUserId = Models.Shared.Instance.User.AppUserId, //requested user
                     userLocationTimezone = "UTC"
                 };
-                parameter = await _client.PostJsonAsync<Object, DCFunctionalityCheck>("/api/DigitalCouponManagement/GetDigitalCouponValidationResultForNewBooking", param).ConfigureAwait(false);
+                couponCheck = await _client.PostJsonAsync<Object, DCFunctionalityCheck>("/api/DigitalCouponManagement/GetDigitalCouponValidationResultForNewBooking", param).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -626,7 +626,7 @@ namespace ELBEREN.ViewModels
             }
             // On an error the method returns 0. When the request succeeds the result is the
             // server's ErrorCode, and a null response also returns 0.
-            return parameter?.ErrorCode ?? 0;
+            return couponCheck?.ErrorCode ?? 0;
         }
 
         /// <summary>
@@ -688,8 +688,8 @@ namespace ELBEREN.ViewModels
             // The free/busy query covers the whole UTC day of the start time, from midnight to one
             // second past the next midnight. The exact search window is then compared against each
             // busy item below.
-            DateTime startTime1 = new DateTime(startTime.Year, startTime.Month, startTime.Day, 0, 0, 0);
-            DateTime endTime1 = startTime1.AddDays(1).Date + new TimeSpan(0, 0, 1);
+            DateTime dayStart = new DateTime(startTime.Year, startTime.Month, startTime.Day, 0, 0, 0);
+            DateTime dayEnd = dayStart.AddDays(1).Date + new TimeSpan(0, 0, 1);
 
             try
             {
@@ -699,8 +699,8 @@ namespace ELBEREN.ViewModels
                 var param = new
                 {
                     participants = exchangeResources, //email-ids as a key and its Exchange Meeting AttendeeType as value. 
-                    startDateTime = startTime1,
-                    endDateTime = endTime1,
+                    startDateTime = dayStart,
+                    endDateTime = dayEnd,
                     availabilityViewType = AvailabilityDataEnum.FreeBusy,
                     exchangeConfigName = exchangeConfigurationName,
                 };

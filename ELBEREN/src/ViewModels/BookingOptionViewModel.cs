@@ -58,12 +58,12 @@ namespace ELBEREN.ViewModels
                     // tile returns its LocaleDisplayName even when that is null or empty, and the
                     // default caption is used only when the list is null or has no such tile. The
                     // return of Name below is never reached.
-                    var x = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "30cfa1e1-7b28-4c40-a943-a22016a3438a");
-                    if (x != null)
-                        return x.LocaleDisplayName;
-                    if (x == null)
+                    var tile = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "30cfa1e1-7b28-4c40-a943-a22016a3438a");
+                    if (tile != null)
+                        return tile.LocaleDisplayName;
+                    if (tile == null)
                         return GeneralConstants.CAP_FLOOR_PLAN;
-                    return x.Name;
+                    return tile.Name;
                 }
                 return GeneralConstants.CAP_FLOOR_PLAN;
             }
@@ -76,12 +76,12 @@ namespace ELBEREN.ViewModels
                 if (Shared.Instance.PageTiles != null)
                 {
                     // Same lookup rule as FloorPlanText, for the colleague floor plan tile.
-                    var x = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "fe5a71e4-ca07-47fc-b933-f30bda3ce8dd");
-                    if (x != null)
-                        return x.LocaleDisplayName;
-                    if (x == null)
+                    var tile = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "fe5a71e4-ca07-47fc-b933-f30bda3ce8dd");
+                    if (tile != null)
+                        return tile.LocaleDisplayName;
+                    if (tile == null)
                         return GeneralConstants.CAP_FLOOR_PLAN_COLLEAGUE;
-                    return x.Name;
+                    return tile.Name;
                 }
                 return GeneralConstants.CAP_FLOOR_PLAN_COLLEAGUE;
             }
@@ -93,12 +93,12 @@ namespace ELBEREN.ViewModels
                 if (Shared.Instance.PageTiles != null)
                 {
                     // Same lookup rule as FloorPlanText, for the room booking tile.
-                    var x = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "0b2caa6a-ad66-4dcd-bd5f-59602ac532cf");
-                    if (x != null)
-                        return x.LocaleDisplayName;
-                    if (x == null)
+                    var tile = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "0b2caa6a-ad66-4dcd-bd5f-59602ac532cf");
+                    if (tile != null)
+                        return tile.LocaleDisplayName;
+                    if (tile == null)
                         return GeneralConstants.CAP_BOOK_A_ROOM;
-                    return x.Name;
+                    return tile.Name;
                 }
                 return GeneralConstants.CAP_BOOK_A_ROOM;
             }
@@ -111,12 +111,12 @@ namespace ELBEREN.ViewModels
                 if (Shared.Instance.PageTiles != null)
                 {
                     // Same lookup rule as FloorPlanText, for the desk booking tile.
-                    var x = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "4b6a8c92-b180-4488-b435-70a1d4338975");
-                    if (x != null)
-                        return x.LocaleDisplayName;
-                    if (x == null)
+                    var tile = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "4b6a8c92-b180-4488-b435-70a1d4338975");
+                    if (tile != null)
+                        return tile.LocaleDisplayName;
+                    if (tile == null)
                         return GeneralConstants.CAP_BOOK_A_DESK;
-                    return x.Name;
+                    return tile.Name;
                 }
                 return GeneralConstants.CAP_BOOK_A_DESK;
             }
@@ -129,12 +129,12 @@ namespace ELBEREN.ViewModels
                 if (Shared.Instance.PageTiles != null)
                 {
                     // Same lookup rule as FloorPlanText, for the my bookings tile.
-                    var x = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "a2db4699-e20f-40cb-bdb7-a364c0a05dfa");
-                    if (x != null)
-                        return x.LocaleDisplayName;
-                    if (x == null)
+                    var tile = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "a2db4699-e20f-40cb-bdb7-a364c0a05dfa");
+                    if (tile != null)
+                        return tile.LocaleDisplayName;
+                    if (tile == null)
                         return GeneralConstants.CAP_MY_BOOKINGS;
-                    return x.Name;
+                    return tile.Name;
                 }
                 return GeneralConstants.CAP_MY_BOOKINGS;
             }
@@ -147,12 +147,12 @@ namespace ELBEREN.ViewModels
                 if (Shared.Instance.PageTiles != null)
                 {
                     // Same lookup rule as FloorPlanText, for the scan tile.
-                    var x = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "560ca9d1-0971-412a-a88a-8630e6696f0d");
-                    if (x != null)
-                        return x.LocaleDisplayName;
-                    if (x == null)
+                    var tile = Shared.Instance.PageTiles.FirstOrDefault(x => x.ListItemId == "560ca9d1-0971-412a-a88a-8630e6696f0d");
+                    if (tile != null)
+                        return tile.LocaleDisplayName;
+                    if (tile == null)
                         return GeneralConstants.CAP_SCAN;
-                    return x.Name;
+                    return tile.Name;
                 }
                 return GeneralConstants.CAP_SCAN;
             }

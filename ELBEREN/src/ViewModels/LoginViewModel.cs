@@ -328,11 +328,11 @@ namespace ELBEREN.ViewModels
             }
             if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
             {
-                System.Version v1 = new System.Version(Shared.Instance.WebAppVersion);
-                System.Version v2 = new System.Version(GeneralConstants.AppVersion_V8420);
+                System.Version webAppVersion = new System.Version(Shared.Instance.WebAppVersion);
+                System.Version registerOptionsMinVersion = new System.Version(GeneralConstants.AppVersion_V8420);
 
                 //for >= v8.4.20
-                if (v1 >= v2)
+                if (webAppVersion >= registerOptionsMinVersion)
                 {
                     //hide 'REGISTER' and 'FORGOT PASSWORD' Button
                     if (!Shared.Instance.IsRegisterForgetPasswordButtonEnable)
@@ -372,7 +372,7 @@ namespace ELBEREN.ViewModels
                 if (user != null && user.IsAuthenticated)
                 {
                     Shared.Instance.User = user;
-                    var timezone = await GetUserTimeZone();
+                    var isTimeZoneLoaded = await GetUserTimeZone();
                     IsValidUser = true;
                 }
                 else
@@ -520,21 +520,21 @@ namespace ELBEREN.ViewModels
         {
             try
             {
-                List<PrimaryPropertyDetails> propertyTimeZone = await _client.GetJsonAsync<List<PrimaryPropertyDetails>>(string.Format("/api/PropertyInfo/" + Shared.Instance.User.PrimaryPropertyId)).ConfigureAwait(false);
-                if (propertyTimeZone != null)
+                List<PrimaryPropertyDetails> primaryPropertyDetails = await _client.GetJsonAsync<List<PrimaryPropertyDetails>>(string.Format("/api/PropertyInfo/" + Shared.Instance.User.PrimaryPropertyId)).ConfigureAwait(false);
+                if (primaryPropertyDetails != null)
                 {
-                    if (propertyTimeZone != null && propertyTimeZone.Count > 0)
+                    if (primaryPropertyDetails != null && primaryPropertyDetails.Count > 0)
                     {
-                        if (propertyTimeZone[0].TimeDisplay == true)//12 hrs
+                        if (primaryPropertyDetails[0].TimeDisplay == true)//12 hrs
                         {
                             Shared.Instance.Is24HourFormat = false;
                         }
-                        else if (propertyTimeZone[0].TimeDisplay == false)//24 hrs
+                        else if (primaryPropertyDetails[0].TimeDisplay == false)//24 hrs
                         {
                             Shared.Instance.Is24HourFormat = true;
                         }
 
-                        Shared.Instance.UserSpecificTimeZone = propertyTimeZone[0].TimeZoneGMT.ToString();
+                        Shared.Instance.UserSpecificTimeZone = primaryPropertyDetails[0].TimeZoneGMT.ToString();
                         Shared.Instance.UserSpecificDateTime = Xamarin.Forms.DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                         Shared.Instance.UserSpecificTimeZoneInfo = Xamarin.Forms.DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item2;
                     }

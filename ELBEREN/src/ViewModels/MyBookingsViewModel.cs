@@ -221,14 +221,14 @@ namespace ELBEREN.ViewModels
         public Command RefreshCommand => _refreshCommand;
 
         /// <summary>
-        /// A new command is created on every read of the property. Calls go to CheckedChangedAsync,
-        /// which runs synchronously despite its name.
+        /// A new command is created on every read of the property. Calls go to CheckedChanged,
+        /// which runs synchronously.
         /// </summary>
         public ICommand CheckedChangedCommand
         {
             get
             {
-                return new Command<bool>(arg => CheckedChangedAsync(arg));
+                return new Command<bool>(arg => CheckedChanged(arg));
             }
         }
 
@@ -236,7 +236,7 @@ namespace ELBEREN.ViewModels
         {
             get
             {
-                return new Command(() => BookingLoadMoreAsync());
+                return new Command(() => LoadMoreBookings());
             }
         }
 
@@ -246,7 +246,7 @@ namespace ELBEREN.ViewModels
         /// IsTimeZoneChangeCheck property, not from arg. The toggle is disabled while this runs so
         /// a second flip cannot start mid-rebuild.
         /// </summary>
-        private void CheckedChangedAsync(bool arg)
+        private void CheckedChanged(bool arg)
         {
             IsBusy = true;
             IsTimeZoneChangeCheckEnable = false;
@@ -333,7 +333,7 @@ namespace ELBEREN.ViewModels
         }
 
         // Loads the next page of bookings into the displayed groups
-        private void BookingLoadMoreAsync()
+        private void LoadMoreBookings()
         {
 
             try

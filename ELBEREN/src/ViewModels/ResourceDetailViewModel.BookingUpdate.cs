@@ -108,7 +108,7 @@ namespace ELBEREN.ViewModels
         /// </summary>
         public async Task<string> GetSpaceTypeId(string PropertyId,string ResourceTypeId)
         {
-            string GetSpaceTypeId = "";
+            string spaceTypeId = "";
             List<ResourceType> resourceTypes;
             try
             {
@@ -124,14 +124,14 @@ namespace ELBEREN.ViewModels
                 }
                 if (resourceTypes.Count > 0)
                 {
-                    GetSpaceTypeId = resourceTypes[0].SpaceType;
+                    spaceTypeId = resourceTypes[0].SpaceType;
                 }
             }
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
             }
-            return GetSpaceTypeId;
+            return spaceTypeId;
         }
 
         public async Task<bool> UpdateServices(ResourceItem _resourceItem)
@@ -632,27 +632,27 @@ namespace ELBEREN.ViewModels
             {
                 // The booking type used for matching comes from a global app setting.
                 string bookingType = ELBEREN.Utilities.AppSettingHelper.GetGlobalSettingValueByKey("Mobile_DefaultBookingType");
-                var getAvailableResource = new { ResourceId = ResourceId, UITypeId = "48075600-d350-4587-8652-a4b13e30b4d8", LanguagePreference = Models.Shared.Instance.User.LanguagePreference };
+                var autoAddonsRequest = new { ResourceId = ResourceId, UITypeId = "48075600-d350-4587-8652-a4b13e30b4d8", LanguagePreference = Models.Shared.Instance.User.LanguagePreference };
 
-                var responseTask = _client.PostJsonAsync<object, AutomaticAddonsList>("/api/Resource/AutomaticAddonsbyResource", getAvailableResource).ConfigureAwait(false);
-                AutomaticAddonsList searchResourceResponse = await responseTask;
+                var responseTask = _client.PostJsonAsync<object, AutomaticAddonsList>("/api/Resource/AutomaticAddonsbyResource", autoAddonsRequest).ConfigureAwait(false);
+                AutomaticAddonsList autoAddonsResponse = await responseTask;
               
                 
-                if (searchResourceResponse != null)
+                if (autoAddonsResponse != null)
                 {
-                    if (searchResourceResponse.AutomaticAddonList.Count > 0 && searchResourceResponse.AllowedAddOns.Count > 0)
+                    if (autoAddonsResponse.AutomaticAddonList.Count > 0 && autoAddonsResponse.AllowedAddOns.Count > 0)
                     {
                         // Keeps only automatic add-ons whose ResourceId matches the AddOnId of an
                         // allowed add-on. The step runs only when both lists are non-empty; if
                         // either is empty, ResourceAutoAddonsList stays null, as
                         // CheckAndGetResourceAutoAddons cleared it.
-                        List<AutomaticAddonList> searchResourceFilterResponse = searchResourceResponse.AutomaticAddonList.Where(autoAddon => searchResourceResponse.AllowedAddOns.Where(allowedAddon => allowedAddon.AddOnId == autoAddon.ResourceId).Any()).ToList();
-                        if (searchResourceFilterResponse != null)
+                        List<AutomaticAddonList> allowedAutoAddons = autoAddonsResponse.AutomaticAddonList.Where(autoAddon => autoAddonsResponse.AllowedAddOns.Where(allowedAddon => allowedAddon.AddOnId == autoAddon.ResourceId).Any()).ToList();
+                        if (allowedAutoAddons != null)
                         {
-                            if (searchResourceFilterResponse.Any())
+                            if (allowedAutoAddons.Any())
                             {
                                 List<AutomaticAddonList> automaticAddonList = new List<AutomaticAddonList>();
-                                foreach (AutomaticAddonList addon in searchResourceFilterResponse)
+                                foreach (AutomaticAddonList addon in allowedAutoAddons)
                                 {
                                     bool flag = false;
                                     // The rules are checked in order: room, then layout, then

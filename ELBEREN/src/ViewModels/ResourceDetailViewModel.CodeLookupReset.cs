@@ -42,7 +42,7 @@ namespace ELBEREN.ViewModels
                             // ToList forces the Select to run; without it the lambda is never
                             // evaluated and no entry is marked. Entries are changed in place and
                             // matched by the lookup's Id.
-                            var delBooking = this.BookingChargebacks.Where(x => x.Id == arg.Id).Select(s =>
+                            var deletedChargebacks = this.BookingChargebacks.Where(x => x.Id == arg.Id).Select(s =>
                             {
                                 s.Id = s.Id;
                                 s.ChargebackId = s.ChargebackId;
@@ -80,8 +80,8 @@ namespace ELBEREN.ViewModels
                             // Outside edit mode only the first entry with a merged debit code is
                             // removed; if none exists, Remove receives null and the list is left
                             // unchanged.
-                            var b = this.BookingChargebacks.Where(x => !string.IsNullOrWhiteSpace(x.MergedDebitCode)).FirstOrDefault();
-                            this.BookingChargebacks.Remove(b);
+                            var codeLookupChargeback = this.BookingChargebacks.Where(x => !string.IsNullOrWhiteSpace(x.MergedDebitCode)).FirstOrDefault();
+                            this.BookingChargebacks.Remove(codeLookupChargeback);
 
                         }
                     }

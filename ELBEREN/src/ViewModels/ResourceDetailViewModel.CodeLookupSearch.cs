@@ -34,11 +34,11 @@ namespace ELBEREN.ViewModels
                 // list.
                 if (CodeLookupMasterListTemp.Count >= CodeLookupLoadedCount)
                 {
-                    List<CodeLookup> largetList = CodeLookupMasterListTemp.Skip(CodeLookupLoadedCount).Take(50).ToList();
+                    List<CodeLookup> nextPage = CodeLookupMasterListTemp.Skip(CodeLookupLoadedCount).Take(50).ToList();
                     // This grows by the number actually taken, which is fewer than 50 on the last
                     // page, so the loaded count never passes the filtered total.
-                    CodeLookupLoadedCount = CodeLookupLoadedCount + largetList.Count;
-                    foreach (CodeLookup codeLookup in largetList)
+                    CodeLookupLoadedCount = CodeLookupLoadedCount + nextPage.Count;
+                    foreach (CodeLookup codeLookup in nextPage)
                     {
                         CodeLookupMasterShowedList.Add(codeLookup);
                     }

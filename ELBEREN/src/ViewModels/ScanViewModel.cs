@@ -179,18 +179,18 @@ namespace ELBEREN.ViewModels
               {
               // The max-capacity attribute is found by a fixed attribute type id and its value is
               // expected in "x:y" form, with the part after the first colon kept.
-              string attributevalMC = response.ResourceAttributes.FirstOrDefault(r => r.ResourceTypeAttribute.AttributeTypeID == "c6fbcec1-08e0-46d9-b363-bad92701678f")?.AttributeValue;
+              string maxCapacityAttributeValue = response.ResourceAttributes.FirstOrDefault(r => r.ResourceTypeAttribute.AttributeTypeID == "c6fbcec1-08e0-46d9-b363-bad92701678f")?.AttributeValue;
 
               // A missing attribute defaults MaxCapacity to "1"; a present value without a colon
               // leaves MaxCapacity unset.
-              if (attributevalMC == null)
+              if (maxCapacityAttributeValue == null)
               {
               resource.MaxCapacity = "1";
               }
 
-              if (!string.IsNullOrWhiteSpace(attributevalMC) && attributevalMC.Contains(":"))
+              if (!string.IsNullOrWhiteSpace(maxCapacityAttributeValue) && maxCapacityAttributeValue.Contains(":"))
               {
-              var capacityArray = attributevalMC.Split(':');
+              var capacityArray = maxCapacityAttributeValue.Split(':');
               // Split always returns at least one element, so this test passes even when only
               // index 0 exists; the Contains(":") check above is what guarantees index 1.
               if (capacityArray.Length != 0)
@@ -498,9 +498,9 @@ namespace ELBEREN.ViewModels
                 if (scanResponse != null && scanResponse.ResourceIds.Count > 0)
                     return true;
             }
-            catch (Exception ts)
+            catch (Exception ex)
             {
-                Microsoft.AppCenter.Crashes.Crashes.TrackError(ts);
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
                 return false;
             }
             return false;
@@ -551,11 +551,11 @@ namespace ELBEREN.ViewModels
             DateTime EndDateTime = DependencyService.Get<IDeviceInfoService>().ConvertUserSpecificDateToUTC(DateTime.SpecifyKind(Resource.BookingDate.Add(Resource.EndTime), DateTimeKind.Unspecified), Shared.Instance.UserSpecificTimeZoneInfo);
 
             //Query from midnight of the start date to one second past the following midnight
-            var StartTime = new DateTime(StartDateTime.Year, StartDateTime.Month, StartDateTime.Day, 0, 0, 0);
+            var dayStart = new DateTime(StartDateTime.Year, StartDateTime.Month, StartDateTime.Day, 0, 0, 0);
             // The query window runs from midnight of the UTC start date to 00:00:01 of the next
             // day. Example: a start of 14:30 UTC on the 5th queries the 5th at 00:00:00 through
             // the 6th at 00:00:01.
-            var EndTime = StartTime.AddDays(1).Date + new TimeSpan(0, 0, 1);
+            var dayEnd = dayStart.AddDays(1).Date + new TimeSpan(0, 0, 1);
 
             try
             {
@@ -565,8 +565,8 @@ namespace ELBEREN.ViewModels
                             {
                                 { exchangeMailId, MeetingAttendeeTypeEnum.Resource }
                             },
-                    StartTime = StartTime,
-                    EndTime = EndTime,
+                    StartTime = dayStart,
+                    EndTime = dayEnd,
                     Data = AvailabilityDataEnum.FreeBusy, // Response contain only freebusy detail
                     SmtpAddress = exchangeConfigurationName
                 };

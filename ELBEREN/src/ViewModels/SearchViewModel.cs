@@ -410,29 +410,29 @@ namespace ELBEREN.ViewModels
                 // Names are ordered with the alphanumeric comparer so that, for example, "Floor 2"
                 // sorts before "Floor 10". A null name throws here; the catch then returns only
                 // what was built so far.
-                var strSorted = areaResult.Select(i => i.Name.ToString()).ToArray();
-                Array.Sort(strSorted, new AlphanumComparator());
+                var sortedAreaNames = areaResult.Select(i => i.Name.ToString()).ToArray();
+                Array.Sort(sortedAreaNames, new AlphanumComparator());
                 // Bind area array
-                string[,] propArray = new string[areaResult.Count, 2];
-                for (int i = 0; i < strSorted.Length; i++)
+                string[,] areaRows = new string[areaResult.Count, 2];
+                for (int i = 0; i < sortedAreaNames.Length; i++)
                 {
                     for (int j = 0; j < areaResult.Count; j++)
                     {
                         // Every area whose name matches is copied into the same row, so when names
                         // repeat, each of those rows ends up with the last matching area's id.
-                        if (strSorted[i] == areaResult[j].Name)
+                        if (sortedAreaNames[i] == areaResult[j].Name)
                         {
-                            propArray[i, 0] = areaResult[j].Name;
-                            propArray[i, 1] = areaResult[j].AreaId;
+                            areaRows[i, 0] = areaResult[j].Name;
+                            areaRows[i, 1] = areaResult[j].AreaId;
                         }
                     }
                 }
-                for (int i = 0; i < propArray.Length / 2; i++)
+                for (int i = 0; i < areaRows.Length / 2; i++)
                 {
                     areaList.Insert(i, new Area
                     {
-                        AreaId = propArray[i, 1],
-                        Name = propArray[i, 0]
+                        AreaId = areaRows[i, 1],
+                        Name = areaRows[i, 0]
                     });
                 }
                 // An entry with an empty id and the "Area" caption is kept at index 0 to mean that

@@ -34,7 +34,7 @@ namespace ELBEREN.ViewModels
 
         Thread serviceThread1;
 
-        Thread serviceThread2;
+        Thread userAvailabilityThread;
 
         int loadVersion;
 
@@ -624,7 +624,7 @@ namespace ELBEREN.ViewModels
                    // soon as the thread is started, so callers that await it do not wait for the
                    // list to be filled. IsBackground means the thread does not keep the process
                    // alive.
-                   serviceThread2 = new Thread(() =>
+                   userAvailabilityThread = new Thread(() =>
                    {
                        Device.BeginInvokeOnMainThread(() =>
                        {
@@ -670,13 +670,13 @@ namespace ELBEREN.ViewModels
                            // culture. Day, month and year are then read from the parsed value.
                            string formattedDate = currentDate.Date.ToString();
 
-                           var expirationDate = DateTime.Parse(formattedDate);
+                           var dayDate = DateTime.Parse(formattedDate);
 
-                           var day = expirationDate.Day;
+                           var day = dayDate.Day;
 
-                           var month = expirationDate.Month;
+                           var month = dayDate.Month;
 
-                           var year = expirationDate.Year;
+                           var year = dayDate.Year;
 
                            // Each entry takes its status and colour from the day-of-week field of
                            // the response, not from the calendar date.
@@ -701,11 +701,11 @@ namespace ELBEREN.ViewModels
                        });
                     });
 
-                    serviceThread2.Priority = ThreadPriority.Highest;
+                    userAvailabilityThread.Priority = ThreadPriority.Highest;
 
-                    serviceThread2.IsBackground = true;
+                    userAvailabilityThread.IsBackground = true;
 
-                    serviceThread2.Start();
+                    userAvailabilityThread.Start();
                 }
             }
             catch (Exception ex)
@@ -718,9 +718,9 @@ namespace ELBEREN.ViewModels
             {
                 // This only drops the field's reference. A thread already started keeps running to
                 // the end.
-                if(serviceThread2 != null)
+                if(userAvailabilityThread != null)
                 {
-                    serviceThread2 = null;
+                    userAvailabilityThread = null;
                 }
             }
         }
@@ -1526,38 +1526,38 @@ namespace ELBEREN.ViewModels
                 switch (statusId)
                 {
                     case 1:
-                        var item = StatusData.FirstOrDefault(x => x.StatusId == 1);
+                        var status1 = StatusData.FirstOrDefault(x => x.StatusId == 1);
                         
-                        if (item != null)
+                        if (status1 != null)
                         {
-                            color = Color.FromHex(item.StatusColorCode);
+                            color = Color.FromHex(status1.StatusColorCode);
                         }
 
                         break;
                     case 2:
-                        var item1 = StatusData.FirstOrDefault(x => x.StatusId == 2);
+                        var status2 = StatusData.FirstOrDefault(x => x.StatusId == 2);
                         
-                        if (item1 != null)
+                        if (status2 != null)
                         {
-                            color = Color.FromHex(item1.StatusColorCode);
+                            color = Color.FromHex(status2.StatusColorCode);
                         }
 
                         break;
                     case 3:
-                        var item2 = StatusData.FirstOrDefault(x => x.StatusId == 3);
+                        var status3 = StatusData.FirstOrDefault(x => x.StatusId == 3);
                         
-                        if (item2 != null)
+                        if (status3 != null)
                         {
-                            color = Color.FromHex(item2.StatusColorCode);
+                            color = Color.FromHex(status3.StatusColorCode);
                         }
                         
                         break;
                     case 4:
-                        var item3 = StatusData.FirstOrDefault(x => x.StatusId == 4);
+                        var status4 = StatusData.FirstOrDefault(x => x.StatusId == 4);
                         
-                        if (item3 != null)
+                        if (status4 != null)
                         {
-                            color = Color.FromHex(item3.StatusColorCode);
+                            color = Color.FromHex(status4.StatusColorCode);
                         }
                         
                         break;

@@ -26,7 +26,7 @@ namespace ELBEREN.Models.Booking
     public class AddonCategory
     {
         public string AddOnCategoryId { get; set; }
-        public string MyProperAddOnCategoryNamety { get; set; }
+        public string AddOnCategoryName { get; set; }
         public AddonSubCategory[] AddOnSubCategories { get; set; }
     }
 
