@@ -76,7 +76,7 @@ namespace ELBEREN.Views
         {
             try
             {
-                bool isFirstNameEmpty = false;
+                bool isMandatoryFieldMissing = false;
                 bool isEmailInvalid = false;
                 MandatoryGenericmessagestack.IsVisible = false;
                 MandatoryEmailmessagestack.IsVisible = false;
@@ -86,14 +86,14 @@ namespace ELBEREN.Views
                 if (string.IsNullOrEmpty(ExtFirstName.Text) || ExtFirstName.Text.Length == 0)
                 {
                     ViewModel.FirstNameBorderColor = Color.Red;
-                    isFirstNameEmpty = true;
+                    isMandatoryFieldMissing = true;
                 }
                 if (string.IsNullOrEmpty(ExtLastName.Text) || ExtLastName.Text.Length == 0)
                 {
                     ViewModel.LastNameBorderColor = Color.Red;
-                    // All mandatory-field failures share this one flag, despite its name, so that
+                    // All mandatory-field failures share this one flag, so that
                     // a single generic message covers last name, e-mail and company too.
-                    isFirstNameEmpty = true;
+                    isMandatoryFieldMissing = true;
                 }
                 if (Shared.Instance.IsValidateExternalAttendeeEmail)
                 {
@@ -123,7 +123,7 @@ namespace ELBEREN.Views
                             // A blank e-mail while e-mail validation is on counts as a missing
                             // mandatory field, not an invalid address, so it raises the generic
                             // message.
-                            isFirstNameEmpty = true;
+                            isMandatoryFieldMissing = true;
                         }
                     }
                 }
@@ -133,26 +133,26 @@ namespace ELBEREN.Views
                     if (string.IsNullOrEmpty(ExtCompany.Text) || ExtCompany.Text.Length == 0)
                     {
                         ViewModel.CompanyBorderColor = Color.Red;
-                        isFirstNameEmpty = true;
+                        isMandatoryFieldMissing = true;
                     }
                 }
 
                 // The order of these checks decides which single message is shown: any missing
                 // required field wins over a bad e-mail, and the e-mail message appears only when
                 // every required field is filled.
-                if (isFirstNameEmpty && isEmailInvalid)
+                if (isMandatoryFieldMissing && isEmailInvalid)
                 {
                     MandatoryGenericmessagestack.IsVisible = true;
                     ViewModel.RequiredGenericStringText = ViewModel.MadatoryValidationText;
                     return;
                 }
-                if (!isFirstNameEmpty && isEmailInvalid)
+                if (!isMandatoryFieldMissing && isEmailInvalid)
                 {
                     MandatoryEmailmessagestack.IsVisible = true;
                     ViewModel.RequiredEmailStringText = ViewModel.EmailValidationText;
                     return;
                 }
-                if (isFirstNameEmpty)
+                if (isMandatoryFieldMissing)
                 {
                     MandatoryGenericmessagestack.IsVisible = true;
                     ViewModel.RequiredGenericStringText = ViewModel.MadatoryValidationText;

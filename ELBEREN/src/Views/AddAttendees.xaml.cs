@@ -257,8 +257,8 @@ namespace ELBEREN.Views
                 // when the collection has items.
                 if (ViewModel.SelectedAttendees.Count > 0)
                 {
-                    var IsExists = ViewModel.SelectedAttendees.Where(w => w.Id == selecteduser.AppUserId).FirstOrDefault();
-                    if (IsExists == null)
+                    var existingAttendee = ViewModel.SelectedAttendees.Where(w => w.Id == selecteduser.AppUserId).FirstOrDefault();
+                    if (existingAttendee == null)
                     {
                         // Hard limit: once the count reaches MaxParticipantCount, no one is added.
                         // For example, with a limit of "5" and 5 attendees, the sixth is refused.
@@ -342,11 +342,11 @@ namespace ELBEREN.Views
                 if (ViewModel.SelectedAttendees.Count > 0)
                 {
                     // Visitors are matched on the Id taken from the dicVisitor key.
-                    var IsExists = ViewModel.SelectedAttendees.Where(w => w.Id == selectedItem.Id).FirstOrDefault();
+                    var existingAttendee = ViewModel.SelectedAttendees.Where(w => w.Id == selectedItem.Id).FirstOrDefault();
 
                     // Unlike the internal list, picking a visitor who is already selected shows no
                     // alert and is silently ignored.
-                    if (IsExists == null)
+                    if (existingAttendee == null)
                     {
                         if (ViewModel is not null && Shared.Instance.BRESetting.NotMoreThanCovers && !string.IsNullOrWhiteSpace(Shared.Instance.MaxParticipantCount) && ViewModel.SelectedAttendees.Count >= Convert.ToInt32(Shared.Instance.MaxParticipantCount))
                         {

@@ -28,19 +28,19 @@ namespace ELBEREN.Views
         {
             try
             {
-                var model = filterTableView.Root;
+                var tableRoot = filterTableView.Root;
                 var dynamicFilters = new System.Collections.Generic.List<DynamicFilterCriteria>();
 
-                foreach (TableSection section in model)
+                foreach (TableSection section in tableRoot)
                 {
                     // Each section is built in Filter_BindingContextChanged with exactly one
                     // ViewCell whose BindingContext is its DynamicFilter, so the first cell
                     // carries both the control and the attribute ids.
                     var cell = section[0] as ViewCell;
-                    var binding = cell.BindingContext as DynamicFilter;
+                    var dynamicFilter = cell.BindingContext as DynamicFilter;
                     // The case ids must match those used when building the panel, because the
                     // control paths cast below assume the layout that case created.
-                    switch (binding.AttributeTypeID.ToLower())
+                    switch (dynamicFilter.AttributeTypeID.ToLower())
                     {
                         // This is the text-box case from Filter_BindingContextChanged, where the
                         // entry is the first child of the Frame's StackLayout.
@@ -52,8 +52,8 @@ namespace ELBEREN.Views
                             {
                                 dynamicFilters.Add(new DynamicFilterCriteria
                                 {
-                                    AttributeDataTypeName = binding.AttributeTypeID,
-                                    ResourceTypeAttributeId = binding.ResourceTypeAttributeId,
+                                    AttributeDataTypeName = dynamicFilter.AttributeTypeID,
+                                    ResourceTypeAttributeId = dynamicFilter.ResourceTypeAttributeId,
                                     AttributeValue = textFilter.Text
                                 });
                             }
@@ -69,8 +69,8 @@ namespace ELBEREN.Views
 
                                 dynamicFilters.Add(new DynamicFilterCriteria
                                 {
-                                    AttributeDataTypeName = binding.AttributeTypeID,
-                                    ResourceTypeAttributeId = binding.ResourceTypeAttributeId,
+                                    AttributeDataTypeName = dynamicFilter.AttributeTypeID,
+                                    ResourceTypeAttributeId = dynamicFilter.ResourceTypeAttributeId,
                                     AttributeValue = numericFilter.Text
                                 });
                             }
@@ -84,8 +84,8 @@ namespace ELBEREN.Views
                             {
                                 dynamicFilters.Add(new DynamicFilterCriteria
                                 {
-                                    AttributeDataTypeName = binding.AttributeTypeID,
-                                    ResourceTypeAttributeId = binding.ResourceTypeAttributeId,
+                                    AttributeDataTypeName = dynamicFilter.AttributeTypeID,
+                                    ResourceTypeAttributeId = dynamicFilter.ResourceTypeAttributeId,
                                     AttributeValue = boolFilter.SelectedId == "1" ? "true" : "false"
                                 });
                             }
@@ -98,54 +98,54 @@ namespace ELBEREN.Views
                             {
                                 dynamicFilters.Add(new DynamicFilterCriteria
                                 {
-                                    AttributeDataTypeName = binding.AttributeTypeID,
-                                    ResourceTypeAttributeId = binding.ResourceTypeAttributeId,
+                                    AttributeDataTypeName = dynamicFilter.AttributeTypeID,
+                                    ResourceTypeAttributeId = dynamicFilter.ResourceTypeAttributeId,
                                     AttributeValue = (singleFilter.SelectedItem as FilterLookUpItem).ListItemId.ToString()
                                 });
                             }
                             break;
                         case "39e112d4-4fba-48b3-b032-163c439da3f1":
                             // The two children of this StackLayout are the left and right columns
-                            // built for this case, so each "row" below is a column of checkboxes.
+                            // built for this case, so each "column" below is a column of checkboxes.
                             var multipleChoices = ((cell.View as Frame).Content as StackLayout);
 
                             var multiFilters = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, string>>();
-                            int rowNumber = 0;
-                            foreach (StackLayout row in multipleChoices.Children)
+                            int columnIndex = 0;
+                            foreach (StackLayout column in multipleChoices.Children)
                             {
                                 // Items were dealt alternately, left then right, so a checkbox's
                                 // position in the original LookUpItem list is its column (0 or 1)
                                 // plus 2 times its index within that column.
-                                int moduler = 2;
+                                int columnCount = 2;
                                 int col = 0;
                                 // For example, with five items the left column holds positions 0,
                                 // 2 and 4, and the right column holds 1 and 3.
-                                if (rowNumber % 2 != 0)
+                                if (columnIndex % 2 != 0)
                                 {
                                     col = 1;
                                 }
-                                foreach (CustomCheckBox separator in row.Children)
+                                foreach (CustomCheckBox checkBox in column.Children)
                                 {
-                                    if (separator.Checked)
-                                        multiFilters.Add(new System.Collections.Generic.KeyValuePair<int, string>(col, separator.ControlId));
-                                    col += moduler;
+                                    if (checkBox.Checked)
+                                        multiFilters.Add(new System.Collections.Generic.KeyValuePair<int, string>(col, checkBox.ControlId));
+                                    col += columnCount;
                                 }
-                                rowNumber++;
+                                columnIndex++;
                             }
                             if(multiFilters.Count > 0)
                             {
                                 // Sorting by that position restores the LookUpItem order, so
                                 // checking the first, second and fourth items sends their ids
                                 // joined by ":", as "a:b:d".
-                                var info = multiFilters
+                                var selectedIds = multiFilters
                                     .OrderBy(kv => kv.Key)
                                     .Select(kv => kv.Value).Aggregate((s1, s2) => s1 + ":" + s2);
 
                                 dynamicFilters.Add(new DynamicFilterCriteria
                                 {
-                                    AttributeDataTypeName = binding.AttributeTypeID,
-                                    ResourceTypeAttributeId = binding.ResourceTypeAttributeId,
-                                    AttributeValue = info
+                                    AttributeDataTypeName = dynamicFilter.AttributeTypeID,
+                                    ResourceTypeAttributeId = dynamicFilter.ResourceTypeAttributeId,
+                                    AttributeValue = selectedIds
                                 });
 
                             }
@@ -303,7 +303,7 @@ namespace ELBEREN.Views
                                     DefaultCheckedKey = "0",
                                 };
 
-                                ((RadioGroup)dataClassificationRadio).ItemSource = dataClassificationList;
+                                dataClassificationRadio.ItemSource = dataClassificationList;
                                 // The radio group must stay the first child, where applyFilter
                                 // looks for it.
                                 multipleToggle.Children.Add(dataClassificationRadio);

@@ -46,24 +46,23 @@ namespace ELBEREN.Views
                     // uses the chosen pair.
                     var StartTime = Shared.Instance.BRESetting.CurrentDayBookingOnly ? Shared.Instance.BRESetting.CurrentDayStartTime : Shared.Instance.BRESetting.BusinessStartTime;
                     var EndTime = Shared.Instance.BRESetting.CurrentDayBookingOnly ? Shared.Instance.BRESetting.CurrentDayEndTime : Shared.Instance.BRESetting.BusinessEndTime;
-                    // Despite its name, this holds noon (12:00). It is the AM/PM split point for
-                    // the 12-hour display strings.
-                    TimeSpan midnight = new TimeSpan(12, 0, 0);
+                    // Noon (12:00), the AM/PM split point for the 12-hour display strings.
+                    TimeSpan noon = new TimeSpan(12, 0, 0);
                     var localBusinessStartTime = StartTime.ToString(@"hh\:mm");
                     var localBusinessEndTime = EndTime.ToString(@"hh\:mm");
-                    var localBusinessStartTimeAMOrPM = StartTime < midnight ? MessageConstants.AM : MessageConstants.PM;
+                    var localBusinessStartTimeAMOrPM = StartTime < noon ? MessageConstants.AM : MessageConstants.PM;
                     // Converts to a 12-hour clock by subtracting twelve hours, except in the 12:xx
                     // hour, which keeps its value. For example, 13:30 shows as "01:30 PM", 12:15
                     // as "12:15 PM", and 00:30 stays "00:30 AM".
-                    if (StartTime >= midnight && StartTime.Hours != 12)
+                    if (StartTime >= noon && StartTime.Hours != 12)
                     {
-                        var tempStart = StartTime - midnight;
+                        var tempStart = StartTime - noon;
                         localBusinessStartTime = tempStart.ToString(@"hh\:mm");
                     }
-                    var localBusinessEndTimeAMOrPM = EndTime < midnight ? MessageConstants.AM : MessageConstants.PM;
-                    if (EndTime >= midnight && EndTime.Hours != 12)
+                    var localBusinessEndTimeAMOrPM = EndTime < noon ? MessageConstants.AM : MessageConstants.PM;
+                    if (EndTime >= noon && EndTime.Hours != 12)
                     {
-                        var tempEnd = EndTime - midnight;
+                        var tempEnd = EndTime - noon;
                         localBusinessEndTime = tempEnd.ToString(@"hh\:mm");
                     }
                     ////Local Time Changes
@@ -86,7 +85,7 @@ namespace ELBEREN.Views
                     }
                     // This per-resource flag has to be true for either same-day rule below to
                     // apply. Users with CanOverrideCurrentDay skip both.
-                    bool canOverrideCurrenDayInfo = selectedResource.AllowCurDayBkngsOnly;
+                    bool allowsCurrentDayOnly = selectedResource.AllowCurDayBkngsOnly;
                     if (Shared.Instance.BRESetting.RestrictBookingOnWeekEndsHoliday && Shared.Instance.BRESetting.WeekEnds != null)
                     {
                         // Weekend and holiday blocks both depend on
@@ -109,12 +108,12 @@ namespace ELBEREN.Views
                     }
                     // BookingDate is compared to the user-zone date with exact equality, so any
                     // time part on BookingDate would also make it count as a different day.
-                    if (!Shared.Instance.User.CanOverrideCurrentDay && Shared.Instance.BRESetting.CurrentDayBookingOnly && Shared.Instance.SearchCriteria.BookingDate != Shared.Instance.UserSpecificDateTime.Date && canOverrideCurrenDayInfo)
+                    if (!Shared.Instance.User.CanOverrideCurrentDay && Shared.Instance.BRESetting.CurrentDayBookingOnly && Shared.Instance.SearchCriteria.BookingDate != Shared.Instance.UserSpecificDateTime.Date && allowsCurrentDayOnly)
                     {
                         await DisplayAlert(MessageConstants.Alert_Heading, MessageConstants.Available_CurrentDayBookingOnly, MessageConstants.Alert_Ok);
                         return;
                     }
-                    if ((Shared.Instance.SearchCriteria.BookingDate == Shared.Instance.UserSpecificDateTime.Date && Shared.Instance.BRESetting.CurrentDayBookingOnly && (Shared.Instance.SearchCriteria.StartTime < StartTime || Shared.Instance.SearchCriteria.EndTime > EndTime)) && canOverrideCurrenDayInfo && !Shared.Instance.User.CanOverrideCurrentDay)
+                    if ((Shared.Instance.SearchCriteria.BookingDate == Shared.Instance.UserSpecificDateTime.Date && Shared.Instance.BRESetting.CurrentDayBookingOnly && (Shared.Instance.SearchCriteria.StartTime < StartTime || Shared.Instance.SearchCriteria.EndTime > EndTime)) && allowsCurrentDayOnly && !Shared.Instance.User.CanOverrideCurrentDay)
                     {
                         await DisplayAlert(MessageConstants.Alert_Heading, string.Format(MessageConstants.CurrentDayBookingsAllowed, localBusinessStartTime, localBusinessEndTime), MessageConstants.Alert_Ok);
                         return;
@@ -467,11 +466,11 @@ namespace ELBEREN.Views
 
                 BindingContext = ViewModel;
 
-                // Despite the variable name, this reads Mobile_TitleOption. Only the value 2 uses
+                // This reads Mobile_TitleOption. Only the value 2 uses
                 // the configured default title, falling back to DisplayName when that is empty.
                 // Non-numeric text throws in Convert.ToInt32.
-                var IsTitleDisplayed = AppSettingHelper.GetSettingValueBySpaceTypePropertyType(Shared.Instance.SpaceTypeId, resourceDetail.PropertyId, "Mobile_TitleOption", false)?.ToString();
-                if (!string.IsNullOrEmpty(IsTitleDisplayed) && Convert.ToInt32(IsTitleDisplayed) == 2)
+                var titleOption = AppSettingHelper.GetSettingValueBySpaceTypePropertyType(Shared.Instance.SpaceTypeId, resourceDetail.PropertyId, "Mobile_TitleOption", false)?.ToString();
+                if (!string.IsNullOrEmpty(titleOption) && Convert.ToInt32(titleOption) == 2)
                 {
                     var defaultTitle = AppSettingHelper.GetSettingValueBySpaceTypePropertyType(Shared.Instance.SpaceTypeId, resourceDetail.PropertyId, "Mobile_DefaultTitle", false) != null ? AppSettingHelper.GetSettingValueBySpaceTypePropertyType(Shared.Instance.SpaceTypeId, resourceDetail.PropertyId, "Mobile_DefaultTitle", false).ToString() : null;
                     ResourceDetailViewModel.BookingTitle = string.IsNullOrEmpty(defaultTitle) ? ResourceDetailViewModel.DisplayName : defaultTitle;

@@ -23,7 +23,7 @@ namespace ELBEREN.Views
                 // Starts as UTC and is replaced by a local time only when the web app version is
                 // known; with a blank version it stays UTC, and the version parse further down
                 // then throws, so the catch logs it and the finally hides the loader.
-                var _utcNow = DateTime.UtcNow;
+                var now = DateTime.UtcNow;
                 if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
                 {
                     // Web app version V9100 and later picks the time zone by the IsTimeZoneCheck
@@ -34,25 +34,25 @@ namespace ELBEREN.Views
                         if (Shared.Instance.IsTimeZoneCheck)
                         {
                             //Get current time as per propety time zone
-                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
+                            now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                         }
                         else
                         {
                             //Get current time as per propety time zone
-                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, resourceDetails.TimeZoneGMT).Item1;
+                            now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, resourceDetails.TimeZoneGMT).Item1;
                         }
                     }
                     else
                     {
                         //Get current time as per propety time zone
-                        _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
+                        now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                     }
                 }
 
                 // Must compare against the same kind of end time that the "now" above was built
                 // for: V9100 and later uses ForcheckingPastEndDateTime, older versions use
                 // EndDateTime. A booking whose end equals now already counts as past.
-                var isPastBooking = (new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100)) ? _resourceDetailViewModel.ResourceItem.ForcheckingPastEndDateTime <= _utcNow : _resourceDetailViewModel.ResourceItem.EndDateTime <= _utcNow;
+                var isPastBooking = (new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100)) ? _resourceDetailViewModel.ResourceItem.ForcheckingPastEndDateTime <= now : _resourceDetailViewModel.ResourceItem.EndDateTime <= now;
                 var isServicesAvailable = true;
                 // Cleared before the services lookup so the previous booking's list never carries
                 // over to this one.
@@ -128,7 +128,7 @@ namespace ELBEREN.Views
                 // logging.
                 int _enableCheckInEarlierByMinute = Convert.ToInt32(AppSettingHelper.GetGlobalSettingValueByKey("MobileGlobal_DefaultCheckInTimeStart"));
 
-                var _utcNow = DateTime.UtcNow;
+                var now = DateTime.UtcNow;
                 if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
                 {
                     // Same zone choice as in BindingAddServicesData, except that on V9100 and
@@ -139,22 +139,22 @@ namespace ELBEREN.Views
                         if (Shared.Instance.IsTimeZoneCheck)
                         {
                             //Get current time as per propety time zone
-                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
+                            now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                         }
                         else
                         {
                             //Get current time as per propety time zone
-                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
+                            now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
                         }
                     }
                     else
                     {
                         //Get current time as per propety time zone
-                        _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
+                        now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                     }
                 }
 
-                bool isPastBooking = (new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100)) ? _resourceDetailViewModel.ResourceItem.ForcheckingPastEndDateTime <= _utcNow : _resourceDetailViewModel.ResourceItem.EndDateTime <= _utcNow;
+                bool isPastBooking = (new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100)) ? _resourceDetailViewModel.ResourceItem.ForcheckingPastEndDateTime <= now : _resourceDetailViewModel.ResourceItem.EndDateTime <= now;
                 // Only the host whose AppUserId matches the signed-in user counts. A null attendee
                 // list means no buttons.
                 bool isAttendee = _resourceDetailViewModel.ResourceItem.Attendees != null ? _resourceDetailViewModel.ResourceItem.Attendees.Any(a => a.BookingRole == "Host" && a.AppUserId == Shared.Instance.User.AppUserId) : false;
@@ -167,7 +167,7 @@ namespace ELBEREN.Views
                 // There is no upper bound here: check-in stays open from the early window until
                 // the booking ends. Example: start 10:00, setting 15, so check-in is possible from
                 // 09:45 onward.
-                isChecinCheckOutInTime = !isPastBooking && _timetoCheckIn.AddMinutes(-(_enableCheckInEarlierByMinute)) <= _utcNow;
+                isChecinCheckOutInTime = !isPastBooking && _timetoCheckIn.AddMinutes(-(_enableCheckInEarlierByMinute)) <= now;
 
                 // Meeting status 3 hides both buttons. Status 0 or 1 can show check-in, and status
                 // 2 shows check-out and hides cancel.
@@ -219,7 +219,7 @@ namespace ELBEREN.Views
                     int _enableCheckInEarlierByMinute = _resourceDetailViewModel.ResourceItem.DefaultCheckInTimeStart;
                     int _enableCheckInLaterByMinute = _resourceDetailViewModel.ResourceItem.DefaultCheckInTimeEnd;
 
-                    var _utcNow = DateTime.UtcNow;
+                    var now = DateTime.UtcNow;
                     if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
                     {
                         if (new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100))
@@ -227,29 +227,29 @@ namespace ELBEREN.Views
                             if (Shared.Instance.IsTimeZoneCheck)
                             {
                                 //Get current time as per propety time zone
-                                _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
+                                now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                             }
                             else
                             {
                                 //Get current time as per propety time zone
-                                _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
+                                now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
                             }
                         }
                         else
                         {
                             //Get current time as per propety time zone
-                            _utcNow = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
+                            now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                         }
                     }
 
-                    bool isPastBooking = (new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100)) ? _resourceDetailViewModel.ResourceItem.ForcheckingPastEndDateTime <= _utcNow : _resourceDetailViewModel.ResourceItem.EndDateTime <= _utcNow;
+                    bool isPastBooking = (new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100)) ? _resourceDetailViewModel.ResourceItem.ForcheckingPastEndDateTime <= now : _resourceDetailViewModel.ResourceItem.EndDateTime <= now;
                     bool isAttendee = _resourceDetailViewModel.ResourceItem.Attendees != null ? _resourceDetailViewModel.ResourceItem.Attendees.Any(a => a.BookingRole == "Host" && a.AppUserId == Shared.Instance.User.AppUserId) : false;
                     bool isChecinCheckOutInTime;
 
                     var _timetoCheckIn = new Version(Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100) ? _resourceDetailViewModel.ResourceItem.ForcheckingPastStartDateTime : _resourceDetailViewModel.ResourceItem.StartDateTime;
                     // The window is closed at its far end. Example: start 10:00, early 15, late
                     // 10, so check-in is allowed from 09:45 up to but not including 10:10.
-                    isChecinCheckOutInTime = !isPastBooking && _timetoCheckIn.AddMinutes(-(_enableCheckInEarlierByMinute)) <= _utcNow && _timetoCheckIn.AddMinutes(_enableCheckInLaterByMinute) > _utcNow;
+                    isChecinCheckOutInTime = !isPastBooking && _timetoCheckIn.AddMinutes(-(_enableCheckInEarlierByMinute)) <= now && _timetoCheckIn.AddMinutes(_enableCheckInLaterByMinute) > now;
 
                     if (isAttendee && !isPastBooking && _resourceDetailViewModel.ResourceItem.MeetingStatus != 3)//for hide cheeckin checkoutbuttn for abort bookings
                     {
@@ -350,7 +350,7 @@ namespace ELBEREN.Views
             Resource _selectedResource;
             try
             {
-                //2336-For Hide My Bookings To BookServices In Services Page
+                //For Hide My Bookings To BookServices In Services Page
                 if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
                 {
                     // Web app version V8200 and later turns off the My Bookings to Services route.
@@ -408,10 +408,10 @@ namespace ELBEREN.Views
                 // BRE settings and the space type must be loaded before navigating, because the
                 // shared desk or room flags set here drive the next page.
                 await _resourceDetailViewModel.GetBRESettings();
-                var resourceTypeId = await _resourceDetailViewModel.GetSpaceTypeId(resourceDetails.PropertyId, resourceDetails.ResourceTypeId);
+                var spaceTypeId = await _resourceDetailViewModel.GetSpaceTypeId(resourceDetails.PropertyId, resourceDetails.ResourceTypeId);
                 // Only this exact space type id marks a desk. Any other result, including null or
                 // empty, is treated as a room.
-                if (!string.IsNullOrEmpty(resourceTypeId) && resourceTypeId == "5315f213-e37f-4951-9ea1-746562dd0251")
+                if (!string.IsNullOrEmpty(spaceTypeId) && spaceTypeId == "5315f213-e37f-4951-9ea1-746562dd0251")
                 {
                     Shared.Instance.SpaceTypeId = "5315f213-e37f-4951-9ea1-746562dd0251";
                     Shared.Instance.IsDesk = true;

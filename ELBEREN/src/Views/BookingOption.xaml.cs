@@ -48,39 +48,39 @@ namespace ELBEREN.Views
 
 
             // On Click Book A Room
-            TapGestureRecognizer imageRecognizer1 = new TapGestureRecognizer();
+            TapGestureRecognizer bookRoomTap = new TapGestureRecognizer();
             // SingleClick wraps each tile handler so that it is attached through SingleClick
             // rather than directly to Tapped.
-            imageRecognizer1.Tapped += new SingleClick(BookRoom_Tapped).Click;
-            frmBookRoom.GestureRecognizers.Add(imageRecognizer1);
+            bookRoomTap.Tapped += new SingleClick(BookRoom_Tapped).Click;
+            frmBookRoom.GestureRecognizers.Add(bookRoomTap);
 
             // On Click Book A Desk
-            TapGestureRecognizer imageRecognizer2 = new TapGestureRecognizer();
-            imageRecognizer2.Tapped += new SingleClick(BookDesk_Tapped).Click;
-            frmBookDesk.GestureRecognizers.Add(imageRecognizer2);
+            TapGestureRecognizer bookDeskTap = new TapGestureRecognizer();
+            bookDeskTap.Tapped += new SingleClick(BookDesk_Tapped).Click;
+            frmBookDesk.GestureRecognizers.Add(bookDeskTap);
 
             // On Click BookingList
-            TapGestureRecognizer imageRecognizer3 = new TapGestureRecognizer();
-            imageRecognizer3.Tapped += new SingleClick(BookingList_Tapped).Click;
-            frmMyBooking.GestureRecognizers.Add(imageRecognizer3);
+            TapGestureRecognizer myBookingsTap = new TapGestureRecognizer();
+            myBookingsTap.Tapped += new SingleClick(BookingList_Tapped).Click;
+            frmMyBooking.GestureRecognizers.Add(myBookingsTap);
 
             // On Click Scan
-            TapGestureRecognizer imageRecognizer4 = new TapGestureRecognizer();
-            imageRecognizer4.Tapped += new SingleClick(Scan_Tapped).Click;
-            frmScan.GestureRecognizers.Add(imageRecognizer4);
+            TapGestureRecognizer scanTap = new TapGestureRecognizer();
+            scanTap.Tapped += new SingleClick(Scan_Tapped).Click;
+            frmScan.GestureRecognizers.Add(scanTap);
 
 
             // On Click FloorPlan 
-            TapGestureRecognizer imageRecognizer6 = new TapGestureRecognizer();
-            imageRecognizer6.Tapped += new SingleClick(FloorPlan_Tapped).Click;
-            frmFloorPlan.GestureRecognizers.Add(imageRecognizer6);
+            TapGestureRecognizer floorPlanTap = new TapGestureRecognizer();
+            floorPlanTap.Tapped += new SingleClick(FloorPlan_Tapped).Click;
+            frmFloorPlan.GestureRecognizers.Add(floorPlanTap);
 
             // On Click Floorplan Colleague
-            TapGestureRecognizer imageRecognizer7 = new TapGestureRecognizer();
+            TapGestureRecognizer floorPlanColleagueTap = new TapGestureRecognizer();
             // The colleague tile shares FloorPlan_Tapped with the floor plan tile; the handler
             // picks the mode from the tapped frame's StyleId.
-            imageRecognizer7.Tapped += new SingleClick(FloorPlan_Tapped).Click;
-            frmFloorPlanColleague.GestureRecognizers.Add(imageRecognizer7);
+            floorPlanColleagueTap.Tapped += new SingleClick(FloorPlan_Tapped).Click;
+            frmFloorPlanColleague.GestureRecognizers.Add(floorPlanColleagueTap);
 
             BindingContext = ViewModel;
 
@@ -155,9 +155,9 @@ namespace ELBEREN.Views
             // and favourites are enabled; with an empty version string the step is skipped.
             if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
             {
-                var temp = new Version(Shared.Instance.WebAppVersion);
+                var webAppVersion = new Version(Shared.Instance.WebAppVersion);
                 var baseVersion = new Version(GeneralConstants.AppVersion_V8400);
-                if (temp >= baseVersion)
+                if (webAppVersion >= baseVersion)
                 {
                     if(Shared.Instance.IsFavouriteEnable)
                     {
@@ -362,10 +362,10 @@ namespace ELBEREN.Views
 
         private async void FloorPlan_Tapped(object sender, EventArgs e)
         {
-            var single = sender as Frame;
+            var tappedFrame = sender as Frame;
             // The frame's StyleId tells the two floor plan tiles apart, because both share this
             // handler; both colleague tile ids open the plan in colleague-search mode.
-            var selectedFrame = single.StyleId.ToString();
+            var selectedFrame = tappedFrame.StyleId.ToString();
 
             try
             {
@@ -535,7 +535,7 @@ namespace ELBEREN.Views
             try
             {
                 ((Home)Xamarin.Forms.Application.Current.MainPage).IsPresented = true;
-                var status = new HomeMaster();
+                var homeMaster = new HomeMaster();
             }
             catch (Exception ex)
             {

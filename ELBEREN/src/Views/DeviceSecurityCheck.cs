@@ -12,12 +12,12 @@ namespace ELBEREN.Views
 	{
 		public DeviceSecurityCheck()
 		{
-			// Despite its name, this is the layout container that holds the message label.
-			var lblDeviceSecure = new StackLayout();
-            lblDeviceSecure.Padding = new Thickness(5);
-            lblDeviceSecure.Children.Add(new Label() { Text = GeneralConstants.IOSUnAuthorisedDeviceMsg, TextColor = Color.Black, HorizontalOptions = LayoutOptions.CenterAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand, HorizontalTextAlignment = TextAlignment.Center });
+			// This is the layout container that holds the message label.
+			var messageLayout = new StackLayout();
+            messageLayout.Padding = new Thickness(5);
+            messageLayout.Children.Add(new Label() { Text = GeneralConstants.IOSUnAuthorisedDeviceMsg, TextColor = Color.Black, HorizontalOptions = LayoutOptions.CenterAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand, HorizontalTextAlignment = TextAlignment.Center });
 			
-			Content = lblDeviceSecure;
+			Content = messageLayout;
         }
 	}
 }

@@ -31,7 +31,7 @@ namespace ELBEREN.Views
         public FloorPlanToMobile _floorPlanToMobile;
         public Version Currentversion { get; set; }
         public Version BaseVersion6733 { get; set; }
-        public string selectedProperty { get; set; }
+        public string propertyTimeZoneId { get; set; }
 
         public FloorPlan()
         {
@@ -62,9 +62,8 @@ namespace ELBEREN.Views
             //For Android page resizing when keyboard open
             Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>().UseWindowSoftInputModeAdjust(WindowSoftInputModeAdjust.Resize);
 
-            string tmpUsername = Shared.Instance.User.DisplayName;
             // Spaces in the display name become '@' before it is put into the query string.
-            var Username = tmpUsername.Replace(' ', '@');
+            var Username = Shared.Instance.User.DisplayName.Replace(' ', '@');
             if (IsFPColleagueSearch)
             {
                 ViewModel.IsSearchColleage = true;
@@ -240,11 +239,11 @@ namespace ELBEREN.Views
                     var properties = await _apiHelper.GetJsonAsync<List<PrimaryPropertyDetails>>($"/api/PropertyInfo/{_floorPlanToMobile.PropertyId}").ConfigureAwait(false);
                     if (properties != null && properties.Count > 0)
                     {
-                        selectedProperty = properties[0].TimeZoneGMT.ToString();
+                        propertyTimeZoneId = properties[0].TimeZoneGMT.ToString();
                         // The property time zone is a Windows id. It is mapped to an IANA id for
                         // the world region "001" before lookup, because the mobile platforms
                         // resolve IANA ids.
-                        TimeZoneInfo sourceTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(selectedProperty, "001"));
+                        TimeZoneInfo sourceTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(propertyTimeZoneId, "001"));
                         Shared.Instance.SelectedPropertyTimeZone = sourceTimeZone;
                         startDate = DependencyService.Get<IDeviceInfoService>().ConvertUTCToUserSpecificDate(_floorPlanToMobile.StartDatetime, sourceTimeZone);
                         endDate = DependencyService.Get<IDeviceInfoService>().ConvertUTCToUserSpecificDate(_floorPlanToMobile.EndDatetime, sourceTimeZone);
@@ -293,8 +292,7 @@ namespace ELBEREN.Views
 
             // Every shared search field above is filled before this call, and the returned
             // resource is then overlaid with the same times and date.
-            Resource _resource = await _resourceDetailViewModel.SetSearchCriteria();
-            Resource _selectedResource = _resource;
+            Resource _selectedResource = await _resourceDetailViewModel.SetSearchCriteria();
             _selectedResource.StartTime = Shared.Instance.SearchCriteria.StartTime;
             _selectedResource.EndTime = Shared.Instance.SearchCriteria.EndTime;
             // Windows line breaks become a space and bare line feeds are removed, so the
@@ -338,13 +336,13 @@ namespace ELBEREN.Views
                         {
                             Version newAppVersion = new Version(Shared.Instance.WebAppVersion);
                             Version v91 = new Version(GeneralConstants.AppVersion_V9100);
-                            if (newAppVersion >= v91 && selectedProperty != null)
+                            if (newAppVersion >= v91 && propertyTimeZoneId != null)
                             {
-                                // selectedProperty is set only when the 9.1 path found a property.
+                                // propertyTimeZoneId is set only when the 9.1 path found a property.
                                 // It is copied to shared state here, together with its resolved
                                 // zone.
-                                Shared.Instance.SelectedPropertyTime = selectedProperty;
-                                TimeZoneInfo sourceTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(selectedProperty, "001"));
+                                Shared.Instance.SelectedPropertyTime = propertyTimeZoneId;
+                                TimeZoneInfo sourceTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(propertyTimeZoneId, "001"));
                                 Shared.Instance.SelectedPropertyTimeZone = sourceTimeZone;
                             }
                         }
@@ -382,8 +380,8 @@ namespace ELBEREN.Views
                             Version v91 = new Version(GeneralConstants.AppVersion_V9100);
                             if (newAppVersion >= v91)
                             {
-                                Shared.Instance.SelectedPropertyTime = selectedProperty;
-                                TimeZoneInfo sourceTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(selectedProperty, "001"));
+                                Shared.Instance.SelectedPropertyTime = propertyTimeZoneId;
+                                TimeZoneInfo sourceTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(propertyTimeZoneId, "001"));
                                 Shared.Instance.SelectedPropertyTimeZone = sourceTimeZone;
                             }
                         }

@@ -215,10 +215,10 @@ namespace ELBEREN.Views
         void ClearAllNavigationItems()
         {
 
-            var allExecptFirst = (Application.Current.MainPage as Home).Detail.Navigation.NavigationStack.ToList();
+            var navigationStack = (Application.Current.MainPage as Home).Detail.Navigation.NavigationStack.ToList();
             // This pops Count - 1 times, which leaves only the root page. An empty stack means no
             // pops.
-            for (int i = 0; i < allExecptFirst.Count - 1; i++)
+            for (int i = 0; i < navigationStack.Count - 1; i++)
             {
                 (Application.Current.MainPage as Home).Detail.Navigation.PopAsync();
             }

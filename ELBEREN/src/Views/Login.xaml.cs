@@ -32,7 +32,7 @@ namespace ELBEREN.Views
 
         private readonly LoginViewModel ViewModel;
 
-        public AdminResourceViewModel ViewModel_AdminReso; 
+        public AdminResourceViewModel AdminViewModel; 
         private ZXingScannerView zxing;
         private ZXingDefaultOverlay overlay;
 
@@ -52,7 +52,7 @@ namespace ELBEREN.Views
             userName.Unfocused += UsernameEntry_Unfocused;
             password.Unfocused += PasswordEntry_Unfocused;
             ViewModel = ServiceLocator.Current.GetInstance<LoginViewModel>();
-            ViewModel_AdminReso = ServiceLocator.Current.GetInstance<AdminResourceViewModel>();
+            AdminViewModel = ServiceLocator.Current.GetInstance<AdminResourceViewModel>();
             userName.Completed += (sender, e) => { password.Focus(); };
             password.Completed += (sender, e) => { Submit.Focus(); };
             Submit.Clicked += new SingleClick(Submit_Clicked).Click;
@@ -149,7 +149,7 @@ namespace ELBEREN.Views
                     {
                         ViewModel.IsBusy = false;
                         ViewModel.IsVisibleSubmit = true;
-                        ((Label)lblServerStatus).IsVisible = false;
+                        lblServerStatus.IsVisible = false;
                     }
                     else
                     {
@@ -162,7 +162,7 @@ namespace ELBEREN.Views
                         {
                             ViewModel.IsBusy = false;
                             ViewModel.IsVisibleSubmit = true;
-                            ((Label)lblServerStatus).IsVisible = false;
+                            lblServerStatus.IsVisible = false;
                         }
                     }
                 });
@@ -200,7 +200,7 @@ namespace ELBEREN.Views
                         {
                             ViewModel.IsBusy = false;
                             ViewModel.IsVisibleSubmit = true;
-                            ((Label)lblServerStatus).IsVisible = false;
+                            lblServerStatus.IsVisible = false;
                         }
                     }
                 });
@@ -232,15 +232,14 @@ namespace ELBEREN.Views
                     if (serverStatus)
                     {
                         Shared.Instance.AppSettingsList = null;
-                        string apibaseUrl = Models.Shared.Instance.ApiUrl;
-                        bool GetAppVersion = await ViewModel.GetWebAppVersion(apibaseUrl);
-                        if (!GetAppVersion)
+                        bool isVersionLoaded = await ViewModel.GetWebAppVersion(Models.Shared.Instance.ApiUrl);
+                        if (!isVersionLoaded)
                         {
                             ViewModel.IsBusy = false;
                             return;
                         }
 
-                        Models.Version apiCompatibilityResult = await ViewModel_AdminReso.ValidateApiBaseUrlAndCompatibility(uriResult.AbsoluteUri);
+                        Models.Version apiCompatibilityResult = await AdminViewModel.ValidateApiBaseUrlAndCompatibility(uriResult.AbsoluteUri);
                         if (apiCompatibilityResult != null && apiCompatibilityResult.IsCompatible == false)
                         {
                             if (!string.IsNullOrEmpty(Models.Shared.Instance.TempCurrentCompanyKey))
@@ -280,8 +279,8 @@ namespace ELBEREN.Views
                         else
                         {
                             ViewModel.IsBusy = false;
-                            ((Button)Submit).IsVisible = true;
-                            ((Label)lblServerStatus).IsVisible = false;
+                            Submit.IsVisible = true;
+                            lblServerStatus.IsVisible = false;
                         }
                     }
                 });

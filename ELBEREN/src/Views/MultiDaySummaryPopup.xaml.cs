@@ -13,13 +13,13 @@ namespace ELBEREN.Views
         /// Kept so the background tap handler can reset flags on the view model this popup is bound
         /// to.
         /// </summary>
-        private StatusDetailsViewModel statusDetailsViewModel1;
+        private StatusDetailsViewModel viewModel;
 
         public MultiDaySummaryPopup(StatusDetailsViewModel statusDetailsViewModel)
         {
             InitializeComponent();
             this.BindingContext = statusDetailsViewModel;
-            statusDetailsViewModel1 = statusDetailsViewModel;
+            viewModel = statusDetailsViewModel;
             this.BackgroundClicked += OnBackgroundClicked;
         }
 
@@ -29,8 +29,8 @@ namespace ELBEREN.Views
         /// </summary>
         private void OnBackgroundClicked(object sender, EventArgs e)
         {
-            this.statusDetailsViewModel1.IsMultipleClick = false;
-            this.statusDetailsViewModel1.MultiDayConfirmationPopupActive = false;
+            this.viewModel.IsMultipleClick = false;
+            this.viewModel.MultiDayConfirmationPopupActive = false;
            
         }
     }

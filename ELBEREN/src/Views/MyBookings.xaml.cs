@@ -90,9 +90,9 @@ namespace ELBEREN.Views
                             // no navigation happens.
                             Version apiVersion = new Version(Models.Shared.Instance.WebAppVersion);
 
-                            Version yourImplementedVersion = new Version(GeneralConstants.AppVersion_V9100);
+                            Version propertyTimeZoneVersion = new Version(GeneralConstants.AppVersion_V9100);
 
-                            if (apiVersion >= yourImplementedVersion)
+                            if (apiVersion >= propertyTimeZoneVersion)
                             {
                                 Models.Shared.Instance.SelectedPropertyTime = resourceData.TimeZoneGMT;
                                 // The past-booking checks use the booking times without setup and

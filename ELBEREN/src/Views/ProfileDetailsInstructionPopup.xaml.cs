@@ -8,10 +8,10 @@ namespace ELBEREN.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfileDetailsInstructionPopup : Rg.Plugins.Popup.Pages.PopupPage
     {
-        public ProfileDetailsInstructionPopup(BookingOptionViewModel statusDetailsViewModel)
+        public ProfileDetailsInstructionPopup(BookingOptionViewModel viewModel)
         {
             InitializeComponent();
-            BindingContext = statusDetailsViewModel;
+            BindingContext = viewModel;
         }
 
         /// <summary>

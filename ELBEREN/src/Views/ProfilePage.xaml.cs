@@ -64,10 +64,10 @@ namespace ELBEREN.Views
                 // Compared as System.Version, so "8.10.0" ranks above "8.2.0". A plain string
                 // comparison would put it below.
                 Version webAppVersion = new Version(Shared.Instance.WebAppVersion);
-                Version epstatusV8200 = new Version(GeneralConstants.AppVersion_V8200);
+                Version epStatusMinVersion = new Version(GeneralConstants.AppVersion_V8200);
                 // Status updates need both a new enough server and the feature flag. Either one
                 // missing hides the frame.
-                if (webAppVersion >= epstatusV8200 && Shared.Instance.IsEPStatusEnable)
+                if (webAppVersion >= epStatusMinVersion && Shared.Instance.IsEPStatusEnable)
                 {
                     UpdateStatusFrame.IsVisible = true;
                 }
@@ -80,8 +80,8 @@ namespace ELBEREN.Views
             if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
             {
                 Version webAppVersion = new Version(Shared.Instance.WebAppVersion);
-                Version epstatusV8200 = new Version(GeneralConstants.AppVersion_V8400);
-                if (webAppVersion >= epstatusV8200 && Shared.Instance.IsFavouriteEnable)
+                Version favouritesMinVersion = new Version(GeneralConstants.AppVersion_V8400);
+                if (webAppVersion >= favouritesMinVersion && Shared.Instance.IsFavouriteEnable)
                 {
                     FavouritesFrame.IsVisible = true;
                 }
@@ -106,8 +106,8 @@ namespace ELBEREN.Views
             if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
             {
                 Version webAppVersion = new Version(Shared.Instance.WebAppVersion);
-                Version epstatusV8200 = new Version(GeneralConstants.AppVersion_V8400);
-                if (webAppVersion >= epstatusV8200 && Shared.Instance.IsFavouriteEnable)
+                Version favouritesMinVersion = new Version(GeneralConstants.AppVersion_V8400);
+                if (webAppVersion >= favouritesMinVersion && Shared.Instance.IsFavouriteEnable)
                 {
                     await ViewModel.LoadFavouriteResources();
                 }
@@ -335,11 +335,11 @@ namespace ELBEREN.Views
             try
             {
                 // SelectedLanguage receives the DisplayName of the chosen item, not its CountryId.
-                string CountryId = (languageList.SelectedItem as LanguageModel).DisplayName;
+                string displayName = (languageList.SelectedItem as LanguageModel).DisplayName;
 
-                if (ViewModel.SelectedLanguage != CountryId)
+                if (ViewModel.SelectedLanguage != displayName)
                 {
-                    ViewModel.SelectedLanguage = CountryId;
+                    ViewModel.SelectedLanguage = displayName;
                 }
             }
             catch (Exception ex)

@@ -38,7 +38,7 @@ namespace ELBEREN.Views
                 viewModel.StartTime = resourceDetailViewModel.Resource.StartTime;
                 viewModel.EndTime = resourceDetailViewModel.Resource.EndTime;
 
-                var convtstr = new TimeSpanToTimeStringConverter();
+                var timeConverter = new TimeSpanToTimeStringConverter();
                 viewModel.StartTimeUpdated = resourceDetailViewModel.Resource.StartTimeUpdated;
                 viewModel.EndTimeUpdated = resourceDetailViewModel.Resource.EndTimeUpdated;
                 viewModel.ConfirmationMessage = message;

@@ -32,11 +32,11 @@ namespace ELBEREN.Views
         {
             try
             {
-                var dataContext = sender as StackLayout;
-                dataContext.Children.Clear();
+                var featureLayout = sender as StackLayout;
+                featureLayout.Children.Clear();
                 // When the list is missing or empty, the whole feature section is hidden rather
                 // than left as an empty area.
-                if (dataContext.BindingContext is List<FeatureIcon> featureIcons && featureIcons.Count > 0)
+                if (featureLayout.BindingContext is List<FeatureIcon> featureIcons && featureIcons.Count > 0)
                 {
                     StackLayout stackLayout = null;
                     int count = 0;
@@ -51,7 +51,7 @@ namespace ELBEREN.Views
                                 Orientation = StackOrientation.Horizontal,
                                 HorizontalOptions = LayoutOptions.FillAndExpand,
                             };
-                            dataContext.Children.Add(stackLayout);
+                            featureLayout.Children.Add(stackLayout);
                         }
                         var stack = new StackLayout
                         {
@@ -146,12 +146,12 @@ namespace ELBEREN.Views
                     resourceItem.EndTime = DependencyService.Get<IDeviceInfoService>().ConvertUTCToUserSpecificDate(response.FinishTime.Value, Shared.Instance.UserSpecificTimeZoneInfo).TimeOfDay;
                     if (Version.TryParse(Shared.Instance.WebAppVersion, out Version webAppVersion))
                     {
-                        Version AppVersion_V92_0 = new Version(GeneralConstants.AppVersion_V9100);
+                        Version propertyTimeZoneVersion = new Version(GeneralConstants.AppVersion_V9100);
 
                         // ReverseEndTime, the end time in the selected property's zone, is filled
                         // only when the web app version is at least the constant. Otherwise it
                         // keeps its default.
-                        if (webAppVersion >= AppVersion_V92_0)
+                        if (webAppVersion >= propertyTimeZoneVersion)
                         {
                             resourceItem.ReverseEndTime = DependencyService.Get<IDeviceInfoService>().ConvertUTCToUserSpecificDate(response.FinishTime.Value, Shared.Instance.SelectedPropertyTimeZone).TimeOfDay;
                         }
@@ -284,16 +284,16 @@ namespace ELBEREN.Views
             // side.
             await flipFrame.RotateYTo(90, 250, Easing.SinIn);
             flipFrame.RotationY = -90;
-            Version AppVersion_V92_0;
+            Version propertyTimeZoneVersion;
             if (!string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion))
             {
                 Version webAppVersion = new Version(Shared.Instance.WebAppVersion);
-                AppVersion_V92_0 = new Version(GeneralConstants.AppVersion_V9100);
+                propertyTimeZoneVersion = new Version(GeneralConstants.AppVersion_V9100);
 
                 // Newer web app versions test for property time first. With an empty label this
                 // path shows the property-time face, while the other branches show the user's-time
                 // face.
-                if (webAppVersion >= AppVersion_V92_0)
+                if (webAppVersion >= propertyTimeZoneVersion)
                 {
                     if (!string.IsNullOrWhiteSpace(timeText.Text) && timeText.Text == GeneralConstants.SelectedPropertyTimeText)
                     {

@@ -259,8 +259,8 @@ namespace ELBEREN.Views
             try
             {
                 //validate timeFrameRestriction
-                bool ValidateTimeFrameRestriction = await scanViewModel.GetTimeFrameRestrictionForScanResource();
-                bool ValidateResourceTimeFrameRestriction = await scanViewModel.ValidateTimeFrameRestriction(scanViewModel.Resource.ResourceId);
+                bool isTypeRestricted = await scanViewModel.GetTimeFrameRestrictionForScanResource();
+                bool isResourceRestricted = await scanViewModel.ValidateTimeFrameRestriction(scanViewModel.Resource.ResourceId);
                 var resourceStartTime = scanViewModel.Resource.StartDateTime.Add(scanViewModel.Resource.StartTime);
                 var resourceEndTime = scanViewModel.Resource.EndDateTime.Add(scanViewModel.Resource.EndTime);
                 // Bookings shorter than 5 minutes are refused before any permission or
@@ -276,7 +276,7 @@ namespace ELBEREN.Views
                     if (!string.IsNullOrWhiteSpace(Shared.Instance.User.EmailAddress))
                     {
                         // The booking is blocked only when both restriction checks return true.
-                        if (ValidateTimeFrameRestriction && ValidateResourceTimeFrameRestriction)
+                        if (isTypeRestricted && isResourceRestricted)
                         {
                             await DisplayAlert(MessageConstants.Alert_Heading, MessageConstants.ValidateTimeFrameRestriction, MessageConstants.Alert_Ok);
                             return;

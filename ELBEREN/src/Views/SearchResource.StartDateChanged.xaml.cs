@@ -38,8 +38,8 @@ namespace ELBEREN.Views
                     {
                         // The "001" territory picks the default IANA zone for the Windows property
                         // zone id.
-                        var UserSpecificZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(ViewModel.SelectedPropertyTimeZone, "001"));
-                        var time = DependencyService.Get<IDeviceInfoService>().ConvertSourcetoDesitationTime(FromDatetime, UserSpecificZone?.DisplayName, Shared.Instance.UserSpecificTimeZoneInfo?.DisplayName);
+                        var propertyTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(ViewModel.SelectedPropertyTimeZone, "001"));
+                        var time = DependencyService.Get<IDeviceInfoService>().ConvertSourcetoDesitationTime(FromDatetime, propertyTimeZone?.DisplayName, Shared.Instance.UserSpecificTimeZoneInfo?.DisplayName);
                         var LocalTime = time.LocalDateTime;
                         // The label is left empty when the user's zone equals the device zone.
                         // Otherwise it shows 24-hour "HH:mm" or 12-hour "hh:mm tt" time, for

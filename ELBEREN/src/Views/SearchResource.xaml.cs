@@ -277,8 +277,8 @@ namespace ELBEREN.Views
                         // WebAppVersion must parse as a Version string; a malformed value throws
                         // and is logged by the catch.
                         var bralenixVersion = new System.Version(Models.Shared.Instance.WebAppVersion);
-                        var remoteVersion6530 = new Version(Utilities.GeneralConstants.AppVersion_V8400);
-                        if (bralenixVersion >= remoteVersion6530)
+                        var favouritesMinVersion = new Version(Utilities.GeneralConstants.AppVersion_V8400);
+                        if (bralenixVersion >= favouritesMinVersion)
                         {
                             if (Models.Shared.Instance.User != null && Models.Shared.Instance.IsRoom && !string.IsNullOrWhiteSpace(ELBEREN.Models.Shared.Instance.User.DefaultRoomResourceTypeId))
                             {
@@ -319,10 +319,10 @@ namespace ELBEREN.Views
                         EnableFrame(frmResourceType, resourceTypeList);
 
                         var bralenixVersion = new System.Version(Models.Shared.Instance.WebAppVersion);
-                        var remoteVersion6530 = new Version(Utilities.GeneralConstants.AppVersion_V8400);
+                        var favouritesMinVersion = new Version(Utilities.GeneralConstants.AppVersion_V8400);
                         // Favourites preselection needs both the server version check and
                         // IsFavouriteEnable; without them the per-property app setting decides.
-                        if (bralenixVersion >= remoteVersion6530 && Models.Shared.Instance.IsFavouriteEnable)
+                        if (bralenixVersion >= favouritesMinVersion && Models.Shared.Instance.IsFavouriteEnable)
                         {
                             // The room default takes precedence; the desk default is used only
                             // when the room branch does not apply.
@@ -424,8 +424,8 @@ namespace ELBEREN.Views
                 ViewModel.AreaList = await ViewModel.GetArea();
                 areaList.ItemsSource = ViewModel.AreaList;
                 var bralenixVersion = new System.Version(Models.Shared.Instance.WebAppVersion);
-                var remoteVersion6530 = new Version(Utilities.GeneralConstants.AppVersion_V8400);
-                if (bralenixVersion >= remoteVersion6530 && Models.Shared.Instance.IsFavouriteEnable)
+                var favouritesMinVersion = new Version(Utilities.GeneralConstants.AppVersion_V8400);
+                if (bralenixVersion >= favouritesMinVersion && Models.Shared.Instance.IsFavouriteEnable)
                 {
                     if (Models.Shared.Instance.User != null && !string.IsNullOrWhiteSpace(ELBEREN.Models.Shared.Instance.User.DefaultAreaID))
                     {

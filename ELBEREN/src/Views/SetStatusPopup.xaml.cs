@@ -12,7 +12,7 @@ namespace ELBEREN.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SetStatusPopup : PopupPage
     {
-        StatusDetailsViewModel statusDetailsViewModel1;
+        StatusDetailsViewModel viewModel;
         /// <summary>
         /// Popup over a StatusDetailsViewModel; the view model is also kept in a field so the date
         /// and background handlers can write to it directly.
@@ -21,14 +21,14 @@ namespace ELBEREN.Views
         {
             InitializeComponent();
             BindingContext = statusDetailsViewModel;
-            statusDetailsViewModel1 = statusDetailsViewModel;
+            viewModel = statusDetailsViewModel;
             BackgroundClicked += OnBackgroundClicked;
         }
 
         private void OnBackgroundClicked(object sender, EventArgs e)
         {
-            statusDetailsViewModel1.IsMultipleClick = false;
-            statusDetailsViewModel1.SetPopupActive = false;
+            viewModel.IsMultipleClick = false;
+            viewModel.SetPopupActive = false;
         }
 
 
@@ -38,7 +38,7 @@ namespace ELBEREN.Views
         /// </summary>
         private void FromDate1_DateSelected(object sender, DateChangedEventArgs e)
         {
-            if (statusDetailsViewModel1 != null)
+            if (viewModel != null)
             {
                 var newDate = e.NewDate;
 
@@ -50,13 +50,13 @@ namespace ELBEREN.Views
                 {
                     // FromDate is set before the format string because the format is built from
                     // it, and EndDate1 binds FromDate as its MinimumDate.
-                    statusDetailsViewModel1.FromDate = e.NewDate;
-                    statusDetailsViewModel1.FromDateFormatforPopup = statusDetailsViewModel1.FromDate.ToString("MMM dd yyyy", CultureInfo.InvariantCulture);
+                    viewModel.FromDate = e.NewDate;
+                    viewModel.FromDateFormatforPopup = viewModel.FromDate.ToString("MMM dd yyyy", CultureInfo.InvariantCulture);
                 }
                 else
                 {
-                    statusDetailsViewModel1.FromDate = e.NewDate;
-                    statusDetailsViewModel1.FromDateFormatforPopup = statusDetailsViewModel1.FromDate.ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture);
+                    viewModel.FromDate = e.NewDate;
+                    viewModel.FromDateFormatforPopup = viewModel.FromDate.ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture);
                 }
 
             }
@@ -67,7 +67,7 @@ namespace ELBEREN.Views
         /// </summary>
         private void EndDate1_DateSelected(object sender, DateChangedEventArgs e)
         {
-            if (statusDetailsViewModel1 != null)
+            if (viewModel != null)
             {
                 var newDate = e.NewDate;
 
@@ -75,13 +75,13 @@ namespace ELBEREN.Views
 
                 if (!string.IsNullOrWhiteSpace(preference) && preference.Equals("en-us"))
                 {
-                    statusDetailsViewModel1.ToDate = e.NewDate;
-                    statusDetailsViewModel1.ToDateFormatforPopup = statusDetailsViewModel1.ToDate.ToString("MMM dd yyyy", CultureInfo.InvariantCulture);
+                    viewModel.ToDate = e.NewDate;
+                    viewModel.ToDateFormatforPopup = viewModel.ToDate.ToString("MMM dd yyyy", CultureInfo.InvariantCulture);
                 }
                 else
                 {
-                    statusDetailsViewModel1.ToDate = e.NewDate;
-                    statusDetailsViewModel1.ToDateFormatforPopup = statusDetailsViewModel1.ToDate.ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture);
+                    viewModel.ToDate = e.NewDate;
+                    viewModel.ToDateFormatforPopup = viewModel.ToDate.ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture);
                 }
                    
             }

@@ -558,14 +558,14 @@ namespace ELBEREN.Views
                 zxing.OnScanResult += (result) =>
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    var Resultch = result.ToString();
-                    if (!string.IsNullOrEmpty(Resultch))
+                    var scannedText = result.ToString();
+                    if (!string.IsNullOrEmpty(scannedText))
                     {
-                        if (Resultch.Contains(','))
+                        if (scannedText.Contains(','))
                         {
-                            string[] Resultsss = Resultch.Split(',');
-                            ViewModel.ApiBaseURL = Resultsss[0];
-                            ViewModel.CompanyKey = Resultsss[1];
+                            string[] urlAndCompanyKey = scannedText.Split(',');
+                            ViewModel.ApiBaseURL = urlAndCompanyKey[0];
+                            ViewModel.CompanyKey = urlAndCompanyKey[1];
 
                             if (!string.IsNullOrEmpty(Models.Shared.Instance.ApiUrl))
                             {
@@ -584,7 +584,7 @@ namespace ELBEREN.Views
                             {
                                 Models.Shared.Instance.TempCurrentAPI = Models.Shared.Instance.ApiUrl;
                             }
-                            ViewModel.ApiBaseURL = Resultch;
+                            ViewModel.ApiBaseURL = scannedText;
                             ViewModel.CompanyKey = "";
 
                         }
