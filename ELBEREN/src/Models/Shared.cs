@@ -324,7 +324,7 @@ namespace ELBEREN.Models
 
         public bool IsTimeZoneCheck { get; set; }
 
-        public string SelectedPropertyTime { get; set; }
+        public string SelectedPropertyTimeZoneId { get; set; }
 
     }
 }

@@ -38,7 +38,7 @@ namespace ELBEREN.Views
                         if (Shared.Instance.IsTimeZoneCheck)
                             currentDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.UserSpecificTimeZone).Item1;
                         else
-                            currentDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
+                            currentDateTime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTimeZoneId).Item1;
                     }
                     else
                     {

@@ -144,7 +144,7 @@ namespace ELBEREN.Views
                         else
                         {
                             //Get current time as per propety time zone
-                            now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
+                            now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTimeZoneId).Item1;
                         }
                     }
                     else
@@ -232,7 +232,7 @@ namespace ELBEREN.Views
                             else
                             {
                                 //Get current time as per propety time zone
-                                now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
+                                now = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTimeZoneId).Item1;
                             }
                         }
                         else

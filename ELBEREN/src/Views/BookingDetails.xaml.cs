@@ -386,7 +386,7 @@ namespace ELBEREN.Views
                                 }
                                 else
                                 {
-                                    validateDatetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
+                                    validateDatetime = DependencyService.Get<IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTimeZoneId).Item1;
                                 }
                             }
                             else

@@ -341,7 +341,7 @@ namespace ELBEREN.Views
                                 // propertyTimeZoneId is set only when the 9.1 path found a property.
                                 // It is copied to shared state here, together with its resolved
                                 // zone.
-                                Shared.Instance.SelectedPropertyTime = propertyTimeZoneId;
+                                Shared.Instance.SelectedPropertyTimeZoneId = propertyTimeZoneId;
                                 TimeZoneInfo sourceTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(propertyTimeZoneId, "001"));
                                 Shared.Instance.SelectedPropertyTimeZone = sourceTimeZone;
                             }
@@ -380,7 +380,7 @@ namespace ELBEREN.Views
                             Version v91 = new Version(GeneralConstants.AppVersion_V9100);
                             if (newAppVersion >= v91)
                             {
-                                Shared.Instance.SelectedPropertyTime = propertyTimeZoneId;
+                                Shared.Instance.SelectedPropertyTimeZoneId = propertyTimeZoneId;
                                 TimeZoneInfo sourceTimeZone = TimeZoneInfo.FindSystemTimeZoneById(TZConvert.WindowsToIana(propertyTimeZoneId, "001"));
                                 Shared.Instance.SelectedPropertyTimeZone = sourceTimeZone;
                             }

@@ -94,7 +94,7 @@ namespace ELBEREN.Views
 
                             if (apiVersion >= propertyTimeZoneVersion)
                             {
-                                Models.Shared.Instance.SelectedPropertyTime = resourceData.TimeZoneGMT;
+                                Models.Shared.Instance.SelectedPropertyTimeZoneId = resourceData.TimeZoneGMT;
                                 // The past-booking checks use the booking times without setup and
                                 // breakdown padding. For example, a 09:30 start with 30 setup
                                 // minutes gives 10:00, and a 12:15 finish with 15 breakdown

@@ -332,7 +332,7 @@ namespace ELBEREN.Views
                                     Shared.Instance.SelectedAttendeesList = null;
                                     this.backToSearch.IsVisible = false;
 
-                                    if (currentversion >= version_V9100 && !Shared.Instance.IsTimeZoneCheck && Shared.Instance.SelectedPropertyTime != Shared.Instance.UserSpecificTimeZone)
+                                    if (currentversion >= version_V9100 && !Shared.Instance.IsTimeZoneCheck && Shared.Instance.SelectedPropertyTimeZoneId != Shared.Instance.UserSpecificTimeZone)
                                     {
                                         ViewModel.Resource.StartTimeUpdated = Shared.Instance.SelectedPropertyStartTime;
                                         ViewModel.Resource.EndTimeUpdated = Shared.Instance.SelectedPropertyEndTime;
@@ -359,7 +359,7 @@ namespace ELBEREN.Views
                                     Shared.Instance.SelectedAttendeesList = null;
                                     this.backToSearch.IsVisible = false;
 
-                                    if(currentversion >= version_V9100 && !Shared.Instance.IsTimeZoneCheck && Shared.Instance.SelectedPropertyTime != Shared.Instance.UserSpecificTimeZone)
+                                    if(currentversion >= version_V9100 && !Shared.Instance.IsTimeZoneCheck && Shared.Instance.SelectedPropertyTimeZoneId != Shared.Instance.UserSpecificTimeZone)
                                     {
                                         ViewModel.Resource.StartTimeUpdated = Shared.Instance.SelectedPropertyStartTime;
                                         ViewModel.Resource.EndTimeUpdated = Shared.Instance.SelectedPropertyEndTime;

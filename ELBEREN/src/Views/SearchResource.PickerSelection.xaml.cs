@@ -317,7 +317,7 @@ namespace ELBEREN.Views
                         {
                             if (new Version(Models.Shared.Instance.WebAppVersion) >= new Version(GeneralConstants.AppVersion_V9100))
                             {
-                                Models.Shared.Instance.SelectedPropertyTime = ViewModel.SelectedPropertyTimeZone;
+                                Models.Shared.Instance.SelectedPropertyTimeZoneId = ViewModel.SelectedPropertyTimeZone;
                             }
                         }
 

@@ -245,7 +245,7 @@ namespace ELBEREN.Models.Booking
                             // the user's own time zone.
                             if (webVersionNo >= versionFixedUTC)
                             {
-                                currentTime = DependencyService.Get<Contracts.IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTime).Item1;
+                                currentTime = DependencyService.Get<Contracts.IDeviceInfoService>().GetLocalTime(DateTime.UtcNow, Shared.Instance.SelectedPropertyTimeZoneId).Item1;
                             }
                             else
                             {
