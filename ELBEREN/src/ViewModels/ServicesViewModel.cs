@@ -100,6 +100,26 @@ namespace ELBEREN.ViewModels
 
         // Cached add-ons that currently carry the weekend cut-off hours.
         private static readonly ConditionalWeakTable<ResourceAddon, object> WeekendAdjustedAddons = new ConditionalWeakTable<ResourceAddon, object>();
+        /// <summary>
+        /// Adds the weekend hours to a cached add-on's cut-off once, and takes them off again when
+        /// the booking date is no longer on a weekend.
+        /// </summary>
+        private static void ApplyWeekendHours(ResourceAddon item, short weekendDayHours)
+        {
+            object marker;
+            bool adjusted = WeekendAdjustedAddons.TryGetValue(item, out marker);
+            if (weekendDayHours > 0 && !adjusted)
+            {
+                item.CutOffPeriod = item.CutOffPeriod + weekendDayHours;
+                WeekendAdjustedAddons.Add(item, new object());
+            }
+            else if (weekendDayHours == 0 && adjusted)
+            {
+                item.CutOffPeriod = item.CutOffPeriod - 48;
+                WeekendAdjustedAddons.Remove(item);
+            }
+        }
+
         private string GetResourceServicePageTitle()
         {
             // LanguagePreference is lower-cased here, so the case labels must stay lower-case to
@@ -409,20 +429,7 @@ namespace ELBEREN.ViewModels
                                 item.SubCategoryId = subCat.SubCategoryId;
 
                                 if (item.AddHoursForWeekend == true)
-                                {
-                                    object marker;
-                                    bool adjusted = WeekendAdjustedAddons.TryGetValue(item, out marker);
-                                    if (weekendDayHours > 0 && !adjusted)
-                                    {
-                                        item.CutOffPeriod = item.CutOffPeriod + weekendDayHours;
-                                        WeekendAdjustedAddons.Add(item, new object());
-                                    }
-                                    else if (weekendDayHours == 0 && adjusted)
-                                    {
-                                        item.CutOffPeriod = item.CutOffPeriod - 48;
-                                        WeekendAdjustedAddons.Remove(item);
-                                    }
-                                }
+                                    ApplyWeekendHours(item, weekendDayHours);
                                 g.Add(item);
                             }
                             all.Add(g);
@@ -481,20 +488,7 @@ namespace ELBEREN.ViewModels
                                 item.SubCategoryId = subCat.SubCategoryId;
 
                                 if (item.AddHoursForWeekend == true)
-                                {
-                                    object marker;
-                                    bool adjusted = WeekendAdjustedAddons.TryGetValue(item, out marker);
-                                    if (weekendDayHours > 0 && !adjusted)
-                                    {
-                                        item.CutOffPeriod = item.CutOffPeriod + weekendDayHours;
-                                        WeekendAdjustedAddons.Add(item, new object());
-                                    }
-                                    else if (weekendDayHours == 0 && adjusted)
-                                    {
-                                        item.CutOffPeriod = item.CutOffPeriod - 48;
-                                        WeekendAdjustedAddons.Remove(item);
-                                    }
-                                }
+                                    ApplyWeekendHours(item, weekendDayHours);
                                 if (resourceItem.AddOns != null && resourceItem.AddOns.Count > 0)
                                 {
                                     foreach (AddOn addons in resourceItem.AddOns)
