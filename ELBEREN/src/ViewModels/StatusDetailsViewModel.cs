@@ -34,8 +34,6 @@ namespace ELBEREN.ViewModels
 
         Thread serviceThread1;
 
-        Thread userAvailabilityThread;
-
         int loadVersion;
 
         #endregion
@@ -619,15 +617,11 @@ namespace ELBEREN.ViewModels
                    
                 if (weeklyAvailabilityObject != null)
                 {
-                   // The week is built on the main thread, posted from a separate background
-                   // thread. A result from an older request is dropped. This method returns as
-                   // soon as the thread is started, so callers that await it do not wait for the
-                   // list to be filled. IsBackground means the thread does not keep the process
-                   // alive.
-                   userAvailabilityThread = new Thread(() =>
+                   // The week is built on the main thread. A result from an older request is
+                   // dropped. This method returns as soon as the work is posted, so callers that
+                   // await it do not wait for the list to be filled.
+                   Device.BeginInvokeOnMainThread(() =>
                    {
-                       Device.BeginInvokeOnMainThread(() =>
-                       {
                        try
                        {
                        if (version != Volatile.Read(ref loadVersion))
@@ -698,14 +692,7 @@ namespace ELBEREN.ViewModels
 
                            Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
                        }
-                       });
-                    });
-
-                    userAvailabilityThread.Priority = ThreadPriority.Highest;
-
-                    userAvailabilityThread.IsBackground = true;
-
-                    userAvailabilityThread.Start();
+                   });
                 }
             }
             catch (Exception ex)
@@ -713,15 +700,6 @@ namespace ELBEREN.ViewModels
                 IsLoaderVisible = false;
 
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
-            }
-            finally
-            {
-                // This only drops the field's reference. A thread already started keeps running to
-                // the end.
-                if(userAvailabilityThread != null)
-                {
-                    userAvailabilityThread = null;
-                }
             }
         }
 
