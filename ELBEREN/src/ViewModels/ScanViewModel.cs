@@ -201,9 +201,6 @@ namespace ELBEREN.ViewModels
               }
               }
 
-                // IsBusy is cleared on success here and after the catch on failure.
-                IsBusy = false;
-                
             }
             catch (Exception ex)
             {
