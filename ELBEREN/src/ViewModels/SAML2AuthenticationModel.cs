@@ -36,7 +36,7 @@ namespace ELBEREN.ViewModels
 							IsAuthenticated = true,
 							PrimaryPropertyId = data.PrimaryPropertyId,
 							LanguagePreference = data.AppUserDetail.LanguagePreference,
-							IsAdmin = true,
+							IsAdmin = false,
 							DefaultAreaID = data.AppUserDetail.DefaultAreaId,
 							DefaultNeighbourhoodId = data.AppUserDetail.DefaultNeighbourhoodId,
 							DefaultRoomResourceTypeId = data.AppUserDetail.DefaultRoomResourceTypeId,
