@@ -62,11 +62,15 @@ namespace ELBEREN.Tests.Jobs
             var list = Phone.Wait(() => Phone.Main(() => Phone.Descendants(phone.Page).OfType<ListView>().FirstOrDefault(l => l.ItemsSource?.Cast<object>().Any() == true)), "the resources found");
             Phone.Main(() => list.NotifyRowTapped(0, null));
             Phone.Wait(() => Favourites(phone).Contains("Thames"), "Thames among the favourites");
+            // The organisation has a Floor 1 in London and in Manchester: each keeps its own id.
+            phone.Select("areaList", a => ((Area)a).Name == "Floor 1");
             phone.Tap("confirmBooking");
             phone.WaitForAlert("Favourite settings saved.");
 
             var restarted = OpenFavourites(Phone.Start(server.Url, home: phone.Home));
             Phone.Wait(() => Favourites(restarted).Contains("Thames"), "Thames among the favourites after a restart");
+            var area = restarted.Find<Picker>("areaList");
+            Phone.Wait(() => Phone.Main(() => (area.SelectedItem as Area)?.AreaId == "a1000000-0000-4000-8000-000000000001"), "London's Floor 1 as the default area");
         }
 
         [Fact]

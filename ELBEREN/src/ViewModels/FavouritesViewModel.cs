@@ -469,7 +469,7 @@ namespace ELBEREN.ViewModels
                     // cannot be tapped twice while the details are loading.
                     IsResourceListVisible = false;
 
-                    var isFavouriteResourceAvailable = await _client.GetJsonAsync<ResourceInfobasedonId>(string.Format("/api/ResourceOnlyInfo/{0}", arg.ResourceId)).ConfigureAwait(false);
+                    var isFavouriteResourceAvailable = await _client.GetJsonAsync<ResourceInfobasedonId>(string.Format("/api/ResourceOnlyInfo/{0}", arg.ResourceId));
 
                     if (isFavouriteResourceAvailable is ResourceInfobasedonId response)
                     {
@@ -632,22 +632,25 @@ namespace ELBEREN.ViewModels
                 if (areaListResponse == null) { areaListResponse = new List<Area>(); }
 
                 // Names are sorted with AlphanumComparator, and each sorted name is paired back
-                // with its AreaId. When two areas share a name, both rows take the AreaId of the
-                // last area with that name.
+                // with the AreaId of an area of that name not yet used, so areas that share a
+                // name keep their own ids.
                 var arrayAreaListName = areaListResponse.Select(i => i.Name.ToString()).ToArray();
 
                 Array.Sort((Array)arrayAreaListName, new AlphanumComparator());
 
                 var areaListKey = new string[areaListResponse.Count, 2];
+                bool[] usedArea = new bool[areaListResponse.Count];
 
                 for (var i = 0; i < arrayAreaListName.Length; i++)
                 {
                     for (int j = 0; j < areaListResponse.Count; j++)
                     {
-                        if (arrayAreaListName[i] == areaListResponse[j].Name)
+                        if (!usedArea[j] && arrayAreaListName[i] == areaListResponse[j].Name)
                         {
                             areaListKey[i, 0] = areaListResponse[j].Name;
                             areaListKey[i, 1] = areaListResponse[j].AreaId;
+                            usedArea[j] = true;
+                            break;
                         }
                     }
                 }
@@ -724,15 +727,18 @@ namespace ELBEREN.ViewModels
                 Array.Sort((Array)arrayNeighNames, new AlphanumComparator());
 
                 var neighNameKeyValuePair = new string[filterbasedNH.Count, 2];
+                bool[] usedNeighbourhood = new bool[filterbasedNH.Count];
 
                 for (var i = 0; i < arrayNeighNames.Length; i++)
                 {
                     for (int j = 0; j < filterbasedNH.Count; j++)
                     {
-                        if (arrayNeighNames[i] == filterbasedNH[j].DisplayName)
+                        if (!usedNeighbourhood[j] && arrayNeighNames[i] == filterbasedNH[j].DisplayName)
                         {
                             neighNameKeyValuePair[i, 0] = filterbasedNH[j].DisplayName;
                             neighNameKeyValuePair[i, 1] = filterbasedNH[j].NeighbourhoodId.ToString();
+                            usedNeighbourhood[j] = true;
+                            break;
                         }
                     }
                 }

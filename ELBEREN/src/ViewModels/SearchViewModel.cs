@@ -414,16 +414,19 @@ namespace ELBEREN.ViewModels
                 Array.Sort(sortedAreaNames, new AlphanumComparator());
                 // Bind area array
                 string[,] areaRows = new string[areaResult.Count, 2];
+                bool[] usedArea = new bool[areaResult.Count];
                 for (int i = 0; i < sortedAreaNames.Length; i++)
                 {
                     for (int j = 0; j < areaResult.Count; j++)
                     {
-                        // Every area whose name matches is copied into the same row, so when names
-                        // repeat, each of those rows ends up with the last matching area's id.
-                        if (sortedAreaNames[i] == areaResult[j].Name)
+                        // Each row takes the first area of its name not yet used, so areas that
+                        // share a name keep their own ids.
+                        if (!usedArea[j] && sortedAreaNames[i] == areaResult[j].Name)
                         {
                             areaRows[i, 0] = areaResult[j].Name;
                             areaRows[i, 1] = areaResult[j].AreaId;
+                            usedArea[j] = true;
+                            break;
                         }
                     }
                 }
