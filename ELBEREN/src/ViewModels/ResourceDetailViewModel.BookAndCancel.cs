@@ -245,7 +245,7 @@ namespace ELBEREN.ViewModels
                             // separately, so it can cover a different span than the main booking.
                             var addons = Models.Shared.Instance.Addons.Select(addon => new BookingItem()
                             {
-                                BookingItemId = new Guid().ToString(),
+                                BookingItemId = Guid.NewGuid().ToString(),
                                 BookingId = newBookingId,
                                 ResourceQuantity = addon.Quantity,
                                 Price = addon.Price,
@@ -272,7 +272,7 @@ namespace ELBEREN.ViewModels
                         {
                             var addons = Models.Shared.Instance.Addons.Select(addon => new BookingItem()
                             {
-                                BookingItemId = new Guid().ToString(),
+                                BookingItemId = Guid.NewGuid().ToString(),
                                 BookingId = newBookingId,
                                 ResourceQuantity = addon.Quantity,
                                 Price = addon.Price,
@@ -310,7 +310,7 @@ namespace ELBEREN.ViewModels
                             // server can match each one to its rule.
                             var autoaddons = Models.Shared.Instance.ResourceAutoAddonsList.Select(addon => new BookingItem()
                             {
-                                BookingItemId = new Guid().ToString(),
+                                BookingItemId = Guid.NewGuid().ToString(),
                                 BookingId = newBookingId,
                                 ResourceQuantity = 1,
                                 Price = addon.Cost,
@@ -338,7 +338,7 @@ namespace ELBEREN.ViewModels
                         {
                             var autoaddons = Models.Shared.Instance.ResourceAutoAddonsList.Select(addon => new BookingItem()
                             {
-                                BookingItemId = new Guid().ToString(),
+                                BookingItemId = Guid.NewGuid().ToString(),
                                 BookingId = newBookingId,
                                 ResourceQuantity = 1,
                                 Price = addon.Cost,
