@@ -19,6 +19,7 @@ namespace ELBEREN.Tests.Jobs
         const string Jane = "7a000000-0000-4000-8000-000000000002";
         const string Thames = "d1000000-0000-4000-8000-000000000001";
         const string Severn = "d1000000-0000-4000-8000-000000000002";
+        const string Desk = "d1000000-0000-4000-8000-000000000011";
 
         [Fact]
         public void BookARoomWithTitleNotesAndChargeback()
@@ -141,8 +142,8 @@ namespace ELBEREN.Tests.Jobs
         {
             using var server = new BookingServerProcess();
             var start = Booking.Day.AddHours(10);
-            var items = new[] { Thames, Severn }.Select(r => new { ResourceId = r, Start = start, Finish = start.AddHours(1), BookingItemId = Guid.NewGuid() });
-            server.Post("/api/booking", new { OwnerId = Jane, Title = "Two rooms", BookingItems = items });
+            var items = new[] { Thames, Severn, Desk }.Select(r => new { ResourceId = r, Start = start, Finish = start.AddHours(1), BookingItemId = Guid.NewGuid() });
+            server.Post("/api/booking", new { OwnerId = Jane, Title = "Two rooms and a desk", BookingItems = items });
             var phone = Phone.Start(server.Url);
             phone.LogIn("jane.doe", "Welcome#1");
             phone.Tap("frmMyBooking");
@@ -155,7 +156,18 @@ namespace ELBEREN.Tests.Jobs
             Phone.Wait(() => Phone.Main(() => phone.Page is BookingConfirmation) && phone.Shows("Home1"), "the cancellation");
 
             var booking = server.MyBookings(Jane).Single();
-            Assert.Equal("Thames", (string)booking["Resources"]["ResourceItems"].AsArray().Single()["ResourceName"]);
+            Assert.Equal(new[] { "Desk 1.01", "Thames" }, booking["Resources"]["ResourceItems"].AsArray().Select(r => (string)r["ResourceName"]).OrderBy(n => n));
+
+            // With the server out of reach, cancelling another resource fails: no cancellation is shown.
+            phone.Tap("Home1");
+            phone.Tap("frmMyBooking");
+            phone.TapRow<ResourceItem>("BookingList", r => r.ResourceName == "Thames");
+            phone.WaitFor<BookingDetails>();
+            phone.Tap("CancelBooking");
+            phone.WaitFor<MultiBookingCancelPopup>();
+            server.Dispose();
+            phone.Tap("btnConfirm");
+            Assert.Throws<TimeoutException>(() => Phone.Wait(() => phone.Page as BookingConfirmation, "the cancellation", 5));
         }
 
         [Fact]
@@ -210,6 +222,13 @@ namespace ELBEREN.Tests.Jobs
             phone.Tap("Home1");
             phone.BookRoom("Severn", "Stand-up");
             Assert.Single(server.MyBookings(Jane));
+
+            // With the server out of reach, the cancel fails and says so.
+            server.Dispose();
+            phone.Answer(true);
+            phone.Tap("Cancel");
+            phone.WaitForAlert(MessageConstants.API_Internal_Error);
+            Assert.False(phone.Shows("Home1"));
         }
     }
 

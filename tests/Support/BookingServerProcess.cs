@@ -97,10 +97,13 @@ namespace ELBEREN.Tests
             }, "server output " + pattern);
         }
 
+        /// <summary>Stops the server; a test may stop it early, to be out of reach, as well.</summary>
         public void Dispose()
         {
+            if (process.HasExited)
+                return;
             process.Kill();
-            process.Dispose();
+            process.WaitForExit();
         }
 
         private static string Root

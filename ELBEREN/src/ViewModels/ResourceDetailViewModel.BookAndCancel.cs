@@ -420,13 +420,13 @@ namespace ELBEREN.ViewModels
 
         /// <summary>
         /// Cancels one resource item of the current booking. It returns 0 when the cancellation
-        /// succeeds, or the server's error code otherwise. It also returns 0 if an exception is
-        /// caught.
+        /// succeeds, or the server's error code otherwise. It returns -1 if an exception is
+        /// caught, as when the server gives no answer.
         /// </summary>
         public async Task<int> MultiCancelBooking(string ID)
         {
 
-            int IsMultibookingCancelled = 0;
+            int IsMultibookingCancelled = -1;
             try
             {
                 // The body identifies the item by the current ResourceItem's BookingItemId.
@@ -479,12 +479,13 @@ namespace ELBEREN.ViewModels
 
         /// <summary>
         /// Cancels the whole current booking. It returns 0 when the cancellation succeeds, or the
-        /// server's error code otherwise. It also returns 0 if an exception is caught.
+        /// server's error code otherwise. It returns -1 if an exception is caught, as when the
+        /// server gives no answer.
         /// </summary>
         public async Task<int> CancelBooking()
         {
             IsBusy = true;
-            var IsbookingCancelled = 0;
+            var IsbookingCancelled = -1;
             try
             {
                  Booking result = await _client.PostJsonAsync<object, Booking>("/api/booking/cancelbooking", new { APPUSERID = Models.Shared.Instance.User.AppUserId, BookingId = Booking.BookingId, UITYPEID = "48075600-d350-4587-8652-a4b13e30b4d8", SKIPCUTOFFTIMEVALIDATIONFORDC = IsSkipCutOffTimeValidationForDC }).ConfigureAwait(false);
@@ -527,8 +528,7 @@ namespace ELBEREN.ViewModels
             }
             catch (Exception ex)
             {
-                // A caught exception leaves the result at 0, the same value the method returns for
-                // a successful cancellation.
+                // A caught exception leaves the result at -1, which the callers show as an error.
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
 
