@@ -430,7 +430,7 @@ namespace ELBEREN.ViewModels
             try
             {
                 // The body identifies the item by the current ResourceItem's BookingItemId.
-                Booking result = await _client.PostJsonAsync<object, Booking>("/api/Booking/CancelSingleResource", new { APPUSERID = Models.Shared.Instance.User.AppUserId, BookingId = Booking.BookingId, UITYPEID = "48075600-d350-4587-8652-a4b13e30b4d8", BOOKINGITEMID = ResourceItem.BookingItemId }).ConfigureAwait(false);
+                Booking result = await _client.PostJsonAsync<object, Booking>("/api/Booking/CancelSingleResource", new { APPUSERID = Models.Shared.Instance.User.AppUserId, BookingId = Booking.BookingId, UITYPEID = "48075600-d350-4587-8652-a4b13e30b4d8", BOOKINGITEMID = ResourceItem.BookingItemId, SKIPCUTOFFTIMEVALIDATIONFORDC = IsSkipCutOffTimeValidationForDC }).ConfigureAwait(false);
 
                 IsBusy = false;
 
@@ -448,8 +448,10 @@ namespace ELBEREN.ViewModels
                     );
                     if (await tcs.Task)
                     {
-                        // When the user confirms, the same request is sent again and that call's
-                        // result is returned.
+                        // When the user confirms, the request is sent again with the coupon
+                        // cut-off check skipped, as CancelBooking does, and that call's result is
+                        // returned.
+                        IsSkipCutOffTimeValidationForDC = true;
                         return await MultiCancelBooking(ID);
                     }
                     else 
