@@ -198,10 +198,29 @@ namespace ELBEREN.Tests.Jobs
             phone.WaitFor<ResourceBooking>();
             Assert.Equal("Planning", Phone.Main(() => phone.Find<Entry>("Title").Text));
             phone.Type("Title", "Planning, with coffee");
+            // A client-matter and a cost code picked, then reset, are not kept.
+            var form = (ResourceDetailViewModel)phone.Page.BindingContext;
+            Phone.Wait(() => form.IsClientMatterVisible && form.IsCodeLookupVisible, "the client-matter and code fields");
+            phone.TypeInto(phone.Entry("Client"), "Acme");
+            phone.Tap(phone.Row((ClientMatter c) => c.MatterName == "Office move"));
+            phone.TypeInto(phone.Entry("GL Code"), "ENG");
+            phone.TapRow<CodeLookup>("codeLookupList", c => c.Field2 == "5200");
+            foreach (var field in new[] { "Client", "GL Code" })
+            {
+                var entry = phone.Entry(field);
+                var reset = Phone.Main(() => ((Layout<View>)entry.Parent).Children.OfType<Button>().Single());
+                phone.Answer(true);
+                phone.Tap(reset);
+                Phone.Wait(() => Phone.Main(() => !reset.IsVisible && entry.IsEnabled), "the reset " + field);
+            }
             phone.Confirm();
 
             var booking = server.MyBookings(Jane).Single();
             Assert.Equal("Planning, with coffee", (string)booking["Title"]);
+            var chargebacks = server.Get("/api/Chargeback/GetChargebacksForBooking/" + booking["BookingId"]).ToJsonString();
+            Assert.DoesNotContain("Office move", chargebacks);
+            Assert.DoesNotContain("5200", chargebacks);
+            Assert.Contains("Annual review", chargebacks);
             var addOns = booking["AddOns"]["AddOnItems"].AsArray();
             Assert.Equal(2, (int)addOns.Single(a => (string)a["ResourceName"] == "Flip chart")["ResourceQuantity"]);
             Assert.Equal(1, (int)addOns.Single(a => (string)a["ResourceName"] == "Coffee")["ResourceQuantity"]);

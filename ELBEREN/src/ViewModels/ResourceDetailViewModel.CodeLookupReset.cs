@@ -40,9 +40,10 @@ namespace ELBEREN.ViewModels
                         if (Shared.Instance.IsClientMatterorGLcodeEnabledinEditBooking)
                         {
                             // ToList forces the Select to run; without it the lambda is never
-                            // evaluated and no entry is marked. Entries are changed in place and
-                            // matched by the lookup's Id.
-                            var deletedChargebacks = this.BookingChargebacks.Where(x => x.Id == arg.Id).Select(s =>
+                            // evaluated and no entry is marked. Entries are changed in place; a
+                            // saved one is matched by the lookup's Id, which holds the entry's own
+                            // Id, and one added here (Id -1) as the new code-lookup entry.
+                            var deletedChargebacks = this.BookingChargebacks.Where(x => x.IsNew ? !x.IsClientMatterOrCodeLookup : x.Id == arg.Id).Select(s =>
                             {
                                 s.Id = s.Id;
                                 s.ChargebackId = s.ChargebackId;

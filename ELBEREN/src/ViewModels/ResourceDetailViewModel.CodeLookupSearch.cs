@@ -517,9 +517,10 @@ namespace ELBEREN.ViewModels
                         if (Shared.Instance.IsClientMatterorGLcodeEnabledinEditBooking)
                         {
                             // The mutations run inside Select, so they happen only because the
-                            // trailing ToList enumerates it. Dropping ToList would change nothing.
-                            // Entries are matched on the ClientMatter's Id.
-                            BookingChargebacks.Where(x => x.Id == arg.Id).ToList().Select(s =>
+                            // trailing ToList enumerates it. A saved entry is matched on the
+                            // ClientMatter's Id, which holds the entry's own Id; an entry added
+                            // here (Id -1) is matched as the new client/matter entry.
+                            BookingChargebacks.Where(x => x.IsNew ? x.IsClientMatterOrCodeLookup : x.Id == arg.Id).ToList().Select(s =>
                             {
                                 // These self-assignments keep the existing values; only
                                 // MergedDebitCode, the deletion fields and the modification fields
