@@ -73,9 +73,8 @@ namespace ELBEREN.Views
             btnCheckOut.Clicked += new SingleClick((o, e) => btnCheckOut_Clicked(o, e)).Click;
             btnViewFloorPlan.Clicked += new SingleClick((o, e) => btnViewFloorPlan_Clicked(o, e)).Click;
             btnAddServices.Clicked += new SingleClick((o, e) => btnAddServices_Clicked(o, e)).Click;
-            // new Version throws on an empty or malformed string. Here that happens before any try
-            // block, so the page cannot be constructed.
-            Currentversion = new Version(Shared.Instance.WebAppVersion);
+            // new Version throws on an empty string, so a version not yet known is taken as 0.0.
+            Currentversion = string.IsNullOrWhiteSpace(Shared.Instance.WebAppVersion) ? new Version() : new Version(Shared.Instance.WebAppVersion);
             Basicversion = new Version(GeneralConstants.WebAppVersion);
             BaseVersion6733 = new Version(GeneralConstants.WebAppVersion6733);
         }
@@ -438,17 +437,17 @@ namespace ELBEREN.Views
                         }
                         else
                         {
-                            _resourceDetailViewModel.IsCancelBookingBtnVisible = false;
+                            Device.BeginInvokeOnMainThread(() => _resourceDetailViewModel.IsCancelBookingBtnVisible = false);
                         }
                     }
                     else
                     {
-                        _resourceDetailViewModel.IsCancelBookingBtnVisible = true;
+                        Device.BeginInvokeOnMainThread(() => _resourceDetailViewModel.IsCancelBookingBtnVisible = true);
                     }
                 }
                 else //BRE setting will not effect for Admin user and Resource Supporter
                 {
-                    _resourceDetailViewModel.IsCancelBookingBtnVisible = true;
+                    Device.BeginInvokeOnMainThread(() => _resourceDetailViewModel.IsCancelBookingBtnVisible = true);
                 }
             }
             catch (Exception ex)
