@@ -199,12 +199,7 @@ namespace ELBEREN.Tests.Jobs
             Assert.Equal("Planning", Phone.Main(() => phone.Find<Entry>("Title").Text));
             phone.Type("Title", "Planning, with coffee");
             // A client-matter and a cost code picked, then reset, are not kept.
-            var form = (ResourceDetailViewModel)phone.Page.BindingContext;
-            Phone.Wait(() => form.IsClientMatterVisible && form.IsCodeLookupVisible, "the client-matter and code fields");
-            phone.TypeInto(phone.Entry("Client"), "Acme");
-            phone.Tap(phone.Row((ClientMatter c) => c.MatterName == "Office move"));
-            phone.TypeInto(phone.Entry("GL Code"), "ENG");
-            phone.TapRow<CodeLookup>("codeLookupList", c => c.Field2 == "5200");
+            phone.PickChargeback("Office move", "ENG", "5200");
             foreach (var field in new[] { "Client", "GL Code" })
             {
                 var entry = phone.Entry(field);
@@ -303,14 +298,20 @@ namespace ELBEREN.Tests.Jobs
         /// <summary>On the booking form: picks a client-matter and a cost code (the booking type asks for both) and confirms.</summary>
         public static void Confirm(this Phone phone)
         {
+            phone.PickChargeback("Annual review", "FIN", "4100");
+            phone.Tap("confirmBooking");
+            phone.WaitFor<BookingConfirmation>();
+        }
+
+        /// <summary>On the booking form: picks Acme's matter and the department's cost code.</summary>
+        public static void PickChargeback(this Phone phone, string matter, string department, string code)
+        {
             var form = (ResourceDetailViewModel)phone.WaitFor<ResourceBooking>().BindingContext;
             Phone.Wait(() => form.IsClientMatterVisible && form.IsCodeLookupVisible, "the client-matter and code fields");
             phone.TypeInto(phone.Entry("Client"), "Acme");
-            phone.Tap(phone.Row((ClientMatter c) => c.MatterName == "Annual review"));
-            phone.TypeInto(phone.Entry("GL Code"), "FIN");
-            phone.TapRow<CodeLookup>("codeLookupList", c => c.Field2 == "4100");
-            phone.Tap("confirmBooking");
-            phone.WaitFor<BookingConfirmation>();
+            phone.Tap(phone.Row((ClientMatter c) => c.MatterName == matter));
+            phone.TypeInto(phone.Entry("GL Code"), department);
+            phone.TapRow<CodeLookup>("codeLookupList", c => c.Field2 == code);
         }
 
         /// <summary>The reference number the confirmation shows.</summary>
